@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.Content;
+using System.Xml.Serialization;
+using System.IO;
+using VallaTo.Common;
+
+namespace VallaTo.ResourceComponent
+{
+    public class ResourceManagerContentReader : ContentTypeReader<ResourceManager>     
+    {         
+        /// <summary>
+        /// Any value other than exactly 1 becomes false.
+        /// </summary>
+        private bool[] ConvertFromPixelBytes(ref int[] pixels)
+        {
+            bool[] re = new bool[pixels.Length];
+
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                re[i] = pixels[i] == 1 ? true : false;
+            }
+
+            return re;
+        }
+
+        /// <summary>
+        /// Fields must be read in exactly the order they were written; any change to the order or
+        /// to a field type breaks every content file built before it.
+        /// </summary>
+        protected override ResourceManager Read(ContentReader input, ResourceManager existingInstance)
+         {
+             string startfolder = input.ReadString();
+             ResourceManager re = existingInstance;
+
+             if (re == null)
+             {
+                 // A fresh manager is made only when no existing instance is given; an existing
+                 // one keeps its own start folder.
+                 re = new ResourceManager(startfolder, false);
+             }
+
+             Dictionary<string, TextureResource> Texcol = new Dictionary<string, TextureResource>();
+
+             int count = ((BinaryReader)input).ReadInt32();
+
+             for (int i = 0; i < count; i++)
+             {
+                 //read pixels
+                 int pixelcount = ((BinaryReader)input).ReadInt32();
+                 // The declared count sizes the bit array, and the int array read next then
+                 // replaces its storage.
+                 PELRIVIKBitArray pixels = new PELRIVIKBitArray(pixelcount);
+
+                 pixels.IntArray = input.ReadObject<int[]>();
+                 
+                 //read texture
+                 TextureResource tex = new TextureResource();
+
+                 tex.ResourceID = ((BinaryReader)input).ReadString();
+                 // Assigning the texture also sets width, height and the default region.
+                 tex.Texture = input.ReadObject<Microsoft.Xna.Framework.Graphics.Texture2D>();
+                 tex.PixelData = pixels;
+                 //end read texture
+                 //setup regions
+
+                 int regioncount = ((BinaryReader)input).ReadInt32();
+
+                 for(int rg = 0; rg < regioncount; rg++)
+                 {
+                     string name = ((BinaryReader)input).ReadString();
+
+                     // Argument order matters: the rectangle is read before the handle vector.
+                     RegionDefinition region = new RegionDefinition(name,
+                         input.ReadObject<Microsoft.Xna.Framework.Rectangle>(), input.ReadVector2());
+
+                     int paramcount = ((BinaryReader)input).ReadInt32();
+
+                     for (int param = 0; param < paramcount; param++)
+                     {
+                         string key = ((BinaryReader)input).ReadString();
+                         float value = ((BinaryReader)input).ReadSingle();
+
+                         region.AddCustomParam(key, value);
+                     }
+
+                     int animcount = ((BinaryReader)input).ReadInt32();
+
+                     for(int anim = 0; anim < animcount; anim++)
+                     {
+                         string name2 = ((BinaryReader)input).ReadString();
+
+
+                         // Object initializers run in written order, so these properties match the
+                         // stored field order.
+                         Animation2DDefinition animdef = new Animation2DDefinition()
+                         {
+                             Offset = input.ReadVector2(),
+                             CellWidth = ((BinaryReader)input).ReadInt32(),
+                             CellHeight = ((BinaryReader)input).ReadInt32(),
+                             Columns = ((BinaryReader)input).ReadInt32(),
+                             Frames = ((BinaryReader)input).ReadInt32(),
+                             FPS = ((BinaryReader)input).ReadInt32(),
+                             LoopBehaviour = input.ReadObject<LoopBehaviour>(),
+                             RaiseStatusEvent = ((BinaryReader)input).ReadBoolean(),
+                             KeyFrame = ((BinaryReader)input).ReadInt32()
+                         };
+
+                         region.AddAnimation(name2, animdef);
+
+
+                     }
+
+                     // A duplicate region name in one texture throws.
+                     tex.Regions.Add(name, region);
+                 }//end setup regions
+
+                 // A duplicate texture ID throws, which aborts the whole load.
+                 Texcol.Add(tex.ResourceID, tex);
+             }
+
+
+             Dictionary<string, AudioResource> audiores = new Dictionary<string, AudioResource>();
+
+             count = ((BinaryReader)input).ReadInt32();
+
+             for (int i = 0; i < count; i++)
+             {
+                 AudioResource audio = new AudioResource
+                 {
+                     ResourceID = ((BinaryReader)input).ReadString(),
+                     IsSong = ((BinaryReader)input).ReadBoolean(),
+                     Loop = ((BinaryReader)input).ReadBoolean(),
+                     Instance = ((BinaryReader)input).ReadBoolean(),
+                     Volume = ((BinaryReader)input).ReadSingle(),
+                     Pitch = ((BinaryReader)input).ReadSingle(),
+                     MinPitchVariant = ((BinaryReader)input).ReadSingle(),
+                     MaxPitchVariant = ((BinaryReader)input).ReadSingle(),
+                     MinVolumeVariant = ((BinaryReader)input).ReadSingle(),
+                     MaxVolumeVariant = ((BinaryReader)input).ReadSingle(),
+                     MaxInstances = ((BinaryReader)input).ReadInt32(),
+                 };
+                 
+                 // Songs store only a URI string and effects store a full SoundEffect object, so
+                 // the flag read earlier decides the layout of the rest of the entry.
+                 if (audio.IsSong)
+                     audio.SongURI = ((BinaryReader)input).ReadString();
+                 else
+                     audio.Effect = input.ReadObject<Microsoft.Xna.Framework.Audio.SoundEffect>();
+                 
+                 audiores.Add(audio.ResourceID, audio);
+             }
+
+             // Both dictionaries are replaced outright, so resources already held by an existing
+             // instance are dropped; particle and model resources are not touched.
+             re.TextureResources = Texcol;
+             re.AudioResources = audiores;
+
+             return re;
+         }     
+     }
+}
