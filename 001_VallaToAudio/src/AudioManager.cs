@@ -167,7 +167,7 @@ namespace VallaTo.Audio
         {
             // Without game control of MediaPlayer the mute flag is not recorded, so PlaySong may
             // still start music afterwards.
-            if (!WelleRel.NoMusicAllowed && MediaPlayer.GameHasControl)
+            if (!PELRIVIKGlobal.NoMusicAllowed && MediaPlayer.GameHasControl)
             {
                 mMuteMusic = mute;
 
@@ -290,7 +290,7 @@ namespace VallaTo.Audio
             if (mCurrentSongFile == songFile || mMuteMusic)
                 return;
 
-            if (!WelleRel.NoMusicAllowed && MediaPlayer.GameHasControl)
+            if (!PELRIVIKGlobal.NoMusicAllowed && MediaPlayer.GameHasControl)
             {
                 // With a song already loaded, the new one is only queued. Update fades the current
                 // song out over FadeTime and then starts it.

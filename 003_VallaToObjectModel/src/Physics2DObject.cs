@@ -43,6 +43,11 @@ namespace VallaTo.ObjectModel
         #endregion
 
         #region Constructor
+        public Physics2DObject(PELRIVIKObject pelrivikObject)
+            : this(pelrivikObject, 0, false)
+        {
+        }
+
         public Physics2DObject(PELRIVIKObject pelrivikObject, int objectTypeID)
             : this(pelrivikObject, objectTypeID, false)
         {

@@ -168,6 +168,11 @@ namespace VallaTo.ObjectModel
             SetScaleTransform(null, end, time, revert, false, false);
         }
 
+        public void SetScaleTransform(Vector2? start, Vector2 end, float time)
+        {
+            SetScaleTransform(start, end, time, false, false, false);
+        }
+
         /// <summary>
         /// Starts a scale transformation with subsequent scaling back to initial scale.
         /// </summary>
@@ -278,6 +283,11 @@ namespace VallaTo.ObjectModel
             // the next frame.
             _Parent.Transform2D.Offset = Vector2.Zero;
             _ShakeObject = false;
+        }
+
+        public void SetPositionTransform(Vector2 start, Vector2 end, float time)
+        {
+            SetPositionTransform(0, start, end, time, false, true);
         }
 
         public void SetPositionTransform(Vector2 start, Vector2 end, float time, Boolean disableAfterMove)

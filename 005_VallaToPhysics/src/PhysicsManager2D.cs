@@ -28,6 +28,14 @@ namespace VallaTo.Physics
 
         private List<IPhysics2DComponent> _Components;
 
+        /// <summary>
+        /// A manager with no collision checks.
+        /// </summary>
+        public PhysicsManager2D()
+            : this(new CollisionType[0, 0])
+        {
+        }
+
         public PhysicsManager2D(CollisionType[,] collisionMatrix)
         {
             mCollisionMatrix     = collisionMatrix;

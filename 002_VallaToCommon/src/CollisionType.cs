@@ -1,0 +1,11 @@
+namespace VallaTo.Common
+{
+    public enum CollisionType
+    {
+        None,
+        Pixel,
+        AABB,
+        Circle,
+        NoCollisionCheck = None
+    }
+}

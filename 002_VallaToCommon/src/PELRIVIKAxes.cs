@@ -1,0 +1,11 @@
+using System;
+
+namespace VallaTo.Common
+{
+    [Flags]
+    public enum PELRIVIKAxes
+    {
+        X = 1,
+        Y = 2
+    }
+}

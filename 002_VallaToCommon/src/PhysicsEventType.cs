@@ -1,0 +1,7 @@
+namespace VallaTo.Common
+{
+    public enum PhysicsEventType
+    {
+        None
+    }
+}
