@@ -7,10 +7,8 @@ using System.Threading;
 using Microsoft.Xna.Framework.Input.Touch;
 using VallaTo.Common;
 using VallaTo.ResourceComponent;
-using VallaTo.MathHelper;
 using VallaTo.ObjectModel;
 using VallaTo.Particles2D;
-using VallaTo.ObjectModel.Animation;
 using System.Diagnostics;
 
 namespace VallaTo.SceneManagement

@@ -71,6 +71,14 @@ namespace VallaTo.SceneManagement
             get { return mManager; }
         }
 
+        /// <summary>
+        /// The scene's own layer list.
+        /// </summary>
+        protected List<SceneLayer> SceneLayers
+        {
+            get { return _SceneLayers; }
+        }
+
         public int ProgressTotal
         {
             get { return _ProgressTotal; }
@@ -183,6 +191,15 @@ namespace VallaTo.SceneManagement
         #endregion
 
         #region Constructor / Initialisation / Set-up
+
+        /// <summary>
+        /// Initialises a new instance of the Scene class, with no transition.
+        /// </summary>
+        /// <param name="manager">The current scene manager.</param>
+        public Scene(SceneManager manager)
+            : this(manager, 0, 0, TransitionStyle.None)
+        {
+        }
 
         /// <summary>
         /// Initialises a new instance of the Scene class.

@@ -121,9 +121,9 @@ namespace JalvoTra.Core
 			
 			// The height of a single digit in the large font spaces the two header lines, one that
 			// far above the icon's centre line and one that far below it.
-			Vector2 textOffset = Fonts[FontIDS.LargeDisplayFont].MeasureString("0");
-			_TextHeader1 = PELRIVIKObjectFactory.CreateLinkedTextSprite("AchievementText1", Fonts[FontIDS.LargeDisplayFont], new Vector2(iconSize.X, -textOffset.Y), 0, new Vector2(0, 0.5f), Vector2.One, new Vector4(0.9f, 1, 0.8f, 1));
-			_TextHeader2 = PELRIVIKObjectFactory.CreateLinkedTextSprite("AchievementText2", Fonts[FontIDS.LargeDisplayFont], new Vector2(iconSize.X, textOffset.Y), 0, new Vector2(0, 0.5f), Vector2.One, new Vector4(0.9f, 1, 0.8f, 1));
+			Vector2 textOffset = Fonts[(int)FontIDS.LargeDisplayFont].MeasureString("0");
+			_TextHeader1 = PELRIVIKObjectFactory.CreateLinkedTextSprite("AchievementText1", Fonts[(int)FontIDS.LargeDisplayFont], new Vector2(iconSize.X, -textOffset.Y), 0, new Vector2(0, 0.5f), Vector2.One, new Vector4(0.9f, 1, 0.8f, 1));
+			_TextHeader2 = PELRIVIKObjectFactory.CreateLinkedTextSprite("AchievementText2", Fonts[(int)FontIDS.LargeDisplayFont], new Vector2(iconSize.X, textOffset.Y), 0, new Vector2(0, 0.5f), Vector2.One, new Vector4(0.9f, 1, 0.8f, 1));
 			
 			iconSprite.AddLinkedObject(_TextHeader1);
 			iconSprite.AddLinkedObject(_TextHeader2);
@@ -147,7 +147,7 @@ namespace JalvoTra.Core
 			SceneLayers.Add(sceneLayer);
 			
 			// Setup the back menu
-			_BackMenu = new MenuItem(sceneLayer, Fonts[FontIDS.MenuFont], spriteSheet, MenuFunction.Back, Vector2.Zero, new Vector2(0.8f, 0.8f), Vector4.One, true, Strings.Menu_Back);
+			_BackMenu = new MenuItem(sceneLayer, Fonts[(int)FontIDS.MenuFont], spriteSheet, MenuFunction.Back, Vector2.Zero, new Vector2(0.8f, 0.8f), Vector4.One, true, Strings.Menu_Back);
 			_BackMenu.SetTextScale(new Vector2(0.8f,0.8f));
 			// Fixed at 65 pixels from the right edge and 60 down, inside the header strip.
 			_BackMenu.PELRIVIKMenu.Transform2D.Position = new Vector2(PELRIVIKGlobal.Resolution.X - 65, 60);
@@ -238,8 +238,8 @@ namespace JalvoTra.Core
 					int totalAmount = 0;
 					
 					// Retrieve the fonts
-					SpriteFont titleFont = Fonts[FontIDS.LargeDisplayFont];
-					SpriteFont descFont = Fonts[FontIDS.SmallDisplayFont];
+					SpriteFont titleFont = Fonts[(int)FontIDS.LargeDisplayFont];
+					SpriteFont descFont = Fonts[(int)FontIDS.SmallDisplayFont];
 					
 					// Starting X and Y positions
 					int startX = 50;

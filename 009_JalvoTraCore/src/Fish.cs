@@ -86,7 +86,7 @@ namespace JalvoTra.Core
         /// <summary>
         /// Fish definition
         /// </summary>
-        private FishDefinition _Definition = null;
+        private FishDefinition _Definition;
 
         /// <summary>
         /// Fish behaviour dictionary

@@ -14,7 +14,7 @@ namespace JalvoTra.Core
             HookBubble bubble = new HookBubble(null, gameRes, FloatingBubbleObjects.BubbleFishScore,
                 layer, Vector2.Zero, new Vector2(0.45f, 0.45f));
             // use this to flag fish hit
-            bubble.PELRIVIKBubble.PhysicsObject2D.ObjectTypeID = (int)BubbleType.None;
+            bubble.PELRIVIKBubble.PhysicsObject2D.ObjectTypeID = (int)PhysicsIDS.None;
 
             // Position of the display
             DisplayBubblePos = new Vector2(PELRIVIKGlobal.Resolution.X - bubble.BubbleSize.X, bubble.BubbleSize.Y);

@@ -76,7 +76,7 @@ namespace JalvoTra.Core
                 wasteContainer.DrawLinkedObjectsFirst = true;
                 wasteContainer.IndependentEnablement = true;
                 new TransformController2D(wasteContainer);
-                new Physics2DObject(wasteContainer, PhysicsIDS.FishBubble);
+                new Physics2DObject(wasteContainer, (int)PhysicsIDS.WasteCanBubble);
                 PELRIVIKObjectFactory.Create2DLinkedSprite(wasteContainer, "InnerObject", tr, "WasteContainer", 
                     Vector2.Zero, 0f, new Vector2(0.8f, 0.8f), Vector4.One);
                 wasteContainer.TransformController2D.SetBobbingMotion(rotStart, 0.25f * LevelData.Instance.WasteCanSpeedMultiplier, ampl, true);

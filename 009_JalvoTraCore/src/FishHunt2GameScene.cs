@@ -5,12 +5,10 @@ using VallaTo.SceneManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using VallaTo;
 using VallaTo.Physics;
 using VallaTo.ObjectModel;
 using VallaTo.ResourceComponent;
 using VallaTo.Audio;
-using VallaTo.Common.Xml;
 using Microsoft.Xna.Framework.Media;
 using System.Xml.Linq;
 

@@ -199,7 +199,7 @@ namespace JalvoTra.Core
                 deactive = true;
 
             PELRIVIKObject fishObject = fish.PELRIVIKFish;
-            Transform2DComponent fishTransform = fishObject.Transform2D; Vector2 fishPos = fishTransform.Position;
+            Transform2D fishTransform = fishObject.Transform2D; Vector2 fishPos = fishTransform.Position;
             Rectangle boundsPos = fishObject.BoundingShape.PositionBounds;
             Rectangle boundsFull = fishObject.FullBounds;
             //Left of screen

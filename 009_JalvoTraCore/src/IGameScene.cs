@@ -1,4 +1,3 @@
-using VallaTo;
 using VallaTo.Common;
 using VallaTo.Physics;
 using VallaTo.SceneManagement;

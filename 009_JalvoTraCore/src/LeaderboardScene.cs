@@ -568,7 +568,7 @@ namespace JalvoTra.Core
 			_Scenery.SetColours(0.5f, 0.5f, 0.5f);
 
 			// Leaderboard resources
-			_EntryFont = Fonts[(int)FontIDS.GameFont];
+			_EntryFont = Fonts[(int)FontIDS.LeaderboardFont];
 			_Connecting = PELRIVIKObjectFactory.CreateTextSprite("Connecting", Fonts[(int)FontIDS.SmallDisplayFont], new Vector2(PELRIVIKGlobal.Resolution.X / 2, PELRIVIKGlobal.Resolution.Y / 2), 0, new Vector2(0.5f, 0.5f), Vector2.One, Strings.XBI_Connecting);
 			_Connecting.SpriteText.ComponentColor = new Vector4(0.3f, 1f, 0.5f, 1f);
 			_Layer = SceneLayerFactory.Create2DUIBatchLayer(this, new Rectangle(0, 0, PELRIVIKGlobal.Resolution.X, PELRIVIKGlobal.Resolution.Y), _Connecting);

@@ -100,6 +100,15 @@ namespace JalvoTra.Core
         }
 
         /// <summary>
+        /// Initialises a new instance of the <see cref="MenuItem"/> class, with its text split to
+        /// fit the plate.
+        /// </summary>
+        public MenuItem(SceneLayer layer, SpriteFont font, TextureResource texture, MenuFunction function, Vector2 position, Vector2 scale, Vector4 color, Vector4 textColor, bool active, string text)
+            : this(layer, font, texture, function, position, scale, color, textColor, active, text, true, 1f)
+        {
+        }
+
+        /// <summary>
         /// Initialises a new instance of the <see cref="MenuItem"/> class.
         /// </summary>
         /// <param name="layer">Layer to add Controls to.</param>
@@ -173,6 +182,14 @@ namespace JalvoTra.Core
                 this._PELRIVIKMenu.AddLinkedObject(this._PELRIVIKSwitch);
                 this.SwitchState = switchState.Value;
             }
+        }
+
+        /// <summary>
+        /// Initialises a new instance of the <see cref="MenuItem"/> class, with an on/off switch.
+        /// </summary>
+        public MenuItem(SceneLayer layer, SpriteFont font, TextureResource texture, MenuFunction function, Vector2 position, Vector2 scale, Vector4 color, bool active, string text, bool switchState)
+            : this(layer, font, texture, function, position, scale, color, active, text, switchState, 1f)
+        {
         }
 
         #region Properties

@@ -5,8 +5,6 @@ using VallaTo.Common;
 using VallaTo.ResourceComponent;
 using VallaTo.ObjectModel;
 using VallaTo.SceneManagement;
-using VallaTo.SceneManagement.Scenes;
-using VallaTo.GameState;
 
 namespace JalvoTra.Core
 {

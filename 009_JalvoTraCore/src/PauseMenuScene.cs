@@ -45,7 +45,7 @@ namespace JalvoTra.Core
         private void EventManager_MessageBoxSceneEvent(object sender, MessageBoxSceneEventArgs e)
         {
             // Exit game
-            if (e.MessageBoxID == (int)MessageBoxIDS.ExitGame)
+            if (e.MessageBoxID == (int)MessageBoxIDS.QuitAndLoseProgress)
             {
                 if (e.OptionSelected == 0)
                 {
@@ -54,7 +54,7 @@ namespace JalvoTra.Core
                 }
             }
 
-            if (e.MessageBoxID == (int)MessageBoxIDS.RestartGame)
+            if (e.MessageBoxID == (int)MessageBoxIDS.RestartAndLoseProgress)
             {
                 if (e.OptionSelected == 0)
                 {
@@ -242,7 +242,7 @@ namespace JalvoTra.Core
                             case MenuFunction.Restart:
                                 messageBox = new MessageBoxScene(this.Manager,
                                                                              "Res_MessageBoxSmall",
-                                                                             (int)MessageBoxIDS.RestartGame,
+                                                                             (int)MessageBoxIDS.RestartAndLoseProgress,
                                                                              3,
                                                                              "MenuFont", -1,
                                                                              Strings.Misc_ConfirmRestart,
@@ -266,7 +266,7 @@ namespace JalvoTra.Core
 
                                 messageBox = new MessageBoxScene(Manager,
                                                                 "Res_MessageBoxSmall", 
-                                                                (int)MessageBoxIDS.ExitGame, 
+                                                                (int)MessageBoxIDS.QuitAndLoseProgress, 
                                                                 3,
                                                                 "MenuFont", -1, 
                                                                 exitString, 

@@ -166,8 +166,27 @@ namespace JalvoTra.Core
             }
         }
 
+        /// <summary>
+        /// Awards through player one when signed in and not in trial mode (the rule UpdateLeaderboard
+        /// uses; EnduranceGameScene notes that a trial award is saved). Otherwise the award is queued
+        /// for AwardStoredAchievements. An achievement is awarded or queued only once.
+        /// </summary>
         public void AwardAchievement(AchievementNames achievement)
         {
+            if(AchievementsAwarded.Contains(achievement))
+            {
+                return;
+            }
+            SignedInGamer gamer = Gamer.SignedInGamers[PlayerIndex.One];
+            if(gamer != null && !Global.IsTrialMode)
+            {
+                gamer.BeginAwardAchievement(achievement.ToString(), new AsyncCallback(ProcessAchievementAwarded), null);
+                AchievementsAwarded.Add(achievement);
+            }
+            else if(!StoredAchievements.Contains(achievement))
+            {
+                StoredAchievements.Add(achievement);
+            }
         }
         #endregion
 

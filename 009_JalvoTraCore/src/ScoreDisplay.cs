@@ -13,6 +13,11 @@ namespace JalvoTra.Core
     public class ScoreDisplay
     {
         private const float SubTextTime = 2.5f;
+        /// <summary>
+        /// Indices into the sub-texts, in the order of EnduranceGameScene.MultiplierStrings.
+        /// </summary>
+        public const int SubTextSuper = 0, SubTextMega = 1, SubTextHyper = 2, SubTextEpic = 3, SubTextMultiplier = 4,
+                         SubTextCleanPollution = 5, SubTextSlowTime = 6, SubTextBomb = 7;
         private PELRIVIKObject _PELRIVIKSubDisplay;
 
         private PELRIVIKObject _PELRIVIKScoreDisplay;
@@ -116,6 +121,11 @@ namespace JalvoTra.Core
         public void AddScore(int score, Vector2 scorePosition, float delay)
         {
             AddScore(score, scorePosition, false, delay);
+        }
+
+        public void AddScore(int score, Vector2 scorePosition, bool showFloatingScore)
+        {
+            AddScore(score, scorePosition, showFloatingScore, 0f);
         }
 
         /// <summary>

@@ -1,0 +1,14 @@
+namespace JalvoTra.Core
+{
+    /// <summary>
+    /// The physics object types of the fish tank. They are the PhysicsIDS values the tank's objects
+    /// carry: its fish are made with PhysicsIDS.Fish and its food with type 7 (PhysicsIDS.Food).
+    /// FishTankXBonus is the last type and sizes the tank's collision matrix.
+    /// </summary>
+    public enum ObjectTypeID
+    {
+        FishTankFish = (int)PhysicsIDS.Fish,
+        FishTankFood = (int)PhysicsIDS.Food,
+        FishTankXBonus = (int)PhysicsIDS.Count
+    }
+}

@@ -1,0 +1,119 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using VallaTo.SceneManagement;
+using Xunit;
+
+namespace JalvoTra.Tests
+{
+    [Collection(TestGame.Collection)]
+    public class SceneManagementTests
+    {
+        readonly TestGame _Game;
+
+        public SceneManagementTests(TestGame game)
+        {
+            _Game = game;
+        }
+
+        class ProbeScene : Scene
+        {
+            public int Updates, Inputs, Draws;
+            public bool RemoveOnInput;
+
+            public ProbeScene(SceneManager manager) : base(manager) { }
+
+            public override void UnhookEvents() { }
+
+            public override void Update(float dt) { base.Update(dt); Updates++; }
+
+            public override void Draw(float dt) { base.Draw(dt); Draws++; }
+
+            public override void HandleInput(InputState input)
+            {
+                base.HandleInput(input);
+                Inputs++;
+                if (RemoveOnInput) Manager.RemoveScene(this);
+            }
+        }
+
+        [Fact]
+        public void SceneManager_UpdatesAndDrawsTheStackByItsRules()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene bottom = new ProbeScene(manager), middle = new ProbeScene(manager), top = new ProbeScene(manager);
+                manager.AddScene(bottom);
+                manager.AddScene(middle);
+                manager.AddScene(top);
+
+                // All update and draw; only the top scene, active once entered, takes input.
+                manager.Update(0.016f);
+                manager.Draw(0.016f);
+                Assert.Equal(new[] { 1, 1, 1 }, new[] { bottom.Updates, middle.Updates, top.Updates });
+                Assert.Equal(new[] { 0, 0, 1 }, new[] { bottom.Inputs, middle.Inputs, top.Inputs });
+                Assert.Equal(new[] { 1, 1, 1 }, new[] { bottom.Draws, middle.Draws, top.Draws });
+
+                // An ExclusiveUpdate scene freezes the scenes below it.
+                middle.ExclusiveUpdate = true;
+                manager.Update(0.016f);
+                Assert.Equal(new[] { 1, 2, 2 }, new[] { bottom.Updates, middle.Updates, top.Updates });
+
+                // The top scene removes itself on input: the scene below gets no input that frame,
+                // and becomes the one that takes it on the next.
+                top.RemoveOnInput = true;
+                manager.Update(0.016f);
+                Assert.Equal(new[] { 0, 0, 3 }, new[] { bottom.Inputs, middle.Inputs, top.Inputs });
+                manager.Update(0.016f);
+                Assert.Equal(new[] { 0, 1, 3 }, new[] { bottom.Inputs, middle.Inputs, top.Inputs });
+                Assert.Equal(new[] { bottom, middle }, manager.Scenes.ToArray());
+            });
+        }
+
+        [Fact]
+        public void InputState_TurnsClicksDragsAndFlicksIntoSamples()
+        {
+            InputState input = new InputState();
+            void Frame(int x, int y, bool held, params Keys[] keys) =>
+                input.Update(1f / 60f, new MouseState(x, y, 0, held ? ButtonState.Pressed : ButtonState.Released,
+                    ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), new KeyboardState(keys));
+
+            // A click is a tap; a second click soon after is a double tap, used once.
+            Frame(100, 100, false);
+            Frame(100, 100, true);
+            Frame(100, 100, false);
+            Assert.Equal(new Vector2(100, 100), input.TapSample.Value.Position);
+            Assert.False(input.DoubleTap);
+            Frame(101, 100, true);
+            Frame(101, 100, false);
+            Assert.True(input.DoubleTap);
+            Assert.Equal(new Vector2(101, 100), input.TapSample.Value.Position);
+            input.ClearState();
+            Assert.Null(input.TapSample);
+
+            // A held move is a free drag; a release after a pause is neither a flick nor a tap.
+            Frame(200, 200, true);
+            Frame(240, 200, true);
+            Assert.Equal(new Vector2(40, 0), input.FreeDragSample.Value.Delta);
+            Assert.Equal(new Vector2(40, 0), input.DragDelta);
+            Assert.Equal(new Vector2(240, 200), input.TouchPosition);
+            for (int i = 0; i < 10; i++) Frame(240, 200, true);
+            Frame(240, 200, false);
+            Assert.Null(input.FlickDelta);
+            Assert.Null(input.TapSample);
+
+            // A fast move that ends on release is a flick.
+            Frame(300, 200, true);
+            Frame(340, 200, true);
+            Frame(380, 200, false);
+            Assert.True(input.FlickDelta.Value.X > 0);
+
+            // Escape is Back, on a new press only.
+            Frame(380, 200, false, Keys.Escape);
+            Assert.True(input.EscPressed);
+            Frame(380, 200, false, Keys.Escape);
+            Assert.False(input.EscPressed);
+        }
+    }
+}
