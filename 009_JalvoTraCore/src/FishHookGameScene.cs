@@ -260,6 +260,7 @@ namespace JalvoTra.Core
 
                 if (_ScoreDisplay.NoScoresLeftToAdd())
                 {
+                    SaveData.Instance.AwardAchievement(AchievementNames.ControlFreak);
                     SaveData.Instance.IncrementLevel();
                     LoadNextLevel = false;
                     _LevelLoaded = true;
