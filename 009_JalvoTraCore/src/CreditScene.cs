@@ -14,7 +14,7 @@ namespace JalvoTra.Core
     /// </summary>
     public class CreditScene : Scene
     {
-        string[] _Titles, _Credits;
+        protected string[] _Titles, _Credits;
         SpriteFont _Font, _FontBold;
         PELRIVIKObject _Container;
 

@@ -573,7 +573,9 @@ namespace JalvoTra.Core
 						}
 
 						fish.Disable();
-						FishDestroyed(fish);
+						// A miss leaves the round without counting as a hit (FishDestroyed counts hits).
+						_FishLayer.RemoveObject(fish.PELRIVIKFish);
+						_ActiveFish -= 1;
 					}
 				}
 			}

@@ -305,6 +305,9 @@ namespace JalvoTra.Core
         }
         public void TargetBubbleHeld()
         {
+            // Zooms in to the scene's MaxZoom while the target is held; TargetBubbleReleased
+            // cancels this and snaps back.
+            Camera.SetZoomTarget(Camera.MaxZoom, 0.5f);
         }
         public void TargetBubbleReleased()
         {

@@ -383,7 +383,10 @@ namespace JalvoTra.Core
 
             // Must be at least 5. A lower value would make the tap loop reach the null slot 4.
             _WheelMenusCount = 5;
-            MenuItem[] wheelMenus = new MenuItem[]{_Menus[0], _Menus[1], _Menus[2], _Menus[3]};
+            MenuItem[] wheelMenus = new MenuItem[]{_Menus[0], _Menus[1], _Menus[2], _Menus[3],
+                new MenuItem(uiLayer, spriteFont, icons, MenuFunction.FishTank, Vector2.Zero, Vector2.One, Vector4.One, scaleUpColor, true, Strings.Menu_FishTank),
+                new MenuItem(uiLayer, spriteFont, icons, MenuFunction.Achievements, Vector2.Zero, Vector2.One, Vector4.One, scaleUpColor, true, Strings.Menu_Achievements),
+                new MenuItem(uiLayer, spriteFont, icons, MenuFunction.Leaderboard, Vector2.Zero, Vector2.One, Vector4.One, scaleUpColor, true, Strings.Menu_Leaderboards)};
             _Wheel = new MenuWheel(new Vector2(PELRIVIKGlobal.Resolution.X / 2, PELRIVIKGlobal.Resolution.Y / 2), 512, wheelMenus);
 
             _UIRes = _Content.Load<ResourceManager>("Res_MessageBoxLarge");            
@@ -478,7 +481,7 @@ namespace JalvoTra.Core
                                 break;
 
                             case MenuFunction.Info:
-                                Manager.AddScene(new CreditScene(Manager));
+                                Manager.AddScene(new CreditScene2(Manager));
                                 break;
 
                             case MenuFunction.WindowedFullScreen:

@@ -19,26 +19,22 @@ namespace JalvoTra.Tests
         [Fact]
         public void TheGameLoadsTheSaveAndDataAndRunsFromTheLogoToTheMenu()
         {
-            SaveData saved = new SaveData();
-            saved.MenuWheelIndex = 2;
-            saved.SaveToFile();
-
             _Game.Run(() =>
             {
-                using (JalvoTraGame game = new JalvoTraGame())
-                {
-                    SceneManager manager = null;
-                    for (int frame = 0; frame < 2000 && !(manager?.Scenes.LastOrDefault() is MenuScene); frame++)
-                    {
-                        game.RunOneFrame();
-                        manager = (SceneManager)typeof(JalvoTraGame).GetField("_SceneManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-                    }
+                SceneManager manager = (SceneManager)typeof(JalvoTraGame).GetField("_SceneManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_Game.Game);
+                Assert.IsType<TelvariaScene>(manager.Scenes.Single());
+                Assert.Equal(TestGame.SaveMark, SaveData.Instance.PhoneMaxGap);
+                Assert.NotEmpty(GameData.Instance.FishDefinitions);
+                Assert.NotEmpty(SceneryObjectData.Instance.LevelBGObjectPositions);
 
-                    Assert.IsType<MenuScene>(manager.Scenes.Last());
-                    Assert.Equal(2, SaveData.Instance.MenuWheelIndex);
-                    Assert.NotEmpty(GameData.Instance.FishDefinitions);
-                    Assert.NotEmpty(SceneryObjectData.Instance.LevelBGObjectPositions);
+                for (int frame = 0; frame < 2000 && !(manager.Scenes.LastOrDefault() is MenuScene); frame++)
+                {
+                    _Game.Game.RunOneFrame();
                 }
+
+                Assert.IsType<MenuScene>(manager.Scenes.Last());
+                // The menu would answer the other tests' dialogs.
+                foreach (Scene scene in manager.Scenes.ToList()) manager.RemoveScene(scene);
             });
         }
     }

@@ -4,6 +4,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using JalvoTra.Core;
 using Xunit;
 
 namespace JalvoTra.Tests
@@ -25,6 +26,7 @@ namespace JalvoTra.Tests
     public sealed class TestGame : IDisposable
     {
         public const string Collection = "TestGame";
+        public const float SaveMark = 0.5f;
 
         readonly BlockingCollection<Action> _Work = new BlockingCollection<Action>();
         readonly Thread _Thread;
@@ -41,9 +43,11 @@ namespace JalvoTra.Tests
 
             Run(() =>
             {
-                Game = new Game();
-                Graphics = new GraphicsDeviceManager(Game) { PreferredBackBufferWidth = 1024, PreferredBackBufferHeight = 768 };
-                Game.Content.RootDirectory = "Content";
+                // The game as Program starts it; a second Game in one process would fight this one
+                // over the OpenGL context. The save it loads first is marked for GameStartTests.
+                new SaveData { PhoneMaxGap = SaveMark }.SaveToFile();
+                Game = new JalvoTraGame();
+                Graphics = (GraphicsDeviceManager)Game.Services.GetService(typeof(IGraphicsDeviceManager));
                 // Initialises the game and creates the GraphicsDevice.
                 Game.RunOneFrame();
             });
