@@ -29,7 +29,7 @@ namespace JalvoTra.Tests
 
             Assert.Empty(save.StoredAchievements);
             Assert.Equal(new[] { AchievementNames.CaptainHook }, save.AchievementsAwarded);
-            Assert.Single(gamer.EndGetAchievements(gamer.BeginGetAchievements(null, null)), a => a.Name == "CaptainHook");
+            Assert.Single(gamer.EndGetAchievements(gamer.BeginGetAchievements(null, null)), a => a.Name == "CaptainHook" && a.IsEarned);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the online gamer service (Microsoft.Xna.Framework.GamerServices), which MonoGame
-// does not have. Only the achievements awarded through the local gamer are known here.
+// does not have. The game's achievements are the service's configuration; the ones awarded through
+// the local gamer are earned.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,8 +37,8 @@ namespace Microsoft.Xna.Framework.GamerServices
     }
 
     /// <summary>
-    /// An earned achievement. The stand-in knows only the key it was awarded under: the name is the
-    /// key, and it has no description, no gamerscore and a blank picture.
+    /// One of the game's achievements. The name is its key; the configuration gives no gamerscore,
+    /// and the picture is blank.
     /// </summary>
     public class Achievement
     {
@@ -46,10 +47,33 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         private const int PictureSize = 64;
 
-        internal Achievement(string key)
+        /// <summary>
+        /// The service's configuration of the game: each achievement's key and description, in the
+        /// game's order (the AchievementNames members and their comments).
+        /// </summary>
+        internal static readonly string[,] Configured =
+        {
+            { "AbsoluteBeginner", "You made it through your very first level (the highest level if you've already played) on Normal Difficulty!" },
+            { "Committed", "You played a 60 minute session of JalvoTra!" },
+            { "RockTheSeaFloor", "You reached 180 minutes of play-time in total!" },
+            { "MonstaSkills", "You made it through 9 levels (the highest level if you've already played) on Normal Difficulty!" },
+            { "GoldfishRescue", "You saved the goldfish 5 times!" },
+            { "Loner", "You played JalvoTra for 10 minutes without the herd!" },
+            { "Terminator", "You used a boomer to reach a multiplier of 90 or more!" },
+            { "Sharpshooter", "You shot a 30 multiplier in Fish Hunt mode!" },
+            { "Survivor", "You collected 20 crosshairs in Fish Hunt mode!" },
+            { "PointBreak", "You reached a multiplier of 100 or more with one bubble!" },
+            { "CaptainHook", "You hooked a shield in Fish Hook mode!" },
+            { "ControlFreak", "You cleared your first level in Fish Hook mode!" },
+            { "HappyBirthday", "You played JalvoTra on a sweet day!" },
+            { "PureGold", "You earned 20 bonus bubbles in any mode!" },
+        };
+
+        internal Achievement(string key, string description, bool isEarned)
         {
             Name = key;
-            Description = String.Empty;
+            Description = description;
+            IsEarned = isEarned;
         }
 
         public string Name { get; private set; }
@@ -58,10 +82,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public int GamerScore { get; private set; }
 
-        public bool IsEarned
-        {
-            get { return true; }
-        }
+        public bool IsEarned { get; private set; }
 
         /// <summary>
         /// A blank white picture, as an uncompressed 24-bit bitmap file.

@@ -87,15 +87,15 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         /// <summary>
-        /// Lists the achievements this gamer has earned. The service's full list (with the locked
-        /// ones) belongs to the game's online configuration, which the stand-in does not have.
+        /// Lists the game's achievements, the ones awarded to this gamer as earned.
         /// </summary>
         public IAsyncResult BeginGetAchievements(AsyncCallback callback, object state)
         {
-            List<Achievement> achievements = new List<Achievement>(_Awarded.Count);
-            foreach(string key in _Awarded)
+            List<Achievement> achievements = new List<Achievement>();
+            for(int i = 0; i < Achievement.Configured.GetLength(0); i++)
             {
-                achievements.Add(new Achievement(key));
+                string key = Achievement.Configured[i, 0];
+                achievements.Add(new Achievement(key, Achievement.Configured[i, 1], _Awarded.Contains(key)));
             }
             return CompletedAsyncResult.Complete(new AchievementCollection(achievements), callback, state);
         }

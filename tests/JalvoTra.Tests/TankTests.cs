@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using JalvoTra.Core;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using VallaTo.Audio;
+using VallaTo.ObjectModel;
+using VallaTo.SceneManagement;
+using Xunit;
+
+namespace JalvoTra.Tests
+{
+    /// <summary>
+    /// The Fish Tank, Achievements and Leaderboards scenes, opened as MenuScene opens them.
+    /// </summary>
+    [Collection(TestGame.Collection)]
+    public class TankTests
+    {
+        readonly TestGame _Game;
+
+        public TankTests(TestGame game)
+        {
+            _Game = game;
+        }
+
+        static SceneManager Open<T>(TestGame game, Func<SceneManager, T> create, out T scene) where T : Scene
+        {
+            ContentManager content = new ContentManager(game.Game.Services, "JalvoTraDataContent");
+            GameData.SetInstance(content.Load<GameData>("GameData"));
+            SceneryObjectData.SetInstance(content.Load<SceneryObjectData>("SceneryObjectData"));
+            AudioManager.Instance.Initialise(game.Game.Services);
+
+            SceneManager manager = new SceneManager(game.Game, game.Graphics, SurfaceFormat.Color);
+            manager.AddScene(scene = create(manager));
+            for (int i = 0; i < 10 && scene.State != SceneState.Active; i++) manager.Update(0.1f);
+            return manager;
+        }
+
+        /// <summary>
+        /// Removes every scene, which unhooks its events.
+        /// </summary>
+        static void Close(SceneManager manager)
+        {
+            foreach (Scene scene in manager.Scenes.ToList()) manager.RemoveScene(scene);
+        }
+
+        /// <summary>
+        /// A tank visit; a null fish list makes it the first.
+        /// </summary>
+        static SceneManager OpenTank(TestGame game, out FishTankGameScene scene)
+        {
+            SaveData.Instance.FishTankPollutionLevel = 0;
+            SaveData.Instance.TimeUntilNextFishUnlocked = 0;
+            return Open(game, m => new FishTankGameScene(m), out scene);
+        }
+
+        static TankFishData FirstFish
+        {
+            get { return SaveData.Instance.FishTankFish[GameData.Instance.StandardFishIDS[0]]; }
+        }
+
+        /// <summary>
+        /// A left click at x, y, handed to the scene.
+        /// </summary>
+        static void Click(Scene scene, InputState input, int x, int y)
+        {
+            foreach (ButtonState button in new[] { ButtonState.Pressed, ButtonState.Released })
+            {
+                input.Update(0.05f, new MouseState(x, y, 0, button, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), new KeyboardState());
+                scene.HandleInput(input);
+            }
+        }
+
+        /// <summary>
+        /// Every enabled object in the scene's layers, linked ones included.
+        /// </summary>
+        static List<PELRIVIKObject> Objects(Scene scene)
+        {
+            List<SceneLayer> layers = (List<SceneLayer>)typeof(Scene).GetField("_SceneLayers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene);
+            List<PELRIVIKObject> objects = new List<PELRIVIKObject>();
+            Action<PELRIVIKObject> add = null;
+            add = o => { if (o.Enabled) { objects.Add(o); o.LinkedObjects.ForEach(add); } };
+            layers.ForEach(l => l.Objects.ForEach(add));
+            return objects;
+        }
+
+        static List<string> Texts(Scene scene)
+        {
+            return Objects(scene).Where(o => o.SpriteText != null).Select(o => o.SpriteText.Text).ToList();
+        }
+
+        [Fact]
+        public void FirstVisitBuildsTheTankAndAClickedFoodIsEaten()
+        {
+            _Game.Run(() =>
+            {
+                SaveData.Instance.FishTankFish = null;
+                SceneManager manager = OpenTank(_Game, out FishTankGameScene scene);
+                Assert.Equal(new[] { true, false }, SaveData.Instance.FishTankFish.Values.Take(2).Select(f => f.Owned));
+
+                // Food is dropped every second at the swimming fish's x until it has eaten.
+                InputState input = new InputState();
+                PELRIVIKObject fish = Objects(scene).First(o => o.ID == GameData.Instance.StandardFishIDS[0]);
+                for (int i = 0; i < 400 && FirstFish.EatTimer <= 0; i++)
+                {
+                    if (i % 20 == 0) Click(scene, input, (int)MathHelper.Clamp(fish.Transform2D.Position.X, 20, 1000), 300);
+                    manager.Update(0.05f);
+                }
+                Assert.True(FirstFish.EatTimer > 0);
+                scene.ExitScene();
+            });
+        }
+
+        [Fact]
+        public void AFullGaugeUnlocksTheNextFish()
+        {
+            _Game.Run(() =>
+            {
+                SaveData.Instance.FishTankFish = null;
+                SaveData.Instance.TimeBetweenFishUnlock = 70;
+                SceneManager manager = OpenTank(_Game, out FishTankGameScene scene);
+                SaveData.Instance.TimeUntilNextFishUnlocked = 69.95f;
+                manager.Update(0.1f);
+
+                Assert.Contains("New Fish Unlocked!", Texts(scene));
+                Assert.Equal(70 * 1.25f, SaveData.Instance.TimeBetweenFishUnlock);
+                SaveData.LoadFromFile();
+                Assert.True(SaveData.Instance.FishTankFish[GameData.Instance.StandardFishIDS[1]].Owned);
+                scene.ExitScene();
+            });
+        }
+
+        [Fact]
+        public void TheGaugePausesForPollutionAndSnailsAndTimeAwayIsApplied()
+        {
+            _Game.Run(() =>
+            {
+                SaveData.Instance.FishTankFish = null;
+                SceneManager manager = OpenTank(_Game, out FishTankGameScene scene);
+                InputState input = new InputState();
+
+                // Above the critical level the gauge stands still; a drag cleans the tank.
+                scene.SetPollutionLevel(0.9f);
+                float gauge = SaveData.Instance.TimeUntilNextFishUnlocked;
+                manager.Update(0.1f);
+                Assert.Equal(gauge, SaveData.Instance.TimeUntilNextFishUnlocked);
+                for (int x = 100; x < 500; x += 20)
+                {
+                    input.Update(0.05f, new MouseState(x, 300, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), new KeyboardState());
+                    scene.HandleInput(input);
+                    manager.Update(0.05f);
+                }
+                Assert.True(scene.Meter.UnitPollution < Global.PollutionCriticalLevel);
+
+                // A snail comes out within 15 s and stops the gauge until a double click bursts it.
+                for (int i = 0; i < 160 && !scene.Snails.SnailsActive; i++) manager.Update(0.1f);
+                PELRIVIKObject snail = Objects(scene).First(o => o.ID.StartsWith("Snail"));
+                for (int i = 0; i < 20 && snail.Transform2D.Position.Y > 700; i++) manager.Update(0.1f);
+                gauge = SaveData.Instance.TimeUntilNextFishUnlocked;
+                manager.Update(0.1f);
+                Assert.Equal(gauge, SaveData.Instance.TimeUntilNextFishUnlocked);
+                Point at = snail.Transform2D.Position.ToPoint();
+                input = new InputState();
+                Click(scene, input, at.X, at.Y);
+                Click(scene, input, at.X, at.Y);
+                for (int i = 0; i < 5; i++) manager.Update(0.1f);
+                Assert.False(snail.Enabled);
+                Assert.Contains(Objects(scene), o => o.ID.StartsWith("Gloop"));
+                Assert.True(SaveData.Instance.TimeUntilNextFishUnlocked > gauge);
+
+                // Leaving saves the tank; coming back three hours later fills the fish by
+                // 3 h / (300 s x FishTankGamePlayMultiplier) = 0.25.
+                scene.ExitScene();
+                float state = FirstFish.UnitState;
+                SaveData.Instance.FishTankLastUpdated -= TimeSpan.FromHours(3);
+                manager = OpenTank(_Game, out scene);
+                Assert.Equal(state + 0.25f, FirstFish.UnitState, 0.01f);
+                scene.ExitScene();
+            });
+        }
+
+        [Fact]
+        public void AnAchievementEarnedInPlayIsListedAsEarned()
+        {
+            _Game.Run(() =>
+            {
+                SaveData.Instance.AchievementsAwarded.Clear();
+                SaveData.Instance.AwardAchievement(AchievementNames.Loner);
+                SceneManager manager = Open(_Game, m => new AchievementScene(m), out AchievementScene scene);
+
+                // Every achievement has a row: an icon, a title and a description. Locked rows
+                // share the padlock; an earned one shows its own picture.
+                List<PELRIVIKObject> rows = Objects(scene).Where(o => o.ID.StartsWith("AchievementContainer")).ToList();
+                Assert.Equal(Enum.GetValues<AchievementNames>().Length, rows.Count);
+                Func<PELRIVIKObject, Texture2D> icon = row => row.LinkedObjects.First(o => o.ID == "achieve").Sprite2D.TextureResource.Texture;
+                Texture2D padlock = rows.GroupBy(icon).OrderByDescending(g => g.Count()).First().Key;
+                Assert.NotEqual(padlock, icon(rows.Single(row => row.LinkedObjects.Any(o => o.SpriteText?.Text == "Loner: 0G"))));
+                Assert.Contains(Strings.Menu_Achievements + " " + rows.Count(row => icon(row) != padlock) + "/" + rows.Count, Texts(scene));
+                Close(manager);
+            });
+        }
+
+        [Fact]
+        public void AGamesFinalScoreIsOnItsLeaderboard()
+        {
+            _Game.Run(() =>
+            {
+                // A Time Attack game ends when its pollution meter fills.
+                SaveData.Instance.ResetGame(GameType.TimeAttack);
+                SceneManager played = Open(_Game, m => new TimeAttackGameScene(m), out TimeAttackGameScene game);
+                SaveData.Instance.AddScore(9876543, true);
+                game.PollutionMeterFull();
+                Close(played);
+
+                SceneManager manager = Open(_Game, m => new LeaderboardScene(m), out LeaderboardScene scene);
+                List<PELRIVIKObject> texts = Objects(scene).Where(o => o.SpriteText != null).ToList();
+                Assert.Contains(Strings.Menu_TimeAttack, texts.Select(o => o.SpriteText.Text));
+                PELRIVIKObject score = texts.Single(o => o.SpriteText.Text == "9876543");
+                // The local gamer's row is yellow.
+                Assert.Equal(new Vector4(1f, 1f, 0.2f, 1), score.SpriteText.ComponentColor);
+                Close(manager);
+            });
+        }
+
+        [Fact]
+        public void AShoutIntoTheMicrophoneWakesSleepingFish()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = OpenTank(_Game, out FishTankGameScene scene);
+                FirstFish.UnitState = 0;
+
+                // A loud tone (half of full scale) played into the sound server; the microphone
+                // records the null sink's monitor.
+                byte[] tone = new byte[44100 * 2 * 2];
+                for (int i = 0; i < tone.Length / 2; i++) BitConverter.GetBytes((short)(16000 * Math.Sin(i * 0.0628))).CopyTo(tone, i * 2);
+                using (SoundEffect shout = new SoundEffect(tone, 44100, AudioChannels.Mono))
+                {
+                    shout.Play();
+                    for (int i = 0; i < 40 && FirstFish.UnitState == 0; i++)
+                    {
+                        Thread.Sleep(50);
+                        // What Game.Tick does before each update: raises the microphone's BufferReady.
+                        FrameworkDispatcher.Update();
+                        manager.Update(0.05f);
+                    }
+                }
+                Assert.True(FirstFish.UnitState > 0);
+                scene.ExitScene();
+            });
+        }
+    }
+}
