@@ -21,11 +21,7 @@ namespace JalvoTra.Tests
         /// </summary>
         static SceneManager StartFishHook(TestGame game, out FishHookGameScene scene)
         {
-            ContentManager content = new ContentManager(game.Game.Services, "JalvoTraDataContent");
-            GameData.SetInstance(content.Load<GameData>("GameData"));
-            SceneryObjectData.SetInstance(content.Load<SceneryObjectData>("SceneryObjectData"));
-
-            SceneManager manager = new SceneManager(game.Game, game.Graphics, SurfaceFormat.Color);
+            SceneManager manager = game.NewSceneManager();
             SaveData.Instance.ResetGame(GameType.FishHook);
             SaveData.Instance.DontShowHints = true;
             scene = new FishHookGameScene(manager);

@@ -37,12 +37,7 @@ namespace JalvoTra.Tests
         /// </summary>
         static SceneManager Start(TestGame game, GameType type, Func<SceneManager, Scene> create, out Scene scene)
         {
-            ContentManager content = new ContentManager(game.Game.Services, "JalvoTraDataContent");
-            GameData.SetInstance(content.Load<GameData>("GameData"));
-            SceneryObjectData.SetInstance(content.Load<SceneryObjectData>("SceneryObjectData"));
-            AudioManager.Instance.Initialise(game.Game.Services);
-
-            SceneManager manager = new SceneManager(game.Game, game.Graphics, SurfaceFormat.Color);
+            SceneManager manager = game.NewSceneManager();
             manager.GameTime = new GameTime();
             SaveData.Instance.ResetGame(type);
             SaveData.Instance.DontShowHints = true;

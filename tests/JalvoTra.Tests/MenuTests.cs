@@ -29,12 +29,8 @@ namespace JalvoTra.Tests
         /// </summary>
         SceneManager StartMenu()
         {
-            ContentManager content = new ContentManager(_Game.Game.Services, "JalvoTraDataContent");
-            GameData.SetInstance(content.Load<GameData>("GameData"));
-            SceneryObjectData.SetInstance(content.Load<SceneryObjectData>("SceneryObjectData"));
-            AudioManager.Instance.Initialise(_Game.Game.Services);
             SaveData.Instance.DontShowHints = true;
-            SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+            SceneManager manager = _Game.NewSceneManager();
             manager.GameTime = new GameTime();
             // Menus left on other tests' managers would still answer the shared message box event.
             typeof(EventManager).GetField("MessageBoxSceneEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EventManager.Instance, null);

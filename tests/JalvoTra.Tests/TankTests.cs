@@ -31,12 +31,7 @@ namespace JalvoTra.Tests
 
         static SceneManager Open<T>(TestGame game, Func<SceneManager, T> create, out T scene) where T : Scene
         {
-            ContentManager content = new ContentManager(game.Game.Services, "JalvoTraDataContent");
-            GameData.SetInstance(content.Load<GameData>("GameData"));
-            SceneryObjectData.SetInstance(content.Load<SceneryObjectData>("SceneryObjectData"));
-            AudioManager.Instance.Initialise(game.Game.Services);
-
-            SceneManager manager = new SceneManager(game.Game, game.Graphics, SurfaceFormat.Color);
+            SceneManager manager = game.NewSceneManager();
             manager.AddScene(scene = create(manager));
             for (int i = 0; i < 10 && scene.State != SceneState.Active; i++) manager.Update(0.1f);
             return manager;

@@ -5,6 +5,8 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using JalvoTra.Core;
+using Microsoft.Xna.Framework.Content;
+using VallaTo.SceneManagement;
 using Xunit;
 
 namespace JalvoTra.Tests
@@ -51,6 +53,17 @@ namespace JalvoTra.Tests
                 // Initialises the game and creates the GraphicsDevice.
                 Game.RunOneFrame();
             });
+        }
+
+        /// <summary>
+        /// A new scene manager on this game, with the game data loaded afresh as JalvoTraGame loads it.
+        /// </summary>
+        public SceneManager NewSceneManager()
+        {
+            ContentManager data = new ContentManager(Game.Services, "JalvoTraDataContent");
+            GameData.SetInstance(data.Load<GameData>("GameData"));
+            SceneryObjectData.SetInstance(data.Load<SceneryObjectData>("SceneryObjectData"));
+            return new SceneManager(Game, Graphics, SurfaceFormat.Color);
         }
 
         /// <summary>
