@@ -1,6 +1,4 @@
 using JalvoTra.Core;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
 using VallaTo.SceneManagement;
 using Xunit;
 

@@ -1,10 +1,7 @@
 using System;
 using JalvoTra.Core;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using VallaTo.Audio;
 using VallaTo.SceneManagement;
 using Xunit;
 
