@@ -188,9 +188,9 @@ namespace VallaTo.Audio
                 // Keys are fetched by index so the loop reads no enumerator, but each ElementAt
                 // walks the keys from the start.
                 object o = mSounds.Keys.ElementAt(x);
-                // The master volume is passed as the volume and is multiplied by the master again
-                // in SetEffectsVolume. For example, 0.5 gives instances 0.25.
-                SetEffectsVolume(o, mMasterEffectsVolume);
+                // SetEffectsVolume scales the given full volume by the master, so 0.5 gives
+                // instances 0.5.
+                SetEffectsVolume(o, 1);
             }
         }
 
@@ -379,7 +379,7 @@ namespace VallaTo.Audio
                 // Indexes directly, so an owner that has the resource but no instance entry throws
                 // KeyNotFoundException.
                 SoundEffectInstance instance = mInstances[owner][resourceId];
-                if (instance.State == SoundState.Playing)
+                if (instance.State != SoundState.Stopped)
                     instance.Stop();
             }
         }
@@ -477,8 +477,10 @@ namespace VallaTo.Audio
                 {
                     DisposeSong();
                     // Uses immediateLoad false. This still loads at once because DisposeSong
-                    // cleared mCurrentSong.
-                    PlaySong(mNextSongFile);
+                    // cleared mCurrentSong. The owner that queued the song keeps it, and a song
+                    // that fails to start is not tried again on every frame.
+                    PlaySong(mNextSongFile, false, _SongOwner);
+                    mNextSongFile = null;
                 }
             }
             else if (mFadeCurrentSong)

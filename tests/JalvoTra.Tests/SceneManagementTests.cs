@@ -1,6 +1,10 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
+using VallaTo.Audio;
+using VallaTo.ResourceComponent;
 using VallaTo.SceneManagement;
 using Xunit;
 
@@ -68,6 +72,37 @@ namespace JalvoTra.Tests
                 manager.Update(0.016f);
                 Assert.Equal(new[] { 0, 1, 3 }, new[] { bottom.Inputs, middle.Inputs, top.Inputs });
                 Assert.Equal(new[] { bottom, middle }, manager.Scenes.ToArray());
+            });
+        }
+
+        [Fact]
+        public void AudioManager_KeepsMasterVolumeStopsPausedSoundsAndTheQueuedSongsOwner()
+        {
+            _Game.Run(() =>
+            {
+                AudioManager audio = AudioManager.Instance;
+                object owner = new object();
+                audio.AddSound(owner, new AudioResource { ResourceID = "Hum", Instance = true, Volume = 1f, Effect = new SoundEffect(new byte[44100], 22050, AudioChannels.Mono) });
+                SoundEffectInstance hum = audio.GetSoundInstance(owner, "Hum");
+
+                audio.SetMasterEffectsVolume(0.5f);
+                Assert.Equal(0.5f, hum.Volume);
+                audio.SetMasterEffectsVolume(1f);
+
+                audio.PlaySound(owner, "Hum");
+                audio.PauseSound(owner, "Hum");
+                audio.StopSound(owner, "Hum");
+                Assert.Equal(SoundState.Stopped, hum.State);
+
+                // A song the owner queued is still its own once the fade has started it.
+                audio.RepeatMusic = true;
+                audio.PlaySong("Music\\Theme", true, owner);
+                audio.PlaySong("Music\\AmbientMusic1", false, owner);
+                audio.Update(1f);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                audio.DisposeAudio(owner);
+                audio.RepeatMusic = false;
+                Assert.Equal(MediaState.Stopped, MediaPlayer.State);
             });
         }
 
