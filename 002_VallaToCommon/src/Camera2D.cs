@@ -263,7 +263,7 @@ namespace VallaTo.Common
             // The stiffness always derives from the base value, so modifiers do not stack between
             // calls.
             mStiffness = mBaseStiffness * springStiffnessModifier;
-            Vector2 tp = position;
+            Vector2 tp = position + trackingOffset;
             if (tp != mTargetPosition)
             {
                 mEventDelay = eventDelay;
@@ -293,6 +293,7 @@ namespace VallaTo.Common
             _OffsetEnd = end;
             _OffsetTime = time;
             _OffsetDir = 1;
+            _OffsetTimer = 0;
         }
 
         /// <summary>
@@ -413,6 +414,8 @@ namespace VallaTo.Common
 
                 _ShakeTimer -= dt;
             }
+            else
+                _ShakeOffset = Vector2.Zero;
 
             if(mMoveDelta.X != 0 || mMoveDelta.Y != 0)
             {

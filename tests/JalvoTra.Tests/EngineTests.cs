@@ -1,5 +1,6 @@
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using VallaTo.Common;
 using VallaTo.ObjectModel;
 using VallaTo.ResourceComponent;
@@ -42,6 +43,31 @@ namespace JalvoTra.Tests
             Assert.True(mask[3]);
             Assert.False(mask[4]);
             Assert.True(mask[63]);
+        }
+
+        [Fact]
+        public void CameraShakeEndsTrackingTakesItsOffsetAndANewGlideStartsWhereTheCameraIs()
+        {
+            Camera2D camera = new Camera2D(new Viewport(0, 0, 100, 100), new Rectangle(0, 0, 1000, 1000), new Vector2(100, 100));
+            Matrix still = camera.View;
+            camera.Shake(0.1f, 10f);
+            camera.Update(0.2f);
+            camera.Update(0.2f);
+            Assert.Equal(still, camera.View);
+
+            camera.SetOffsetMovement(new Vector2(100, 100), new Vector2(200, 100), 1f);
+            camera.Update(0.5f);
+            camera.SetOffsetMovement(Vector2.Zero, Vector2.Zero, 0f);
+            Vector2 stood = camera.Position;
+            camera.SetOffsetMovement(stood, new Vector2(150, 300), 1f);
+            camera.Update(0.01f);
+            Assert.True(Vector2.Distance(stood, camera.Position) < 1f);
+            camera.SetOffsetMovement(Vector2.Zero, Vector2.Zero, 0f);
+
+            stood = camera.Position;
+            camera.TrackObject(stood, new Vector2(100, 0), false);
+            camera.Update(0.016f);
+            Assert.True(camera.Position.X > stood.X);
         }
 
         [Fact]
