@@ -110,10 +110,10 @@ namespace VallaTo.Common
                         outputBuilder.Append(strings[j]);
                         if (j < strings.Length - 1)
                         {
+                            size += font.MeasureString(" ").X * scale.X;
                             outputBuilder.Append(" ");
                         }
-                        // The new line starts with this word's width only. A trailing space is not
-                        // counted on this branch.
+                        // The new line starts with this word's width and its trailing space.
                         length = size;
                     }
                     else

@@ -54,9 +54,7 @@ namespace VallaTo.Common
 
         public Vector2 NextUnitVector()
         {
-            // This takes its angle from RandomHelper and not from the seeded generator, so it does
-            // not follow this seed's sequence.
-            float angle = RandomHelper.NextFloat(-MathHelper.Pi, MathHelper.Pi);
+            float angle = NextFloat(-MathHelper.Pi, MathHelper.Pi);
 
             return new Vector2
             {
