@@ -357,10 +357,13 @@ namespace VallaTo.ObjectModel
             pelrivikLinkedObject.UnlinkTransform = false;
             mLinkedObjects.Add(pelrivikLinkedObject);
             // The matrices are rebuilt before the bounds are recalculated, so the new child's
-            // offset is current when FullBounds is extended.
-            mTransform2D.SetMatrices();
+            // offset is current when FullBounds is extended. An object built in 3D has neither.
+            if (mTransform2D != null)
+            {
+                mTransform2D.SetMatrices();
 
-            RecalculateBoundingShape();
+                RecalculateBoundingShape();
+            }
         }
 
         public void AddLinkedObjects(params PELRIVIKObject[] pelrivikLinkedObjects)
@@ -383,7 +386,10 @@ namespace VallaTo.ObjectModel
             pelrivikLinkedObject.Parent = this;
             pelrivikLinkedObject.UnlinkTransform = false;
             mLinkedObjects.Insert(index, pelrivikLinkedObject);
-            mTransform2D.SetMatrices();
+            if (mTransform2D != null)
+            {
+                mTransform2D.SetMatrices();
+            }
         }
 
         public void UnlinkAllObjects()
@@ -411,8 +417,7 @@ namespace VallaTo.ObjectModel
         }
         
         /// <summary>
-        /// The recursive call always enables. The flag only applies to direct children, and deeper
-        /// descendants are enabled every time.
+        /// The recursive call passes the flag on, so it applies to every descendant.
         /// </summary>
         public void ResetAllLinkedObjects(bool enable)
         {
@@ -426,9 +431,7 @@ namespace VallaTo.ObjectModel
                 {
                     mLinkedObjects[i].PhysicsObject2D.Stop();
                 }
-                // Recursion goes through the parameterless overload, so it runs with enable set to
-                // true.
-                mLinkedObjects[i].ResetAllLinkedObjects();
+                mLinkedObjects[i].ResetAllLinkedObjects(enable);
             }
         }
 

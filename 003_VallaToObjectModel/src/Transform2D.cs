@@ -81,10 +81,9 @@ namespace VallaTo.ObjectModel
                 // Force position change to children
                 if (mPELRIVIKObject.Parent != null)
                 {
-                    // Assigning the parent's position to itself runs its SetMatrices, which moves
-                    // this object to its new relative offset. The parent's getter includes the
-                    // offset, so the parent's raw position also absorbs that offset.
-                    mPELRIVIKObject.Parent.Transform2D.Position = mPELRIVIKObject.Parent.Transform2D.Position;
+                    // Assigning the parent's raw position to itself runs its SetMatrices, which
+                    // moves this object to its new relative offset.
+                    mPELRIVIKObject.Parent.Transform2D.Position = mPELRIVIKObject.Parent.Transform2D.NonOffsetPosition;
                 }
             }
         }

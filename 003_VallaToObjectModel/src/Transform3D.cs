@@ -3,8 +3,7 @@ namespace VallaTo.ObjectModel
     using Microsoft.Xna.Framework;
 
     /// <summary>
-    /// A 3D transform. World is only built when a property is set, so it stays zero right after
-    /// construction.
+    /// A 3D transform. World is built on construction and again whenever a property is set.
     /// </summary>
     public class Transform3D
     {
@@ -20,6 +19,7 @@ namespace VallaTo.ObjectModel
             _Position = position;
             _Rotation = rotation;
             _Scale = scale;
+            SetMatrices();
         }
 
         public Vector3 Position

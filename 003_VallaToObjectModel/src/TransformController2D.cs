@@ -428,9 +428,8 @@ namespace VallaTo.ObjectModel
                 else if (_RotationWrapBehaviour == WrapBehaviour.Wrap)
                 {
                     // Wrap never advances the timer and runs until it is stopped. The sign of the
-                    // degree delta already gives the direction, so multiplying by RotationDir
-                    // keeps that direction.
-                    _Parent.Transform2D.Rotation += MathHelper.ToRadians(_RotationAngleInc * (dt / _RotationTime)) * _RotationDir;
+                    // degree delta gives the direction.
+                    _Parent.Transform2D.Rotation += MathHelper.ToRadians(_RotationAngleInc * (dt / _RotationTime));
                 }
                 else
                 {
