@@ -232,7 +232,7 @@ namespace VallaTo.ObjectModel
             string regionKey, Vector2 offset, float orientation, Vector2 scale, Vector4 componentColor, BoundingShapeType boundsType)
         {
             // Create a new PELRIVIKObject but don't give it a Position yet.
-            PELRIVIKObject obj = Create2DSprite(id, resource, regionKey, Vector2.Zero, orientation, scale, componentColor);
+            PELRIVIKObject obj = Create2DSprite(id, resource, regionKey, Vector2.Zero, orientation, scale, componentColor, boundsType);
             obj.ID = id;
 
             Vector2 objOffset = offset;
@@ -258,8 +258,7 @@ namespace VallaTo.ObjectModel
                 radius = resource.Regions[regionKey].CustomParams["Radius"];
             }
 
-            // This replaces the Rectangle shape made by Create2DSprite, so the boundsType given
-            // here is the one that stays.
+            // This replaces the shape made by Create2DSprite with one of the same boundsType.
             if (boundsType != BoundingShapeType.None)
             {
                 obj.BoundingShape = new BoundingShape(obj, boundsType, radius);
