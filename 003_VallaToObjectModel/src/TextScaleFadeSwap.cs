@@ -27,25 +27,22 @@ namespace VallaTo.ObjectModel
 
         public override void TextChanged(string newText)
         {
-            // Text set while a transition runs (_Dir not 0) is dropped, not queued.
-            if (_Dir == 0)
+            // The first text is shown at once, then also run through a transition.
+            if (string.IsNullOrEmpty(_SpriteText.Text))
             {
-                // The first text is shown at once, then also run through a transition.
-                if (string.IsNullOrEmpty(_SpriteText.Text))
-                {
-                    _SpriteText.SetText(newText);
-                }
+                _SpriteText.SetText(newText);
+            }
 
-                if (string.IsNullOrEmpty(TransitionText))
-                {
-                    TransitionText = newText;
-                    _Timer = 0;
-                    _Dir = 1;
-                }
-                else
-                {
-                    _NextTransitionTexts.Enqueue(newText);
-                }
+            // Text set while a transition runs is queued and swapped in after it.
+            if (string.IsNullOrEmpty(TransitionText))
+            {
+                TransitionText = newText;
+                _Timer = 0;
+                _Dir = 1;
+            }
+            else
+            {
+                _NextTransitionTexts.Enqueue(newText);
             }
         }
 
