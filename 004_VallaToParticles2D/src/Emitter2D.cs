@@ -288,7 +288,7 @@ namespace VallaTo.Particles2D
         /// <param name="triggerPos">The centre of emission</param>
         public void Trigger(Vector2 triggerPos)
         {
-            if (!mInitialised)
+            if (!mInitialised || !mEnabled)
                 return;
             // Release requested quantity
             for (int i = 0; i < ReleaseQuantity; i++)
