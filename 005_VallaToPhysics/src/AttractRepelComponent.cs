@@ -75,7 +75,7 @@ namespace VallaTo.Physics
                                 {
                                     float directionSquared = directionVector.LengthSquared();
                                     // Division by squared distance: bodies at the same position
-                                    // give infinity or NaN.
+                                    // give infinity, so they get no force below.
                                     float force = physicsObject.PhysicsObject2D.Mass * connectedObject.PhysicsObject2D.Mass / (directionSquared);
 
 
@@ -90,6 +90,9 @@ namespace VallaTo.Physics
 
                                         EventManager.Instance.OnObjectsJoined(_CollisionEventArgs);
                                     }
+
+                                    // Bodies at the same position have no direction to move along.
+                                    if (directionSquared == 0) { continue; }
 
                                     directionVector.Normalize();
                                     Vector2 forceVector = directionVector * (_ForceConstant * force);

@@ -47,10 +47,10 @@ namespace VallaTo.Physics
                                 if ((Math.Abs(positionVector.X) > 2 || Math.Abs(positionVector.Y) > 2))
                                 {
                                     {
-                                        // Hooke's law with velocity damping: F = -(k * offset - c
+                                        // Hooke's law with velocity damping: F = -(k * offset + c
                                         // * v). With k = 58 and an offset of (10, 0) from a body
                                         // at rest, F is (-580, 0).
-                                        Vector2 forceVector = -(this._Stiffness * positionVector - this._Damping * physicsObject.PhysicsObject2D.Velocity);                                        
+                                        Vector2 forceVector = -(this._Stiffness * positionVector + this._Damping * physicsObject.PhysicsObject2D.Velocity);                                        
                                         // Mass must be nonzero, or the acceleration becomes
                                         // infinite or NaN.
                                         accelerationVector += forceVector / physicsObject.PhysicsObject2D.Mass;
