@@ -104,9 +104,8 @@ namespace VallaTo.ObjectModel
         {
             int fromFrame = fromAnim.mAnimFrame;
 
-            // Frame 0 is never copied, so when the source is on frame 0 this object keeps its
-            // current frame.
-            if (fromFrame > 0 && fromFrame < mCurrentAnimation.Frames) { mAnimFrame = fromFrame; }
+            // A frame that this animation does not have is not copied.
+            if (fromFrame >= 0 && fromFrame < mCurrentAnimation.Frames) { mAnimFrame = fromFrame; }
         }
 
         public bool SetAnimation(string animKey)

@@ -432,7 +432,8 @@ namespace VallaTo.ObjectModel
                 }
             }
 
-            if (_LinkVelocityToFPS)
+            // With no MaxVelocity (uncapped) there is nothing to measure the speed against.
+            if (_LinkVelocityToFPS && mMaxVelocity > 0)
             {
                 // Squared length is divided by the unsquared max. With max 10 and speed 2, this
                 // gives 4/10 = 0.4, for a multiplier of 2.2. The multiplier tops out at 4.
