@@ -247,8 +247,8 @@ namespace VallaTo.SceneManagement
         #region Private Methods
 
         /// <summary>
-        /// Returns false once the position reaches 0 or 1, clamping it; a zero time jumps straight
-        /// to the end in one call.
+        /// Returns false on the call after the position reaches 0 or 1, clamping it, so the step
+        /// that reaches the end is still applied; a zero time jumps straight to the end in one call.
         /// </summary>
         private bool UpdateTransition(float dt, float transitionTime, int direction)
         {
@@ -260,12 +260,14 @@ namespace VallaTo.SceneManagement
             else
                 transitionDelta = (float)(dt / transitionTime);
 
+            bool ended = transitionTime == 0 || mTransitionPosition == (direction > 0 ? 1 : 0);
+
             mTransitionPosition += transitionDelta * direction;
 
             if (mTransitionPosition <= 0 || mTransitionPosition >= 1)
             {
                 mTransitionPosition = MathHelper.Clamp(mTransitionPosition, 0, 1);
-                return false;
+                return !ended;
             }
 
             return true;
@@ -463,14 +465,11 @@ namespace VallaTo.SceneManagement
 
                                 if (mState == SceneState.Entering)
                                 {
-                                    // Right slides move relatively every frame, so the total
-                                    // distance depends on the frame count and not only on the
-                                    // transition time.
-                                    this.Position.X -= alpha * (256.0f);
+                                    this.Position.X = MathHelper.SmoothStep(-PELRIVIKGlobal.Resolution.X, 0, mTransitionPosition);
                                 }
                                 else
                                 {
-                                    this.Position.X += alpha * (512.0f);
+                                    this.Position.X = MathHelper.SmoothStep(-PELRIVIKGlobal.Resolution.X, 0, mTransitionPosition);
                                 }
                                 break;
                         }

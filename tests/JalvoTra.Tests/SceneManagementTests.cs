@@ -23,6 +23,8 @@ namespace JalvoTra.Tests
 
             public ProbeScene(SceneManager manager) : base(manager) { }
 
+            public ProbeScene(SceneManager manager, float time, TransitionStyle style) : base(manager, time, time, style) { }
+
             public override void UnhookEvents() { }
 
             public override void Update(float dt) { base.Update(dt); Updates++; }
@@ -68,6 +70,32 @@ namespace JalvoTra.Tests
                 manager.Update(0.016f);
                 Assert.Equal(new[] { 0, 1, 3 }, new[] { bottom.Inputs, middle.Inputs, top.Inputs });
                 Assert.Equal(new[] { bottom, middle }, manager.Scenes.ToArray());
+            });
+        }
+
+        [Fact]
+        public void ATransitionEndsAtFullColourScaleAndPlace()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene scene = new ProbeScene(manager, 0.2f, TransitionStyle.FadeScreen | TransitionStyle.ScaleScreen | TransitionStyle.SlideScreen);
+                scene.SlideDirection = TransitionSlideDirection.Right;
+                manager.AddScene(scene);
+
+                // A right slide comes in from the left, and entering ends at full values.
+                manager.Update(0.1f);
+                Assert.Equal(-512f, scene.Position.X);
+                for (int i = 0; i < 3; i++) manager.Update(0.1f);
+                Assert.Equal(SceneState.Active, scene.State);
+                Assert.Equal(Vector4.One, scene.ComponentColor);
+                Assert.Equal(Vector2.One, scene.Scale);
+                Assert.Equal(0f, scene.Position.X);
+
+                // It leaves the way it came.
+                scene.ExitScene();
+                manager.Update(0.1f);
+                Assert.Equal(-512f, scene.Position.X);
             });
         }
 
