@@ -111,15 +111,7 @@ namespace VallaTo.SceneManagement
         public float ParallaxScale
         {
             get { return mParallaxScale; }
-            set
-            {
-                // A new value is taken only while the scale is still exactly 1. Once it holds any
-                // other value, later assignments are ignored.
-                if (mParallaxScale == 1f)
-                {
-                    mParallaxScale = value;
-                }
-            }
+            set { mParallaxScale = value; }
         }
 
         /// <summary>
@@ -272,10 +264,10 @@ namespace VallaTo.SceneManagement
         {
             Rectangle viewRect;
 
-            // Applies this layer's parallax scale and clamp flags. The visible rectangle output is
-            // discarded.
+            // Applies this layer's parallax scale, clamp flags and camera boundary. The visible
+            // rectangle output is discarded.
             return mParent.Camera2D.GetView(mParallaxScale, mClampCameraX,
-                mClampCameraY, mClampZoom, mParent.Camera2D.Boundary, out viewRect);
+                mClampCameraY, mClampZoom, CameraBoundary, out viewRect);
         }
 
         /// <summary>

@@ -100,6 +100,26 @@ namespace JalvoTra.Tests
         }
 
         [Fact]
+        public void ALayerTakesANewParallaxScaleAndViewsThroughItsOwnBoundary()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene scene = new ProbeScene(manager);
+                manager.AddScene(scene);
+                scene.Camera2D.MaxZoom = 2f;
+                scene.Camera2D.Zoom = 2f;
+                SceneLayer layer = SceneLayerFactory.Create2DBatchLayer(scene, SamplerMode.Default, 0.5f, false, false, false);
+
+                layer.ParallaxScale = 0.25f;
+                layer.CameraBoundary = new Rectangle(0, 0, 512, 768);
+
+                Assert.Equal(0.25f, layer.ParallaxScale);
+                Assert.Equal(scene.Camera2D.GetView(0.25f, false, false, false, layer.CameraBoundary, out Rectangle view), layer.GetCameraView());
+            });
+        }
+
+        [Fact]
         public void InputState_TurnsClicksDragsAndFlicksIntoSamples()
         {
             InputState input = new InputState();
