@@ -306,12 +306,12 @@ namespace VallaTo.SceneManagement
                             0);
                     }
 
-                    if (pelrivikObject.Enabled)
+                    // Objects with a sprite drew their links in the sprite path above.
+                    if (pelrivikObject.Enabled && pelrivikObject.Sprite2D == null)
                     {
                         for (int i = 0; i < pelrivikObject.LinkedObjects.Count; i++)
                         {
-                            // Only links with unlinked transforms are drawn here, so they are not
-                            // drawn twice with the sprite path.
+                            // Only links with unlinked transforms are drawn here.
                             if (pelrivikObject.LinkedObjects[i].UnlinkTransform)
                                 RenderSprite(pelrivikObject.LinkedObjects[i], masterColor, viewRegion);
                         }

@@ -1,6 +1,9 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using VallaTo.ObjectModel;
+using VallaTo.ResourceComponent;
 using VallaTo.SceneManagement;
 using Xunit;
 
@@ -116,6 +119,43 @@ namespace JalvoTra.Tests
 
                 Assert.Equal(0.25f, layer.ParallaxScale);
                 Assert.Equal(scene.Camera2D.GetView(0.25f, false, false, false, layer.CameraBoundary, out Rectangle view), layer.GetCameraView());
+            });
+        }
+
+        [Fact]
+        public void ALinkOfAnObjectWithSpriteAndTextIsDrawnOnce()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene scene = new ProbeScene(manager);
+                manager.AddScene(scene);
+                Texture2D white = new Texture2D(_Game.GraphicsDevice, 8, 8);
+                white.SetData(Enumerable.Repeat(Color.White, 64).ToArray());
+                PELRIVIKObject owner = new PELRIVIKObject(new Vector2(100, 100), 0f), link = new PELRIVIKObject(Vector2.Zero, 0f);
+                foreach (PELRIVIKObject o in new[] { owner, link })
+                {
+                    o.SetSprite2DComponent(new Sprite2D(o));
+                    o.Sprite2D.SetTextureResource(new TextureResource { Texture = white });
+                }
+                owner.SetSpriteTextComponent(new SpriteText(owner, _Game.Game.Content.Load<SpriteFont>("Fonts/MenuFont"), Vector2.Zero, Vector4.One));
+                owner.SpriteText.SetText("A");
+                owner.AddLinkedObject(link);
+                link.UnlinkTransform = true;
+                link.Transform2D.Position = new Vector2(10, 10);
+                link.Sprite2D.ComponentColor = new Vector4(0.5f);
+
+                // Half-alpha white on black reads as half grey when drawn once.
+                RenderTarget2D target = new RenderTarget2D(_Game.GraphicsDevice, 1024, 768);
+                _Game.GraphicsDevice.SetRenderTarget(target);
+                _Game.GraphicsDevice.Clear(Color.Black);
+                SceneLayer layer = SceneLayerFactory.Create2DBatchLayer(scene, SamplerMode.Default, owner);
+                layer.Update(0f);
+                layer.Draw(0f);
+                _Game.GraphicsDevice.SetRenderTarget(null);
+                Color[] pixel = new Color[1];
+                target.GetData(0, new Rectangle(12, 12, 1, 1), pixel, 0, 1);
+                Assert.InRange(pixel[0].R, 126, 129);
             });
         }
 
