@@ -56,6 +56,15 @@ namespace VallaTo.SceneManagement
         }
 
         /// <summary>
+        /// Releases what LoadContent made.
+        /// </summary>
+        public void UnloadContent()
+        {
+            RenderTarget.Dispose();
+            _Batch.Dispose();
+        }
+
+        /// <summary>
         /// Sends the rest of the frame into RenderTarget.
         /// </summary>
         public void BeginDraw()

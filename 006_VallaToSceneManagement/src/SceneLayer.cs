@@ -250,6 +250,11 @@ namespace VallaTo.SceneManagement
                 mAlphaMaskBlendState.Dispose();
             }
 
+            if (mBatch != null)
+            {
+                mBatch.Dispose();
+            }
+
             if (mRenderer != null)
             {
                 mRenderer.DisposeContent();

@@ -167,8 +167,9 @@ namespace VallaTo.SceneManagement
         /// <param name="settingsIndex">Index of the bloom preset</param>
         public void SetBloom(int settingsIndex)
         {            
-            // Each call builds a fresh BloomComponent and replaces the previous one. settingsIndex
-            // must be a valid index into BloomSettings.PresetSettings.
+            // Each call builds a fresh BloomComponent and replaces the previous one, releasing its
+            // content. settingsIndex must be a valid index into BloomSettings.PresetSettings.
+            if (_Bloom != null) _Bloom.UnloadContent();
             _Bloom = new BloomComponent(mGame, mGraphicsDevice);
             _Bloom.Settings = BloomSettings.PresetSettings[settingsIndex];
             _Bloom.Visible = true;

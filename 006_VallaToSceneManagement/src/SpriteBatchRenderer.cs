@@ -329,6 +329,7 @@ namespace VallaTo.SceneManagement
                 this.mRastState.Dispose();
             if (mSampState != null)
                 this.mSampState.Dispose();
+            this.mBatch.Dispose();
         }
 
         /// <summary>
