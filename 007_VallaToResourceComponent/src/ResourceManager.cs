@@ -241,7 +241,7 @@ namespace VallaTo.ResourceComponent
 
             if (mResources.ModelResources != null)
             {
-                foreach (KeyValuePair<string, TextureResource> modelValuePair in mResources.TextureResources)
+                foreach (KeyValuePair<string, ModelResource> modelValuePair in mResources.ModelResources)
                 {
                     XmlElement modelNode = doc.CreateElement("Model");
                     modelNode.SetAttribute("ID", modelValuePair.Value.ResourceID);
@@ -308,7 +308,7 @@ namespace VallaTo.ResourceComponent
                 res.ResourceID = newID;
                 mResources.TextureResources.Add(newID, res);
             }
-            else if (mResources.AudioResources.ContainsKey(resourceID))
+            else if (mResources.AudioResources != null && mResources.AudioResources.ContainsKey(resourceID))
             {
                 AudioResource res = mResources.AudioResources[resourceID];
                 mResources.AudioResources.Remove(resourceID);
@@ -338,7 +338,7 @@ namespace VallaTo.ResourceComponent
 
         public void RemoveAudioResource(string resourceID)
         {
-            if (mResources.AudioResources.ContainsKey(resourceID))
+            if (mResources.AudioResources != null && mResources.AudioResources.ContainsKey(resourceID))
             {
                 mResources.AudioResources.Remove(resourceID);
             }

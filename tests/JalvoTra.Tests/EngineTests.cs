@@ -34,6 +34,18 @@ namespace JalvoTra.Tests
         }
 
         [Fact]
+        public void RenamingWithNoAudioDictionaryRenamesOnlyATexture()
+        {
+            ResourceManager manager = new ResourceManager("Test", false) { AudioResources = null };
+            manager.AddTextureResource("Meter", new TextureResource());
+
+            manager.RenameResource("Pop", "Bang");
+            manager.RenameResource("Meter", "Gauge");
+
+            Assert.Equal(new[] { "Gauge" }, manager.TextureResources.Keys);
+        }
+
+        [Fact]
         public void BitArrayKeepsTheBitsTheReaderHandsIt()
         {
             PELRIVIKBitArray mask = new PELRIVIKBitArray(64);
