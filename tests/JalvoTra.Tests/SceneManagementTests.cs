@@ -1,9 +1,11 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using VallaTo.Audio;
+using VallaTo.ObjectModel;
 using VallaTo.ResourceComponent;
 using VallaTo.SceneManagement;
 using Xunit;
@@ -26,6 +28,8 @@ namespace JalvoTra.Tests
             public bool RemoveOnInput;
 
             public ProbeScene(SceneManager manager) : base(manager) { }
+
+            public ProbeScene(SceneManager manager, float time, TransitionStyle style) : base(manager, time, time, style) { }
 
             public override void UnhookEvents() { }
 
@@ -103,6 +107,89 @@ namespace JalvoTra.Tests
                 audio.DisposeAudio(owner);
                 audio.RepeatMusic = false;
                 Assert.Equal(MediaState.Stopped, MediaPlayer.State);
+            });
+        }
+
+        [Fact]
+        public void ATransitionEndsAtFullColourScaleAndPlace()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene scene = new ProbeScene(manager, 0.2f, TransitionStyle.FadeScreen | TransitionStyle.ScaleScreen | TransitionStyle.SlideScreen);
+                scene.SlideDirection = TransitionSlideDirection.Right;
+                manager.AddScene(scene);
+
+                // A right slide comes in from the left, and entering ends at full values.
+                manager.Update(0.1f);
+                Assert.Equal(-512f, scene.Position.X);
+                for (int i = 0; i < 3; i++) manager.Update(0.1f);
+                Assert.Equal(SceneState.Active, scene.State);
+                Assert.Equal(Vector4.One, scene.ComponentColor);
+                Assert.Equal(Vector2.One, scene.Scale);
+                Assert.Equal(0f, scene.Position.X);
+
+                // It leaves the way it came.
+                scene.ExitScene();
+                manager.Update(0.1f);
+                Assert.Equal(-512f, scene.Position.X);
+            });
+        }
+
+        [Fact]
+        public void ALayerTakesANewParallaxScaleAndViewsThroughItsOwnBoundary()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene scene = new ProbeScene(manager);
+                manager.AddScene(scene);
+                scene.Camera2D.MaxZoom = 2f;
+                scene.Camera2D.Zoom = 2f;
+                SceneLayer layer = SceneLayerFactory.Create2DBatchLayer(scene, SamplerMode.Default, 0.5f, false, false, false);
+
+                layer.ParallaxScale = 0.25f;
+                layer.CameraBoundary = new Rectangle(0, 0, 512, 768);
+
+                Assert.Equal(0.25f, layer.ParallaxScale);
+                Assert.Equal(scene.Camera2D.GetView(0.25f, false, false, false, layer.CameraBoundary, out Rectangle view), layer.GetCameraView());
+            });
+        }
+
+        [Fact]
+        public void ALinkOfAnObjectWithSpriteAndTextIsDrawnOnce()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = new SceneManager(_Game.Game, _Game.Graphics, SurfaceFormat.Color);
+                ProbeScene scene = new ProbeScene(manager);
+                manager.AddScene(scene);
+                Texture2D white = new Texture2D(_Game.GraphicsDevice, 8, 8);
+                white.SetData(Enumerable.Repeat(Color.White, 64).ToArray());
+                PELRIVIKObject owner = new PELRIVIKObject(new Vector2(100, 100), 0f), link = new PELRIVIKObject(Vector2.Zero, 0f);
+                foreach (PELRIVIKObject o in new[] { owner, link })
+                {
+                    o.SetSprite2DComponent(new Sprite2D(o));
+                    o.Sprite2D.SetTextureResource(new TextureResource { Texture = white });
+                }
+                owner.SetSpriteTextComponent(new SpriteText(owner, _Game.Game.Content.Load<SpriteFont>("Fonts/MenuFont"), Vector2.Zero, Vector4.One));
+                owner.SpriteText.SetText("A");
+                owner.AddLinkedObject(link);
+                link.UnlinkTransform = true;
+                link.Transform2D.Position = new Vector2(10, 10);
+                link.Sprite2D.ComponentColor = new Vector4(0.5f);
+
+                // Half-alpha white on black reads as half grey when drawn once.
+                RenderTarget2D target = new RenderTarget2D(_Game.GraphicsDevice, 1024, 768);
+                _Game.GraphicsDevice.SetRenderTarget(target);
+                _Game.GraphicsDevice.Clear(Color.Black);
+                SceneLayer layer = SceneLayerFactory.Create2DBatchLayer(scene, SamplerMode.Default, owner);
+                layer.Update(0f);
+                layer.Draw(0f);
+                _Game.GraphicsDevice.SetRenderTarget(null);
+                Color[] pixel = new Color[1];
+                target.GetData(0, new Rectangle(12, 12, 1, 1), pixel, 0, 1);
+                Assert.InRange(pixel[0].R, 126, 129);
             });
         }
 
