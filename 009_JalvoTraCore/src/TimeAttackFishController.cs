@@ -382,8 +382,9 @@ namespace JalvoTra.Core
                 specialCount = (int)(_RequiredFishCount * MinFishGap);
             }
 
-            // Specials are taken first; any free-fish shortage just leaves that slot unfilled
-            // while the wave count still expects the full number.
+            // Specials are taken first; any free-fish shortage just leaves that slot unfilled,
+            // and the wave then counts only the fish it enabled.
+            int enabledCount = 0;
             for (int i = 0; i < _RequiredFishCount; i++)
             {
                 int index = -1;
@@ -401,9 +402,11 @@ namespace JalvoTra.Core
                 {
                     Fish fish = _Fishes[index];
                     ResetFish(fish);
+                    enabledCount++;
                 }
             }
 
+            _RequiredFishCount = enabledCount;
             _FishesLeftInWave = _RequiredFishCount;
             // Starts the release countdown for this wave's stopped fish.
             _FishOnTimer = RandomHelper.NextFloat(MinFishGap, MaxFishGap);

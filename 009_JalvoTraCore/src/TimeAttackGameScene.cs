@@ -371,14 +371,14 @@ namespace JalvoTra.Core
             int index = -1;
             int multiplier = 0;
             // Three or more fish from one bubble build a combo chain; any smaller catch resets it.
-            // The first combo gives index 4 and x4, the next x16, and from then on index 6 and
-            // x64. The index also selects the matching sub-text shown in ScoreDisplay.
+            // The first combo gives index 4 and x4, the next x8, and from then on index 6 and
+            // x16. The index also selects the matching sub-text shown in ScoreDisplay.
             if(fishCount >= 3)
             {
                 _ComboScoreCount++;
                 
                 index = Math.Min(3 + _ComboScoreCount, 6);
-                multiplier = (int)Math.Pow(4.0, index - 3);
+                multiplier = (int)Math.Pow(2.0, index - 2);
             }
             else
             {

@@ -1,6 +1,7 @@
 using System;
 using JalvoTra.Core;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using VallaTo.SceneManagement;
 using Xunit;
@@ -147,10 +148,10 @@ namespace JalvoTra.Tests
             {
                 SceneManager manager = Start(_Game, GameType.TimeAttack, m => new TimeAttackGameScene(m), out Scene scene);
 
-                // Combos of three or more fish in a row: x4, then x16 (and x10 for the display).
+                // Combos of three or more fish in a row: x4, then x8, as their sub-texts say (and x10 for the display).
                 ((TimeAttackGameScene)scene).ShowMultiplier(5, 1, 3, 1f);
                 ((TimeAttackGameScene)scene).ShowMultiplier(5, 1, 3, 1f);
-                Assert.Equal(200 + 800, SaveData.Instance.GetScore());
+                Assert.Equal(200 + 400, SaveData.Instance.GetScore());
 
                 SaveData.Instance.CurrentGameTime = 0.05f;
                 Step(manager, 300, () => Top<HintDialogScene>(manager) != null);
@@ -160,6 +161,27 @@ namespace JalvoTra.Tests
                 Mouse(manager, StatOK, true, false);
                 Step(manager, 300, () => Top<MenuScene>(manager) != null);
                 Assert.IsType<MenuScene>(Top<Scene>(manager));
+            });
+        }
+
+        [Fact]
+        public void TimeAttackWavesGoOnPastThePool()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = Start(_Game, GameType.TimeAttack, m => new TimeAttackGameScene(m), out Scene scene);
+                TimeAttackFishController control = new TimeAttackFishController((IGameScene)scene,
+                    new ContentManager(_Game.Game.Services, "Content"), new SceneLayer(scene));
+
+                // Every fish of a wave dying starts the next; from wave 23 a wave asks for more
+                // standard fish than the pool of 18 has free.
+                for (Fish fish = Array.Find(control.Fishes, f => f.PELRIVIKFish.Enabled); fish != null && control.WaveNumber < 26;
+                     fish = Array.Find(control.Fishes, f => f.PELRIVIKFish.Enabled))
+                {
+                    control.FishDestroyed(fish);
+                }
+
+                Assert.Equal(26, control.WaveNumber);
             });
         }
 
