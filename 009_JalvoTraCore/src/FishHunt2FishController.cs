@@ -253,7 +253,7 @@ namespace JalvoTra.Core
 			// CheckFishHit and Update compare UnitHealth against InitialHealthUnit *
 			// _CurrentFishScale to tell an unhit fish, so this value and that product must stay in
 			// step.
-			fish.UnitHealth = _CurrentFishScale;
+			fish.UnitHealth = fish.Definition.InitialHealthUnit * _CurrentFishScale;
 
 			if (!fish.Definition.IsSpecial)
 			{
@@ -301,7 +301,7 @@ namespace JalvoTra.Core
 			_GoldFish.UnitHealth = _CurrentFishScale * 0.5f;
 			_GoldFish.ExtraData[Data_ElapsedTime] = 0f;
 			_GoldFish.PELRIVIKFish.Transform2D.Position = startPosition;
-			_GoldFish.SetTarget(targetPosition, 6f, false, 2500f);
+			_GoldFish.SetTarget(targetPosition, _GoldfishVelocityMultiplier, false, 2500f);
 			_GoldFish.Enable();
 			_FishLayer.AddObject(_GoldFish.PELRIVIKFish);
 		}

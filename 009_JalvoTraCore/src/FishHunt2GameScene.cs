@@ -232,7 +232,8 @@ namespace JalvoTra.Core
         {
             base.Draw(dt);
             // The round-end countdown runs in Draw, not Update, so its timing follows draw calls.
-            if (!_LevelLoaded)
+            // Once the game is over it stops, so the menu check below can run.
+            if (!_LevelLoaded && !_GameOver)
             {
                 // While the round is ending, this return skips the menu transition check below.
                 if (_RoundCompleteTimer > 0 || _FishControl.RoundComplete)
@@ -383,19 +384,20 @@ namespace JalvoTra.Core
         }
 		public void ChangePollutionLevel(float pollution, float timeMultiplier)
 		{
-			_Meter.ChangePollutionLevel(pollution, timeMultiplier);
+			// Fish Hunt builds no pollution meter or pollution puffs, so these calls do nothing here.
+			_Meter?.ChangePollutionLevel(pollution, timeMultiplier);
 		}
 		public void SetPollutionLevel(float pollutionLevel)
 		{
-			_Meter.SetPollutionLevel(pollutionLevel);
+			_Meter?.SetPollutionLevel(pollutionLevel);
 		}
 		public void ActivatePollution(Vector2 position, Vector2 scale)
 		{
-			_Pollution.ActivatePollution(position, scale);
+			_Pollution?.ActivatePollution(position, scale);
 		}
 		public void ActivatePollution(Vector2 position, Vector2 scale, Vector2 impulse)
 		{
-			_Pollution.ActivatePollution(position, scale, impulse);
+			_Pollution?.ActivatePollution(position, scale, impulse);
 		}
         public void ActivateBonus(FloatingBubble floatingBubble)
         {

@@ -191,6 +191,9 @@ namespace JalvoTra.Tests
             _Game.Run(() =>
             {
                 SceneManager manager = Start(_Game, GameType.FishHunt, m => new FishHunt2GameScene(m, 1, true), out Scene scene);
+                // Fish Hunt has no pollution meter: a clean-pollution bonus and pollution puffs change nothing.
+                ((IGameScene)scene).ChangePollutionLevel(-0.1f, 1f);
+                ((IGameScene)scene).ActivatePollution(Vector2.Zero, Vector2.One, Vector2.Zero);
                 Vector2 crosshair = new Vector2(VallaTo.Common.PELRIVIKGlobal.Resolution.X / 2, VallaTo.Common.PELRIVIKGlobal.Resolution.Y / 2);
 
                 for (int miss = 1; miss <= 5; miss++)
@@ -215,17 +218,50 @@ namespace JalvoTra.Tests
         }
 
         [Fact]
-        public void FishHuntRoundWithoutSevenHitsEndsTheGame()
+        public void FishHuntGoldfishSpeedGrowsWithTheRound()
         {
             _Game.Run(() =>
             {
-                // A late round (three fish at a time, five seconds a wave), left alone: every fish swims off.
-                SceneManager manager = Start(_Game, GameType.FishHunt, m => new FishHunt2GameScene(m, 10, true), out Scene scene);
+                SceneManager manager = Start(_Game, GameType.FishHunt, m => new FishHunt2GameScene(m, 1, true), out Scene scene);
+                FishHunt2FishController control = new FishHunt2FishController((IGameScene)scene,
+                    new ContentManager(_Game.Game.Services, "Content"), new SceneLayer(scene), 10, 1);
+
+                // Round 1 sends the goldfish at 3.5 times its impulse (6 only from round 6).
+                for (int i = 0; i < 100 && !control.GoldFish.PELRIVIKFish.Enabled; i++) control.Update(0.1f);
+                control.Update(0.1f);
+                Assert.Equal(3.5f * control.GoldFish.Definition.VelocityImpulse, control.GoldFish.PELRIVIKFish.PhysicsObject2D.Velocity.Length(), 1);
+            });
+        }
+
+        [Theory]
+        [InlineData(1f)]
+        [InlineData(0.5f)]
+        public void FishHuntRoundWithoutSevenHitsEndsTheGame(float initialHealth)
+        {
+            _Game.Run(() =>
+            {
+                // A late round (three fish at a time, five seconds a wave), left alone: every fish swims off,
+                // whatever health the fish start with.
+                SceneManager manager = Start(_Game, GameType.FishHunt, m =>
+                {
+                    foreach (string id in GameData.Instance.StandardFishIDS)
+                    {
+                        FishDefinition definition = GameData.Instance.FishDefinitions[id];
+                        definition.InitialHealthUnit = initialHealth;
+                        GameData.Instance.FishDefinitions[id] = definition;
+                    }
+                    return new FishHunt2GameScene(m, 10, true);
+                }, out Scene scene);
                 Step(manager, 800, () => Top<Scene>(manager) != scene);
 
                 Assert.Equal(0, SaveData.Instance.FishHunt2_TotalFishHit);
                 Assert.Equal(10, SaveData.Instance.FishHunt2_TotalFishMissed);
                 Assert.IsType<HintDialogScene>(Top<Scene>(manager));
+
+                // Closing the stats goes back to the menu.
+                Mouse(manager, StatOK, true, false);
+                Step(manager, 300, () => Top<MenuScene>(manager) != null);
+                Assert.IsType<MenuScene>(Top<Scene>(manager));
             });
         }
 
