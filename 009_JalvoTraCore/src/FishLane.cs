@@ -137,6 +137,7 @@ namespace JalvoTra.Core
                                     currentUponDownFish--;
                                 }
                                 _Segments[i] = segmentType;
+                                currentActiveFish++;
                             }
                              else
                              {

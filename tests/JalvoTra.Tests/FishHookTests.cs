@@ -1,4 +1,7 @@
+using System.Linq;
 using JalvoTra.Core;
+using Microsoft.Xna.Framework.Content;
+using VallaTo.ResourceComponent;
 using VallaTo.SceneManagement;
 using Xunit;
 
@@ -44,6 +47,25 @@ namespace JalvoTra.Tests
 
                 Assert.Equal(2, SaveData.Instance.FishHookLevel);
                 Assert.Equal(10000, SaveData.Instance.GetScore());
+            });
+        }
+
+        [Fact]
+        public void AThirdOfALaneBlinks()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = StartFishHook(_Game, out FishHookGameScene scene);
+                manager.Update(0.1f);
+                SaveData.Instance.FishHookLevel = 10;
+                LevelData.Instance.Reset();
+                ContentManager content = new ContentManager(_Game.Game.Services, "Content");
+
+                // Level 10 lets each blinking lane have two such fish, but a lane of 3 or 4 fish only one:
+                // lanes 1, 3 and 5 (3, 4 and 4 fish) blink.
+                FishHookFishController lanes = new FishHookFishController(scene, content.Load<ResourceManager>("Res_GameObjects"), content, new SceneLayer(scene));
+                Assert.Equal(2, LevelData.Instance.MaxOnOffFish);
+                Assert.Equal(3, lanes.Fishes.Count(f => f.PELRIVIKFish.OnOffTime > 0));
             });
         }
 
