@@ -140,8 +140,8 @@ namespace JalvoTra.Core
                 if (_SacTransition == 1)
                 {
                     // The bubbles are only spawned if adding a full fan stays under the endurance
-                    // cap. Otherwise the sac stays open with no bubbles, and _SacTransition stays
-                    // 1, so Update never retriggers it.
+                    // cap. Otherwise the sac shows closed with no bubbles, and _OpenSac defers the
+                    // reset until Update sees room, so the sac opens again.
                     if (_HUD.Bubbles.ActiveBubbleCount + _MaxBubbles < Global.MaxEnduranceBubbles)
                     {
                         _OctopusSac.Sprite2D.AnimationComponent.SetSyncedAnimation("Default");
@@ -150,6 +150,11 @@ namespace JalvoTra.Core
                         _BubblesReady = true;
                         _AutoTimer = AutoReleaseTime;
                         ResetBubbles();
+                    }
+                    else
+                    {
+                        _OctopusSac.Sprite2D.AnimationComponent.SetAnimation("Closed");
+                        _OpenSac = true;
                     }
                 }
                 else
