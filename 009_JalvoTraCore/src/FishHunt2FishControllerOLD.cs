@@ -180,9 +180,9 @@ namespace JalvoTra.Core
             float floorMin = fish.PELRIVIKFish.BoundingShape.Bounds.Height + fish.PELRIVIKFish.BoundingShape.Bounds.Y;
             
             float posX = RandomHelper.NextFloat(leftSideDist, PELRIVIKGlobal.Resolution.X - leftSideDist);
-            // 1 at the left margin, falling to 0 at the right. The fish is placed at Resolution.X
-            // * angleProjector, which mirrors the sampled X.
-            float angleProjector = 1 - Math.Min(1, posX / (PELRIVIKGlobal.Resolution.X - leftSideDist));
+            // Near 1 at the left margin, falling to near 0 at the right. The fish is placed at
+            // Resolution.X * angleProjector, which mirrors the sampled X inside the margins.
+            float angleProjector = 1 - Math.Min(1, posX / PELRIVIKGlobal.Resolution.X);
             
             float angle = 0;
             // Fish on the left half launch between -90 and -60 degrees, which is up and rightward.

@@ -7,8 +7,9 @@ namespace JalvoTra.Core {
     using Microsoft.Xna.Framework;
 
     /// <summary>
-    /// Loading screen that slides a plate of spinning fish in from the left, holds loading until it
-    /// arrives, runs a wave transition, then slides the plate out to the right before clearing.
+    /// Loading screen that slides a plate of spinning fish in from the left (or the right), holds
+    /// loading until it arrives, runs a wave transition, then slides the plate out the other side
+    /// before clearing.
     /// </summary>
     public class MFLoadingScene:LoadingScene {
         private string _LoadingText;
@@ -149,8 +150,8 @@ namespace JalvoTra.Core {
 
                     // set the plate offscreen to start off with
                     tc2d = new TransformController2D(_FishPlate);
-                    // start off the left side
-                    Vector2 initialPosition = new Vector2(-(_FishPlate.BoundingShape.Bounds.Width / 2),
+                    // start off the left side, or the right when the fish go right to left
+                    Vector2 initialPosition = new Vector2(_FishRightToLeft ? PELRIVIKGlobal.Resolution.X + (_FishPlate.BoundingShape.Bounds.Width / 2) : -(_FishPlate.BoundingShape.Bounds.Width / 2),
                         PELRIVIKGlobal.Resolution.Y / 2);
                     _FishPlate.Transform2D.Position = initialPosition;
 
@@ -206,7 +207,7 @@ namespace JalvoTra.Core {
                     // move out
                     if (_UseFish) {
                         _FishPlate.TransformController2D.SetPositionTransform(_FishPlate.Transform2D.Position,
-                            new Vector2(PELRIVIKGlobal.Resolution.X + (_FishPlate.BoundingShape.Bounds.Width / 2),
+                            new Vector2(_FishRightToLeft ? -(_FishPlate.BoundingShape.Bounds.Width / 2) : PELRIVIKGlobal.Resolution.X + (_FishPlate.BoundingShape.Bounds.Width / 2),
                             _FishPlate.Transform2D.Position.Y), 1.5f * _TimeMultiplier, false);
                     }
                     _MovingOut = true;

@@ -120,7 +120,7 @@ namespace JalvoTra.Core
 
         public void AddScore(int score, Vector2 scorePosition, float delay)
         {
-            AddScore(score, scorePosition, false, delay);
+            AddScore(score, scorePosition, true, delay);
         }
 
         public void AddScore(int score, Vector2 scorePosition, bool showFloatingScore)
