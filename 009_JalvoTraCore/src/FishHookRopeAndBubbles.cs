@@ -236,7 +236,7 @@ namespace JalvoTra.Core
                 Vector2 absPos = _HookRope.Transform2D.Position;
                 // The value is negated, so the reel sound parameter goes from 0 at the top of the
                 // hook area to -1 at the bottom.
-                float effectVolume = -MathHelper.Clamp((absPos.Y - _HookArea.Top) / (float)_HookArea.Height, 0f, 1f);
+                float effectVolume = -MathHelper.Clamp((absPos.Y - _HookArea.Top) / (float)(_HookArea.Height - _HookArea.Top), 0f, 1f);
                 _HookRope.PhysicsObject2D.Velocity = curVelocity;
                 _HookRope.PhysicsObject2D.ApplyImpulse(force, true);
                 if (absPos.Y > _HookArea.Top && absPos.Y < _HookArea.Height)
@@ -372,6 +372,7 @@ namespace JalvoTra.Core
                 {
                     AddTimeLeftScore();
                     _HUD.GameScene.SetPollutionLevel(0f);
+                    _TimeLeft = LevelData.Instance.BubbleCollectionTime;
                     _BubblesAvailable--;
                     _BubblesLeft--;
                     ((FishHookGameScene)_HUD.GameScene).Display.ShowBubblesLeft(_BubblesLeft);

@@ -25,9 +25,7 @@ namespace JalvoTra.Core
         public PauseMenuScene(SceneManager manager, bool includeCalibrate, bool includeRestart)
             : base(manager, 0, 0, TransitionStyle.None)
         {
-            // includeCalibrate is ignored here, so the calibrate item is never created and the
-            // calibrate slot count is always reduced.
-            _IncludeCalibrate = false;
+            _IncludeCalibrate = includeCalibrate;
             _IncludeRestart = includeRestart;
 
             // The pause scene takes updates for itself and dims the scenes underneath to 40%.
@@ -111,8 +109,9 @@ namespace JalvoTra.Core
             if (!_IncludeRestart)
                 numMenusAbove -= 1;
 
-            // The bottom row count also starts at 4 and only drops to 3. The spacing is therefore
-            // X / 3, placing effects and music at 1/3 and 2/3 of the width.
+            // The bottom row count also starts at 4 and drops to 3 without calibrate. The spacing
+            // is then X / 3, placing effects and music at 1/3 and 2/3 of the width; with calibrate
+            // it is X / 4, placing effects, music and calibrate at 1/4, 2/4 and 3/4.
             int numMenusBelow = 4; // calibrate
             if (!_IncludeCalibrate)
                 numMenusBelow -= 1;

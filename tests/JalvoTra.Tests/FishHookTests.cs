@@ -1,4 +1,9 @@
+using System.Linq;
+using System.Reflection;
 using JalvoTra.Core;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using VallaTo.ObjectModel;
 using VallaTo.SceneManagement;
 using Xunit;
 
@@ -60,6 +65,58 @@ namespace JalvoTra.Tests
                 }
 
                 Assert.Equal(Global.MaxLives - 1, SaveData.Instance.FishHookLivesLeft);
+            });
+        }
+
+        static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        [Fact]
+        public void ADeliveredBubbleGivesTheNextOneTheFullCollectionTime()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = StartFishHook(_Game, out FishHookGameScene scene);
+                for (int i = 0; i < LevelData.Instance.BubbleCollectionTime * 5; i++) manager.Update(0.1f);
+
+                // The hook picks up a bubble from the seabed and lifts it to the delivery line.
+                object rope = Field(scene, "_RopeAndBubbles");
+                PELRIVIKObject hookRope = (PELRIVIKObject)Field(rope, "_HookRope"), hook = (PELRIVIKObject)Field(rope, "_Hook");
+                PELRIVIKObject bubble = ((HookBubble[])Field(rope, "_Bubbles"))[0].PELRIVIKBubble;
+                for (int i = 0; i < 20 && !hook.LinkedObjects.Contains(bubble); i++)
+                {
+                    hookRope.Transform2D.Position += bubble.Transform2D.Position - hook.Transform2D.Position;
+                    manager.Update(0.01f);
+                }
+                hookRope.Transform2D.Position = Vector2.Zero;
+                for (int i = 0; i < 20; i++) manager.Update(0.1f);
+
+                Assert.Equal(LevelData.Instance.NumberBubblesRequired - 1, (int)Field(rope, "_BubblesLeft"));
+                Assert.True(scene.Meter.UnitPollution < 0.2f);
+            });
+        }
+
+        [Fact]
+        public void PauseMenuOpensCalibration()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = StartFishHook(_Game, out _);
+                InputState input = new InputState();
+                input.Update(0.05f, new MouseState(), new KeyboardState(Keys.Escape));
+                manager.Scenes.Last().HandleInput(input);
+                Assert.IsType<PauseMenuScene>(manager.Scenes.Last());
+
+                // Calibrate sits at three quarters of the width on the lower row.
+                foreach (ButtonState button in new[] { ButtonState.Pressed, ButtonState.Released })
+                {
+                    input.Update(0.05f, new MouseState(768, 544, 0, button, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), new KeyboardState());
+                    manager.Scenes.Last().HandleInput(input);
+                }
+                Assert.Contains(manager.Scenes, s => s is CalibratePhoneScene);
+                foreach (Scene scene in manager.Scenes.ToList()) manager.RemoveScene(scene);
             });
         }
     }
