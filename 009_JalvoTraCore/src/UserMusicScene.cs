@@ -35,6 +35,7 @@ namespace JalvoTra.Core {
         }
 
         public override void UnhookEvents() {
+            EventManager.Instance.MessageBoxSceneEvent -= new EventHandler<MessageBoxSceneEventArgs>(EventManager_MessageBoxSceneEvent);
         }
 
         public override void Initialise() {
