@@ -41,6 +41,7 @@ namespace JalvoTra.Core
             _CuriousTarget = new Vector2(RandomHelper.NextFloat(xBuffer, PELRIVIKGlobal.Resolution.X - xBuffer),
                 RandomHelper.NextFloat(PELRIVIKGlobal.Resolution.Y - (yBuffer * 2.0f), PELRIVIKGlobal.Resolution.Y - yBuffer));
             _CuriousTime = RandomHelper.NextFloat(1.5f, 3.0f);
+            _TargetReached = false;
         }
 
         public void StateExited()

@@ -361,8 +361,9 @@ namespace JalvoTra.Core
             }
             set
             {
-                _UseStateIcons = value;
-                // Turning icons off hides an existing icon; turning them on does not create one.
+                // Icons can only be turned on for a fish built with an icon texture; turning
+                // them off hides an existing icon.
+                _UseStateIcons = value && (_PELRIVIKStateIcon != null);
                 if (!_UseStateIcons && (_PELRIVIKStateIcon != null))
                     _PELRIVIKStateIcon.Disable();
             }

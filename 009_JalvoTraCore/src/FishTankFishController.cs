@@ -189,7 +189,7 @@ namespace JalvoTra.Core
 
         void CheckFishBoundaries(Fish fish, bool boundsCheckOnly)
         {
-            if (!fish.Active)
+            if (!fish.Active && !boundsCheckOnly)
                 return;
 
             bool deactive = false;
@@ -412,8 +412,8 @@ namespace JalvoTra.Core
 
                     fish.Update(dt);
 
-                    // Inactive fish that are not display-only get position clamping only, with no
-                    // swap, wrap or redirect of their behaviour.
+                    // Inactive fish that are not display-only only have their position kept in
+                    // bounds, with no swap, turn or redirect of their behaviour.
                     if (fish.Active && fish.PELRIVIKFish.Enabled)
                         CheckFishBoundaries(fish, false);
                     else if (!fish.DisplayOnly)

@@ -136,8 +136,9 @@ namespace JalvoTra.Core
                 {
                     for (int i = 0; i < MaxSnails; i++)
                     {
-                        // Every snail under the tap is hit, so overlapping snails burst together.
-                        if (_Snails[i].PositionOverlap(input.TapSample.Value.Position))
+                        // Every shown snail under the tap is hit, so overlapping snails burst
+                        // together.
+                        if (_Snails[i].Enabled && _Snails[i].PositionOverlap(input.TapSample.Value.Position))
                         {
                             // Clicked on a snail!! Ok!
                             _Snails[i].PhysicsObject2D.Inert = true;

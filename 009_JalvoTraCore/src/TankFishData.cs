@@ -49,10 +49,10 @@ namespace JalvoTra.Core
             {
                 return;
             }
-            // Time passed while away raises UnitState linearly, taking 300 times the multiplier in
-            // seconds to go from 0 to 1, capped at 1.
+            // Time passed while away drains UnitState linearly, taking 300 times the multiplier in
+            // seconds to go from 1 to 0, floored at 0.
             float duration = (float)time.TotalSeconds / (StateChangeTime * Global.FishTankGamePlayMultiplier);
-            this.UnitState = System.Math.Min(1f, this.UnitState + duration);
+            this.UnitState = System.Math.Max(0f, this.UnitState - duration);
         }
 
         public bool Feed()

@@ -11,6 +11,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using VallaTo.Audio;
 using VallaTo.ObjectModel;
+using VallaTo.ResourceComponent;
 using VallaTo.SceneManagement;
 using Xunit;
 
@@ -168,14 +169,38 @@ namespace JalvoTra.Tests
                 Assert.False(snail.Enabled);
                 Assert.Contains(Objects(scene), o => o.ID.StartsWith("Gloop"));
                 Assert.True(SaveData.Instance.TimeUntilNextFishUnlocked > gauge);
+                // A second double click on the empty spot bursts nothing.
+                int gloops = Objects(scene).Count(o => o.ID.StartsWith("Gloop"));
+                Click(scene, input, at.X, at.Y);
+                Click(scene, input, at.X, at.Y);
+                for (int i = 0; i < 5; i++) manager.Update(0.1f);
+                Assert.True(Objects(scene).Count(o => o.ID.StartsWith("Gloop")) <= gloops);
 
-                // Leaving saves the tank; coming back three hours later fills the fish by
+                // Leaving saves the tank; coming back three hours later has drained the fish by
                 // 3 h / (300 s x FishTankGamePlayMultiplier) = 0.25.
                 scene.ExitScene();
-                float state = FirstFish.UnitState;
+                FirstFish.UnitState = 0.75f;
                 SaveData.Instance.FishTankLastUpdated -= TimeSpan.FromHours(3);
                 manager = OpenTank(_Game, out scene);
-                Assert.Equal(state + 0.25f, FirstFish.UnitState, 0.01f);
+                Assert.Equal(0.5f, FirstFish.UnitState, 0.01f);
+                scene.ExitScene();
+            });
+        }
+
+        [Fact]
+        public void AFishBuiltWithoutIconsSwimsWithThemTurnedOn()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = OpenTank(_Game, out FishTankGameScene scene);
+                string id = GameData.Instance.StandardFishIDS[0];
+                FishDefinition definition = GameData.Instance.FishDefinitions[id];
+                ResourceManager fishes = new ContentManager(_Game.Game.Services, "Content").Load<ResourceManager>("Res_" + definition.ResourceGroup);
+                Fish fish = new Fish(scene, (IFishControl)typeof(FishTankGameScene).GetField("_FishControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene),
+                    id, definition, PhysicsIDS.Fish, 0f, fishes, true);
+                fish.Enable();
+                fish.UseStateIcons = true;
+                fish.Update(0.1f);
                 scene.ExitScene();
             });
         }
@@ -197,6 +222,7 @@ namespace JalvoTra.Tests
                 Texture2D padlock = rows.GroupBy(icon).OrderByDescending(g => g.Count()).First().Key;
                 Assert.NotEqual(padlock, icon(rows.Single(row => row.LinkedObjects.Any(o => o.SpriteText?.Text == "Loner: 0G"))));
                 Assert.Contains(Strings.Menu_Achievements + " " + rows.Count(row => icon(row) != padlock) + "/" + rows.Count, Texts(scene));
+
                 Close(manager);
             });
         }
