@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -86,6 +87,11 @@ namespace JalvoTra.Core
 		/// The run function timer.
 		/// </summary>
 		private float _RunFunctionTimer = 0;
+		
+		/// <summary>
+		/// The finished achievements request, handed from the service's thread to Update.
+		/// </summary>
+		private IAsyncResult _AchievementsResult;
 		#endregion
 		
 		#region Constructors
@@ -208,7 +214,7 @@ namespace JalvoTra.Core
 		}
 		
 		/// <summary>
-		/// Callback for when the achievements are fetched.
+		/// Callback for when the achievements are fetched, run by Update on the game thread.
 		/// </summary>
 		/// <param name='result'>
 		/// The asynchronous result.
@@ -230,8 +236,11 @@ namespace JalvoTra.Core
 				if(gamer != null)
 				{
 					// EndGetAchievements is called only when the state passed to
-					// BeginGetAchievements is a SignedInGamer.
-					AchievementCollection achievements = gamer.EndGetAchievements(result);
+					// BeginGetAchievements is a SignedInGamer; a failed request shows the
+					// connection error.
+					AchievementCollection achievements;
+					try { achievements = gamer.EndGetAchievements(result); }
+					catch(Exception) { ShowCouldNotConnect(); return; }
 					int index = 0;
 					int ownedCount = 0;
 					int achieveAmount = 0;
@@ -271,7 +280,7 @@ namespace JalvoTra.Core
 						{
 							// Only earned achievements have their picture loaded; a locked one
 							// shares the single padlock texture.
-							tex.Texture = Texture2D.FromStream(Manager.GraphicsDevice, a.GetPicture());
+							using(Stream picture = a.GetPicture()) tex.Texture = Texture2D.FromStream(Manager.GraphicsDevice, picture);
 							PELRIVIKTextureHelper.PremultiplyAlpha(tex.Texture);
 							ownedCount++;
 							achieveAmount += a.GamerScore;
@@ -476,8 +485,24 @@ namespace JalvoTra.Core
 			// With no signed-in gamer, no request is made and the list stays empty.
 			if(g != null)
 			{
-				g.BeginGetAchievements(new AsyncCallback(GetAchievementsCallback), g);
+				// The service calls back on its own thread, so the result is kept for Update.
+				g.BeginGetAchievements(new AsyncCallback(result => _AchievementsResult = result), g);
 			}
+		}
+		
+		/// <summary>
+		/// Releases the padlock and the earned pictures, which were made here and not loaded
+		/// through the content manager.
+		/// </summary>
+		public override void UnloadContent()
+		{
+			base.UnloadContent();
+			
+			if(_AchievementsContainer != null)
+			{
+				foreach(PELRIVIKObject row in _AchievementsContainer.LinkedObjects) row.LinkedObjects[0].Sprite2D.TextureResource.Texture.Dispose();
+			}
+			if(_Padlock != null) _Padlock.Dispose();
 		}
 		
 		/// <summary>
@@ -487,6 +512,14 @@ namespace JalvoTra.Core
 		public override void Update(float dt)
 		{
 			base.Update(dt);
+			
+			// The list is built here, on the game thread that also draws and scrolls it.
+			if(_AchievementsResult != null)
+			{
+				IAsyncResult result = _AchievementsResult;
+				_AchievementsResult = null;
+				GetAchievementsCallback(result);
+			}
 			
 			if(_AchievementsContainer != null)
 			{

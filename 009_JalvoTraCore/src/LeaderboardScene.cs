@@ -103,8 +103,8 @@ namespace JalvoTra.Core
 
 				case 2:
 					_PageIndex--;
-					// The page label changes at once, before the new page arrives. The entries
-					// stay as they are, because the page callbacks only refresh the page buttons.
+					// The page label changes at once, before the new page arrives. The page
+					// callbacks then show the new page's entries.
 					SetPageDisplay();
 					// Paging needs the gamer in slot One. If nobody is signed in, the page number
 					// still changes but no request is made.
@@ -160,6 +160,9 @@ namespace JalvoTra.Core
 			_Icon.Sprite2D.SetTextureRegion(AnimKey);
 			// LinkedObjects[0] is the "BoardText" sprite that SetupDisplay links to the icon.
 			_Icon.LinkedObjects[0].SpriteText.Text = Text;
+			// A new read starts again at its first page.
+			_PageIndex = 0;
+			SetPageDisplay();
 
 			SignedInGamer _SignedInGamer = Gamer.SignedInGamers[PlayerIndex.One];
 			if (_SignedInGamer != null)
@@ -325,12 +328,13 @@ namespace JalvoTra.Core
 				return;
 			}
 
-			SignedInGamer _CurrentGamer = result.AsyncState as SignedInGamer;
+			// The page callbacks pass no result: their reader already holds the new page.
+			SignedInGamer _CurrentGamer = result == null ? Gamer.SignedInGamers[PlayerIndex.One] : result.AsyncState as SignedInGamer;
 			if (_CurrentGamer != null)
 			{
 				try
 				{
-					_Reader = LeaderboardReader.EndRead(result);
+					if (result != null) _Reader = LeaderboardReader.EndRead(result);
 
 					_Connecting.Disable();
 					if (_PageEntries == null)
@@ -390,6 +394,7 @@ namespace JalvoTra.Core
 				catch (Exception)
 				{
 					ShowCouldNotConnect();
+					_Connecting.Disable();
 				}
 			}
 		}
@@ -402,7 +407,7 @@ namespace JalvoTra.Core
                 try
                 {
                     _Reader.EndPageUp(result);
-                    SetPageButtons();
+                    LeaderboardReadCallback(null);
                 }
                 catch
                 {
@@ -419,7 +424,7 @@ namespace JalvoTra.Core
 				try
 				{
 					_Reader.EndPageDown(result);
-					SetPageButtons();
+					LeaderboardReadCallback(null);
 				}
 				catch
 				{
@@ -480,14 +485,16 @@ namespace JalvoTra.Core
 					_RunFunctionID = 4;
 					_RunFunctionTimer = FunctionTime;
 				}
-				if (_BoardPrev.PositionOverlap(tapPos))
+				// A board is switched only once the last read has answered, so no late answer
+				// fills the rows under another board's title.
+				if (!_Connecting.Enabled && _BoardPrev.PositionOverlap(tapPos))
 				{
 					AudioManager.Instance.PlaySound(this, "MenuPress");
 					_BoardPrev.TransformController2D.SetScaleTransform(new Vector2(FunctionScale, FunctionScale), 0.125f, true);
 					_RunFunctionID = 0;
 					_RunFunctionTimer = FunctionTime;
 				}
-				if (_BoardNext.PositionOverlap(tapPos))
+				if (!_Connecting.Enabled && _BoardNext.PositionOverlap(tapPos))
 				{
 					AudioManager.Instance.PlaySound(this, "MenuPress");
 					_BoardNext.TransformController2D.SetScaleTransform(new Vector2(FunctionScale, FunctionScale), 0.125f, true);

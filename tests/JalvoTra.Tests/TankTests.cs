@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using JalvoTra.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using VallaTo.Audio;
@@ -223,6 +225,10 @@ namespace JalvoTra.Tests
                 Assert.NotEqual(padlock, icon(rows.Single(row => row.LinkedObjects.Any(o => o.SpriteText?.Text == "Loner: 0G"))));
                 Assert.Contains(Strings.Menu_Achievements + " " + rows.Count(row => icon(row) != padlock) + "/" + rows.Count, Texts(scene));
 
+                // A request that fails (here one the service cannot end) shows the could-not-connect box.
+                typeof(AchievementScene).GetMethod("GetAchievementsCallback", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(scene, new object[] { new Task(_ => { }, Gamer.SignedInGamers[PlayerIndex.One]) });
+                Assert.IsType<MessageBoxScene>(manager.Scenes.Last());
                 Close(manager);
             });
         }
@@ -246,6 +252,40 @@ namespace JalvoTra.Tests
                 // The local gamer's row is yellow.
                 Assert.Equal(new Vector4(1f, 1f, 0.2f, 1), score.SpriteText.ComponentColor);
                 Close(manager);
+            });
+        }
+
+        [Fact]
+        public void ANewLeaderboardPageShowsItsOwnRows()
+        {
+            _Game.Run(() =>
+            {
+                // Seven players on the Fish Hook board, above any score other tests write: six rows on
+                // the first page, the lowest on the second.
+                SignedInGamer player = Gamer.SignedInGamers[PlayerIndex.One];
+                ConstructorInfo gamer = typeof(SignedInGamer).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0];
+                SignedInGamer[] rivals = Enumerable.Range(1, 7).Select(i => (SignedInGamer)gamer.Invoke(new object[] { "Rival" + i })).ToArray();
+                for (int i = 0; i < rivals.Length; i++)
+                    rivals[i].LeaderboardWriter.GetLeaderboard(LeaderboardIdentity.Create(LeaderboardKey.BestScoreLifeTime, 1)).Rating = 2000000001 + i;
+                SaveData.Instance.CurrentGameType = GameType.FishHook;
+                Gamer.SignedInGamers[PlayerIndex.One] = rivals[6];
+                try
+                {
+                    SceneManager manager = Open(_Game, m => new LeaderboardScene(m), out LeaderboardScene scene);
+                    Assert.Contains("Rival7", Texts(scene));
+                    PELRIVIKObject next = Objects(scene).Single(o => o.ID == "PageNext");
+                    Click(scene, new InputState(), (int)next.Transform2D.Position.X, (int)next.Transform2D.Position.Y);
+                    for (int i = 0; i < 5; i++) manager.Update(0.1f);
+
+                    Assert.Contains("Page 2", Texts(scene));
+                    Assert.Contains("Rival1", Texts(scene));
+                    Assert.DoesNotContain("Rival7", Texts(scene));
+                    Close(manager);
+                }
+                finally
+                {
+                    Gamer.SignedInGamers[PlayerIndex.One] = player;
+                }
             });
         }
 
