@@ -260,32 +260,24 @@ namespace JalvoTra.Tests
         {
             _Game.Run(() =>
             {
-                // Seven players on the Fish Hook board, above any score other tests write: six rows on
-                // the first page, the lowest on the second.
-                SignedInGamer player = Gamer.SignedInGamers[PlayerIndex.One];
+                // The player best on the Fish Hook board and seven others below: the player and five
+                // of them on the first page, the lowest two on the second.
+                LeaderboardIdentity board = LeaderboardIdentity.Create(LeaderboardKey.BestScoreLifeTime, 1);
+                Gamer.SignedInGamers[PlayerIndex.One].LeaderboardWriter.GetLeaderboard(board).Rating = 1000000;
                 ConstructorInfo gamer = typeof(SignedInGamer).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0];
-                SignedInGamer[] rivals = Enumerable.Range(1, 7).Select(i => (SignedInGamer)gamer.Invoke(new object[] { "Rival" + i })).ToArray();
-                for (int i = 0; i < rivals.Length; i++)
-                    rivals[i].LeaderboardWriter.GetLeaderboard(LeaderboardIdentity.Create(LeaderboardKey.BestScoreLifeTime, 1)).Rating = 2000000001 + i;
+                for (int i = 1; i <= 7; i++)
+                    ((SignedInGamer)gamer.Invoke(new object[] { "Rival" + i })).LeaderboardWriter.GetLeaderboard(board).Rating = 1000 - i;
                 SaveData.Instance.CurrentGameType = GameType.FishHook;
-                Gamer.SignedInGamers[PlayerIndex.One] = rivals[6];
-                try
-                {
-                    SceneManager manager = Open(_Game, m => new LeaderboardScene(m), out LeaderboardScene scene);
-                    Assert.Contains("Rival7", Texts(scene));
-                    PELRIVIKObject next = Objects(scene).Single(o => o.ID == "PageNext");
-                    Click(scene, new InputState(), (int)next.Transform2D.Position.X, (int)next.Transform2D.Position.Y);
-                    for (int i = 0; i < 5; i++) manager.Update(0.1f);
+                SceneManager manager = Open(_Game, m => new LeaderboardScene(m), out LeaderboardScene scene);
+                Assert.Contains("Rival1", Texts(scene));
+                PELRIVIKObject next = Objects(scene).Single(o => o.ID == "PageNext");
+                Click(scene, new InputState(), (int)next.Transform2D.Position.X, (int)next.Transform2D.Position.Y);
+                for (int i = 0; i < 5; i++) manager.Update(0.1f);
 
-                    Assert.Contains("Page 2", Texts(scene));
-                    Assert.Contains("Rival1", Texts(scene));
-                    Assert.DoesNotContain("Rival7", Texts(scene));
-                    Close(manager);
-                }
-                finally
-                {
-                    Gamer.SignedInGamers[PlayerIndex.One] = player;
-                }
+                Assert.Contains("Page 2", Texts(scene));
+                Assert.Contains("Rival7", Texts(scene));
+                Assert.DoesNotContain("Rival1", Texts(scene));
+                Close(manager);
             });
         }
 
