@@ -3,14 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using JalvoTra.Core;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using VallaTo.Audio;
 using VallaTo.ObjectModel;
+using VallaTo.ResourceComponent;
 using VallaTo.SceneManagement;
 using Xunit;
 
@@ -168,14 +171,38 @@ namespace JalvoTra.Tests
                 Assert.False(snail.Enabled);
                 Assert.Contains(Objects(scene), o => o.ID.StartsWith("Gloop"));
                 Assert.True(SaveData.Instance.TimeUntilNextFishUnlocked > gauge);
+                // A second double click on the empty spot bursts nothing.
+                int gloops = Objects(scene).Count(o => o.ID.StartsWith("Gloop"));
+                Click(scene, input, at.X, at.Y);
+                Click(scene, input, at.X, at.Y);
+                for (int i = 0; i < 5; i++) manager.Update(0.1f);
+                Assert.True(Objects(scene).Count(o => o.ID.StartsWith("Gloop")) <= gloops);
 
-                // Leaving saves the tank; coming back three hours later fills the fish by
+                // Leaving saves the tank; coming back three hours later has drained the fish by
                 // 3 h / (300 s x FishTankGamePlayMultiplier) = 0.25.
                 scene.ExitScene();
-                float state = FirstFish.UnitState;
+                FirstFish.UnitState = 0.75f;
                 SaveData.Instance.FishTankLastUpdated -= TimeSpan.FromHours(3);
                 manager = OpenTank(_Game, out scene);
-                Assert.Equal(state + 0.25f, FirstFish.UnitState, 0.01f);
+                Assert.Equal(0.5f, FirstFish.UnitState, 0.01f);
+                scene.ExitScene();
+            });
+        }
+
+        [Fact]
+        public void AFishBuiltWithoutIconsSwimsWithThemTurnedOn()
+        {
+            _Game.Run(() =>
+            {
+                SceneManager manager = OpenTank(_Game, out FishTankGameScene scene);
+                string id = GameData.Instance.StandardFishIDS[0];
+                FishDefinition definition = GameData.Instance.FishDefinitions[id];
+                ResourceManager fishes = new ContentManager(_Game.Game.Services, "Content").Load<ResourceManager>("Res_" + definition.ResourceGroup);
+                Fish fish = new Fish(scene, (IFishControl)typeof(FishTankGameScene).GetField("_FishControl", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene),
+                    id, definition, PhysicsIDS.Fish, 0f, fishes, true);
+                fish.Enable();
+                fish.UseStateIcons = true;
+                fish.Update(0.1f);
                 scene.ExitScene();
             });
         }
@@ -197,6 +224,11 @@ namespace JalvoTra.Tests
                 Texture2D padlock = rows.GroupBy(icon).OrderByDescending(g => g.Count()).First().Key;
                 Assert.NotEqual(padlock, icon(rows.Single(row => row.LinkedObjects.Any(o => o.SpriteText?.Text == "Loner: 0G"))));
                 Assert.Contains(Strings.Menu_Achievements + " " + rows.Count(row => icon(row) != padlock) + "/" + rows.Count, Texts(scene));
+
+                // A request that fails (here one the service cannot end) shows the could-not-connect box.
+                typeof(AchievementScene).GetMethod("GetAchievementsCallback", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(scene, new object[] { new Task(_ => { }, Gamer.SignedInGamers[PlayerIndex.One]) });
+                Assert.IsType<MessageBoxScene>(manager.Scenes.Last());
                 Close(manager);
             });
         }
@@ -219,6 +251,32 @@ namespace JalvoTra.Tests
                 PELRIVIKObject score = texts.Single(o => o.SpriteText.Text == "9876543");
                 // The local gamer's row is yellow.
                 Assert.Equal(new Vector4(1f, 1f, 0.2f, 1), score.SpriteText.ComponentColor);
+                Close(manager);
+            });
+        }
+
+        [Fact]
+        public void ANewLeaderboardPageShowsItsOwnRows()
+        {
+            _Game.Run(() =>
+            {
+                // The player best on the Fish Hook board and seven others below: the player and five
+                // of them on the first page, the lowest two on the second.
+                LeaderboardIdentity board = LeaderboardIdentity.Create(LeaderboardKey.BestScoreLifeTime, 1);
+                Gamer.SignedInGamers[PlayerIndex.One].LeaderboardWriter.GetLeaderboard(board).Rating = 1000000;
+                ConstructorInfo gamer = typeof(SignedInGamer).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0];
+                for (int i = 1; i <= 7; i++)
+                    ((SignedInGamer)gamer.Invoke(new object[] { "Rival" + i })).LeaderboardWriter.GetLeaderboard(board).Rating = 1000 - i;
+                SaveData.Instance.CurrentGameType = GameType.FishHook;
+                SceneManager manager = Open(_Game, m => new LeaderboardScene(m), out LeaderboardScene scene);
+                Assert.Contains("Rival1", Texts(scene));
+                PELRIVIKObject next = Objects(scene).Single(o => o.ID == "PageNext");
+                Click(scene, new InputState(), (int)next.Transform2D.Position.X, (int)next.Transform2D.Position.Y);
+                for (int i = 0; i < 5; i++) manager.Update(0.1f);
+
+                Assert.Contains("Page 2", Texts(scene));
+                Assert.Contains("Rival7", Texts(scene));
+                Assert.DoesNotContain("Rival1", Texts(scene));
                 Close(manager);
             });
         }
