@@ -491,21 +491,6 @@ namespace JalvoTra.Core
 		}
 		
 		/// <summary>
-		/// Releases the padlock and the earned pictures, which were made here and not loaded
-		/// through the content manager.
-		/// </summary>
-		public override void UnloadContent()
-		{
-			base.UnloadContent();
-			
-			if(_AchievementsContainer != null)
-			{
-				foreach(PELRIVIKObject row in _AchievementsContainer.LinkedObjects) row.LinkedObjects[0].Sprite2D.TextureResource.Texture.Dispose();
-			}
-			if(_Padlock != null) _Padlock.Dispose();
-		}
-		
-		/// <summary>
 		/// Update the Scene.
 		/// </summary>
 		/// <param name="dt">Frame Step</param>
