@@ -14,7 +14,7 @@ using Xunit;
 namespace JalvoTra.Tests
 {
     /// <summary>
-    /// The built content (008_JalvoTra/Content and JalvoTraDataContent, copied beside the tests) loads
+    /// The built content (JalvoTra/Content and JalvoTraDataContent, copied beside the tests) loads
     /// through real ContentManagers.
     /// </summary>
     [Collection(TestGame.Collection)]
@@ -29,7 +29,7 @@ namespace JalvoTra.Tests
 
         static string SourceFolder([CallerFilePath] string path = "")
         {
-            return Path.Combine(Path.GetDirectoryName(path), "..", "..", "008_JalvoTra", "Content", "ResourceMetaData");
+            return Path.Combine(Path.GetDirectoryName(path), "..", "..", "JalvoTra", "Content", "ResourceMetaData");
         }
 
         static readonly string[] SceneryNames = { "Coral1", "Coral2", "Shipwreck1", "Shipwreck2", "Ancient1", "Ancient2",
