@@ -391,12 +391,10 @@ namespace VallaTo.Common
             viewRegion.Height += (int)Math.Abs(minY) * 2; ;
 
             Vector2 p = position * parallax;
-            Matrix transform = Matrix.CreateTranslation(new Vector3(-p, 0f)) *
+            return Matrix.CreateTranslation(new Vector3(-p, 0f)) *
                 Matrix.CreateTranslation(new Vector3(-mOrigin, 0.0f)) *
                 Matrix.CreateScale(new Vector3(zoom, zoom, 1)) *
                 Matrix.CreateTranslation(new Vector3(mOrigin, 0.0f));
-
-            return transform;
         }
 
         /// <summary>

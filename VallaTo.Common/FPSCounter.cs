@@ -56,7 +56,7 @@ namespace VallaTo.Common
             if (stopwatch.Elapsed > SampleSpan)
             {
                 // Calculate our fps
-                Fps = (float)sampleFrames / (float)stopwatch.Elapsed.TotalSeconds;
+                Fps = sampleFrames / (float)stopwatch.Elapsed.TotalSeconds;
 
                 // Reset fps and the sample span stopwatch 
                 stopwatch.Reset();

@@ -19,9 +19,7 @@ namespace VallaTo.Common
 
             // Convert uses the current culture, so a decimal separator that differs from the one
             // in the text will fail to parse.
-            Vector2 temp = new Vector2(Convert.ToSingle(coords[0]), Convert.ToSingle(coords[1]));
-
-            return temp;
+            return new Vector2(Convert.ToSingle(coords[0]), Convert.ToSingle(coords[1]));
         }
 
         public static Rectangle RectangleFromString(string value)
@@ -30,10 +28,8 @@ namespace VallaTo.Common
             //{X:0 Y:0 Width:100 Height:100}
             string[] coords = value.Replace("{X:", "").Replace("Y:", "").Replace("Width:", "").Replace("Height:", "").Replace("}", "").Split(' ');
 
-            Rectangle temp = new Rectangle(
+            return new Rectangle(
                 Convert.ToInt32(coords[0]), Convert.ToInt32(coords[1]), Convert.ToInt32(coords[2]), Convert.ToInt32(coords[3]));
-
-            return temp;
         }
 
         public static int IntFromString(string value)
@@ -65,9 +61,7 @@ namespace VallaTo.Common
 
             // TimeSpan.Minutes wraps at 60, so 3700 seconds formats as "1:40" and the hours are
             // dropped.
-            string str = string.Format("{0:D1}:{1:D2}", ts.Minutes, ts.Seconds);
-
-            return str;
+            return string.Format("{0:D1}:{1:D2}", ts.Minutes, ts.Seconds);
         }
 
         public static string ConstrainWidth(SpriteFont font, string text, int regionWidth)

@@ -99,21 +99,17 @@ namespace VallaTo.Common
         /// </summary>
         public static IEnumerable<Type> GetInterfaceImplementingClasses(Type interfaceType)
         {
-            Type iType = interfaceType;
-
             // The interface type is not a class, so it is never part of the result.
             return AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(s => s.GetTypes())
-                .Where(p => (iType.IsAssignableFrom(p) && p.IsClass));
+                .Where(p => (interfaceType.IsAssignableFrom(p) && p.IsClass));
         }
 
         public static IEnumerable<Type> GetDerivedTypes(Type baseType)
         {
-            Type iType = baseType;
-
             return AppDomain.CurrentDomain.GetAssemblies()
                 .SelectMany(s => s.GetTypes())
-                .Where(p => (iType.IsAssignableFrom(p) && p.IsClass && p != iType));
+                .Where(p => (baseType.IsAssignableFrom(p) && p.IsClass && p != baseType));
         }
     }
 }
