@@ -50,7 +50,7 @@ namespace VallaTo.Common
         private float _OffsetTime;
         private float _OffsetTimer;
         private int _OffsetDir;
-        private Vector2 _InitialPosition;
+        private Vector2 _OffsetLegStart;
         private Viewport mViewport;
         private Rectangle mClampBoundary;
         private float? _ZoomTarget;
@@ -497,20 +497,20 @@ namespace VallaTo.Common
             if(_OffsetTime > 0)
             {
                 if (_OffsetTimer == 0)
-                    _InitialPosition = mPosition;
+                    _OffsetLegStart = mPosition;
 
                 _OffsetTimer += dt;
 
                 Vector2 targetLocation = _OffsetDir == -1 ? _OffsetStart : _OffsetEnd;
                 float lerp = (float)Math.Min(1, _OffsetTimer / _OffsetTime);
-                Position = Vector2.SmoothStep(_InitialPosition, targetLocation, lerp);
+                Position = Vector2.SmoothStep(_OffsetLegStart, targetLocation, lerp);
                 
                 if (_OffsetTimer >= _OffsetTime)
                 {
                     // The overshoot carries into the next leg so the timing does not drift.
                     _OffsetTimer -= _OffsetTime;
                     _OffsetDir = -_OffsetDir;
-                    _InitialPosition = mPosition;
+                    _OffsetLegStart = mPosition;
                 }
             }
         }
