@@ -294,7 +294,7 @@ namespace VallaTo.ObjectModel
         /// </summary>
         public bool PositionOverlap(Vector2 position, Matrix transform, out Vector2 objectPosition)
         {
-            bool bPosition = false;
+            bool overlaps = false;
             //Calculate the true position of this sprite including it's origin
             Rectangle bounds = mBoundingShape.PositionBounds;
 
@@ -304,9 +304,9 @@ namespace VallaTo.ObjectModel
 
             if (mSprite2D != null && position.X >= positionExtent.X && position.X <= positionExtent.X + bounds.Width && position.Y >= positionExtent.Y && position.Y <= positionExtent.Y + bounds.Height)
             {
-                bPosition = true;
+                overlaps = true;
             }
-            return bPosition;
+            return overlaps;
         }
 
         public Vector2 GetPosition()
@@ -442,8 +442,8 @@ namespace VallaTo.ObjectModel
                 // The angle is picked from 0 to -180 degrees. With screen Y pointing down, the
                 // sine is zero or less, so the impulse points upward or sideways.
                 float randAngle = MathHelper.ToRadians(-RandomHelper.NextInt(0, 180));
-                Vector2 rotation = new Vector2((float)(Math.Cos(randAngle) * blastPower), (float)(Math.Sin(randAngle) * blastPower));
-                mPhysicsObject2D.ApplyImpulse(rotation);
+                Vector2 impulse = new Vector2((float)(Math.Cos(randAngle) * blastPower), (float)(Math.Sin(randAngle) * blastPower));
+                mPhysicsObject2D.ApplyImpulse(impulse);
                 // Children are only reached when this object has physics. A parent without physics
                 // stops the explosion for its whole subtree.
                 for (int i = 0; i < mLinkedObjects.Count; i++)

@@ -347,8 +347,8 @@ namespace VallaTo.ObjectModel
             obj.BoundingShape.Recalculate(size, handle);
 
             // Create the Physics2DObject.
-            Physics2DObject genericObj = new Physics2DObject(obj, collisionId);
-            obj.SetPhysics2DObject(genericObj);
+            Physics2DObject physicsObject = new Physics2DObject(obj, collisionId);
+            obj.SetPhysics2DObject(physicsObject);
 
             return obj;
         }

@@ -200,15 +200,15 @@ namespace VallaTo.ObjectModel
                 //linked objects should have exact same rotation
                 for (int i = 0; i < mPELRIVIKObject.LinkedObjects.Count; ++i)
                 {
-                    PELRIVIKObject pelrivikO = mPELRIVIKObject.LinkedObjects[i];
-                    if (pelrivikO.PhysicsObject2D != null)
+                    PELRIVIKObject linkedObject = mPELRIVIKObject.LinkedObjects[i];
+                    if (linkedObject.PhysicsObject2D != null)
                     {
                         // Linked objects use the same rolling formula without the scale factor, so
                         // they turn in step with this one.
-                        if (pelrivikO.PhysicsObject2D.LinkRotationalVelocity)
+                        if (linkedObject.PhysicsObject2D.LinkRotationalVelocity)
                         {
-                            float circularDist = (float)Math.PI * (pelrivikO.BoundingShape.Radius * 2);
-                            pelrivikO.PhysicsObject2D.RotationalVelocity = (mVelocity.X * (float)Math.PI * 2) / circularDist;
+                            float circularDist = (float)Math.PI * (linkedObject.BoundingShape.Radius * 2);
+                            linkedObject.PhysicsObject2D.RotationalVelocity = (mVelocity.X * (float)Math.PI * 2) / circularDist;
                         }
                     }
                 }
