@@ -54,12 +54,10 @@ namespace VallaTo.ObjectModel
             get 
             {
                 // Uses the unscaled size, because the world matrix already applies the scale.
-                Rectangle rect = PELRIVIKMathHelper.CalculateBoundingRectangle(
+                return PELRIVIKMathHelper.CalculateBoundingRectangle(
                     new Rectangle(0, 0, (int)mSize.X, (int)mSize.Y), 
                     mPELRIVIKObject.Transform2D.World
                 );
-
-                return rect;
             } 
         }
 

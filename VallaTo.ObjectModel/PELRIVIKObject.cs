@@ -221,13 +221,12 @@ namespace VallaTo.ObjectModel
             {
                 if (mSprite2D != null)
                 {
-                    SpriteEffects effect = value;
-                    mSprite2D.SpriteEffect = effect;
+                    mSprite2D.SpriteEffect = value;
                     // The effect is passed down recursively, so a flip applies to the whole linked
                     // tree.
                     for (int i=0 ; i<mLinkedObjects.Count ; i++)
                     {
-                        mLinkedObjects[i].SpriteEffect = effect;
+                        mLinkedObjects[i].SpriteEffect = value;
                     }
                 }
             }
