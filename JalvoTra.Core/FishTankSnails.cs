@@ -144,7 +144,7 @@ namespace JalvoTra.Core
                             _Snails[i].PhysicsObject2D.Inert = true;
                             // Grows to double size over 0.35 s; the burst timer below uses the
                             // same 0.35 s so the burst lands when the growth ends.
-                            _Snails[i].TransformController2D.SetScaleTransform2(new Vector2(2.0f, 2.0f), 0.35f, false);
+                            _Snails[i].TransformController2D.SetScaleTransformAndDisable(new Vector2(2.0f, 2.0f), 0.35f, false);
                             _ExpTimers[i] = 0.35f;
                             ((FishTankGameScene)_Scene).PlaySound("FishDie3");
                         }

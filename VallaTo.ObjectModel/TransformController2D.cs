@@ -197,21 +197,21 @@ namespace VallaTo.ObjectModel
         }
 
         /// <summary>
-        /// Starts a single scale transformation from current scale.
+        /// Starts a single scale transformation from current scale, disabling the object when it ends.
         /// </summary>
         /// <param name="end">Scale for sprite to grow to.</param>
         /// <param name="time">Duration for scale.</param>
-        public void SetScaleTransform2(Vector2 end, float time)
+        public void SetScaleTransformAndDisable(Vector2 end, float time)
         {
-            SetScaleTransform2(end, time, true);
+            SetScaleTransformAndDisable(end, time, true);
         }
         
         /// <summary>
-        /// Starts a single scale transformation from current scale.
+        /// Starts a single scale transformation from current scale, disabling the object when it ends.
         /// </summary>
         /// <param name="end">Scale for sprite to grow to.</param>
         /// <param name="time">Duration for scale.</param>
-        public void SetScaleTransform2(Vector2 end, float time, bool scaleBack)
+        public void SetScaleTransformAndDisable(Vector2 end, float time, bool scaleBack)
         {
             if (_ScaleTime > 0) { return; }
 
