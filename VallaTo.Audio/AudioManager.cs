@@ -38,7 +38,7 @@ namespace VallaTo.Audio
         /// Owner passed to the latest PlaySong call, set even when that call returns early.
         /// DisposeAudio for this owner also disposes the current song.
         /// </summary>
-        private object _SongOwner;
+        private object mSongOwner;
 
         public bool RepeatMusic;
         
@@ -93,22 +93,22 @@ namespace VallaTo.Audio
 
         private Dictionary<string, SoundEffectInstance> GetAllInstances(object owner)
         {
-            Dictionary<string, SoundEffectInstance> mOwnersInstances;
+            Dictionary<string, SoundEffectInstance> ownersInstances;
 
-            if (mInstances.TryGetValue(owner, out mOwnersInstances))
-                return mOwnersInstances;
+            if (mInstances.TryGetValue(owner, out ownersInstances))
+                return ownersInstances;
 
             return null;
         }
 
         private SoundEffectInstance GetInstance(object owner, string resourceId)
         {
-            Dictionary<string, SoundEffectInstance> mOwnersInstances;
+            Dictionary<string, SoundEffectInstance> ownersInstances;
             SoundEffectInstance sInstance;
 
-            if (mInstances.TryGetValue(owner, out mOwnersInstances))
+            if (mInstances.TryGetValue(owner, out ownersInstances))
             {
-                if (mOwnersInstances.TryGetValue(resourceId, out sInstance))
+                if (ownersInstances.TryGetValue(resourceId, out sInstance))
                 {
                     return sInstance;
                 }
@@ -212,52 +212,51 @@ namespace VallaTo.Audio
             // Setup instances
             if (soundRes.Instance && soundRes.Song == null)
             {
-                Dictionary<string, SoundEffectInstance> mOwnersInstances;
+                Dictionary<string, SoundEffectInstance> ownersInstances;
                 
                 // TryGetValue leaves the out value null when the owner is missing, so a null
                 // placeholder is added and the real dictionary is stored back below.
-                if (!mInstances.TryGetValue(owner, out mOwnersInstances))
+                if (!mInstances.TryGetValue(owner, out ownersInstances))
                     mInstances.Add(owner, null);
-                if (mOwnersInstances == null)
-                    mOwnersInstances = new Dictionary<string, SoundEffectInstance>();
+                if (ownersInstances == null)
+                    ownersInstances = new Dictionary<string, SoundEffectInstance>();
 
                 SoundEffectInstance sInstance = null;
                 // A second AddSound with the same ID keeps the existing instance and its settings.
-                if (!mOwnersInstances.TryGetValue(soundRes.ResourceID, out sInstance))
+                if (!ownersInstances.TryGetValue(soundRes.ResourceID, out sInstance))
                 {
                     sInstance = soundRes.Effect.CreateInstance();
                     sInstance.IsLooped = soundRes.Loop;
                     sInstance.Volume = soundRes.Volume;
                     sInstance.Pitch = soundRes.Pitch;
 
-                    mOwnersInstances.Add(soundRes.ResourceID, sInstance);
-                    mInstances[owner] = mOwnersInstances;
+                    ownersInstances.Add(soundRes.ResourceID, sInstance);
+                    mInstances[owner] = ownersInstances;
                 }
             }
 
             //Setup Sounds
             {
-                Dictionary<string, AudioResource> mOwnersSounds;
-                if (!mSounds.TryGetValue(owner, out mOwnersSounds))
+                Dictionary<string, AudioResource> ownersSounds;
+                if (!mSounds.TryGetValue(owner, out ownersSounds))
                     mSounds.Add(owner, null);
-                if (mOwnersSounds == null)
-                    mOwnersSounds = new Dictionary<string, AudioResource>();
+                if (ownersSounds == null)
+                    ownersSounds = new Dictionary<string, AudioResource>();
 
                 AudioResource audioRes;
-                if (!mOwnersSounds.TryGetValue(soundRes.ResourceID, out audioRes))
+                if (!ownersSounds.TryGetValue(soundRes.ResourceID, out audioRes))
                 {
                     // The first resource registered under an ID wins. Later ones with the same ID
                     // are ignored.
-                    mOwnersSounds.Add(soundRes.ResourceID, soundRes);
-                    mSounds[owner] = mOwnersSounds;
+                    ownersSounds.Add(soundRes.ResourceID, soundRes);
+                    mSounds[owner] = ownersSounds;
                 }
             }
         }
 
         public SoundEffectInstance GetSoundInstance(object owner, string resourceId)
         {
-            SoundEffectInstance sInstance = GetInstance(owner, resourceId);
-            return sInstance;
+            return GetInstance(owner, resourceId);
         }
 
         public void SetInstanceVolumePitch(SoundEffectInstance sfInstance, float volume, float pitch)
@@ -284,7 +283,7 @@ namespace VallaTo.Audio
 
         public void PlaySong(string songFile, bool immediateLoad, object owner)
         {
-            _SongOwner = owner;
+            mSongOwner = owner;
             // Asking for the song already playing, or any song while music is muted, does nothing.
             // The owner is still replaced above.
             if (mCurrentSongFile == songFile || mMuteMusic)
@@ -312,7 +311,7 @@ namespace VallaTo.Audio
                         mNextSongFile = null;
                         mFadeCurrentSong = false;
                     }
-                    catch (InvalidOperationException) { };
+                    catch (InvalidOperationException) { }
                 }
             }
         }
@@ -414,11 +413,11 @@ namespace VallaTo.Audio
 
         public void SetEffectsVolume(object owner, float volume)
         {
-            Dictionary<string, SoundEffectInstance> mOwnersInstances = GetAllInstances(owner);
+            Dictionary<string, SoundEffectInstance> ownersInstances = GetAllInstances(owner);
 
-            if (mOwnersInstances != null)
+            if (ownersInstances != null)
             {
-                foreach (var sEffect in mOwnersInstances)
+                foreach (var sEffect in ownersInstances)
                 {
                     // The given volume is scaled by the master effects volume, matching PlaySound.
                     sEffect.Value.Volume = volume * mMasterEffectsVolume;
@@ -430,7 +429,7 @@ namespace VallaTo.Audio
         {
             // Equals is used, so an owner that overrides equality also releases a song started by
             // an equal owner.
-            if (_SongOwner != null && _SongOwner.Equals(owner))
+            if (mSongOwner != null && mSongOwner.Equals(owner))
             {
                 DisposeSong();
             }
@@ -479,7 +478,7 @@ namespace VallaTo.Audio
                     // Uses immediateLoad false. This still loads at once because DisposeSong
                     // cleared mCurrentSong. The owner that queued the song keeps it, and a song
                     // that fails to start is not tried again on every frame.
-                    PlaySong(mNextSongFile, false, _SongOwner);
+                    PlaySong(mNextSongFile, false, mSongOwner);
                     mNextSongFile = null;
                 }
             }
