@@ -26,7 +26,7 @@ namespace VallaTo.Physics
 
         private CollisionType[,] mCollisionMatrix;
 
-        private List<IPhysics2DComponent> _Components;
+        private List<IPhysics2DComponent> mComponents;
 
         /// <summary>
         /// A manager with no collision checks.
@@ -42,7 +42,7 @@ namespace VallaTo.Physics
             mEventArgs           = new PhysicsEventArgs(null, PhysicsEventType.None);
             mCollisionEventArgs  = new CollisionEventArgs(null, null);
 
-            _Components          = new List<IPhysics2DComponent>();
+            mComponents          = new List<IPhysics2DComponent>();
         }
     
 
@@ -73,7 +73,7 @@ namespace VallaTo.Physics
 
         public void AddComponent(IPhysics2DComponent component)
         {
-            _Components.Add(component);
+            mComponents.Add(component);
         }
 
         public void AddObject(PELRIVIKObject pelrivikObject)
@@ -188,9 +188,9 @@ namespace VallaTo.Physics
 
             // Components run in the order they were added, each seeing velocities already changed
             // by the ones before it.
-            for (int i = 0; i < _Components.Count; ++i)
+            for (int i = 0; i < mComponents.Count; ++i)
             {
-                _Components[i].Process(dt, mPhysicsObjects);
+                mComponents[i].Process(dt, mPhysicsObjects);
             }
         }
     }
