@@ -318,7 +318,7 @@ namespace JalvoTra.Core
 
             // The arena bottom sits 3.5% of the screen height below the screen, so fish may sink
             // slightly out of view. At a height of 480 that is 16.8 units.
-            float bottomOffset = ((float)PELRIVIKGlobal.Resolution.Y * 0.035f);
+            float bottomOffset = (PELRIVIKGlobal.Resolution.Y * 0.035f);
             float arenaBottom = PELRIVIKGlobal.Resolution.Y + bottomOffset;
 
             if ((position.Y + fBounds.Bottom) > arenaBottom)
@@ -529,10 +529,10 @@ namespace JalvoTra.Core
                     // The horizontal offset is scaled by the screen width and capped at 1 only on
                     // the positive side. The hit point X becomes this ratio times 25, so it no
                     // longer holds a screen coordinate.
-                    xDiff = Math.Min(1.0f, xDiff / (float)PELRIVIKGlobal.Resolution.X);   // Cant be greated then 1.0 k?
+                    xDiff = Math.Min(1.0f, xDiff / PELRIVIKGlobal.Resolution.X);   // Cant be greated then 1.0 k?
                     explosionCenter.X = xDiff * 25.0f;
 
-                    score += (int)_Fishes[i].Hit(explosionCenter, (float)PELRIVIKGlobal.Resolution.X, GameData.Instance.BaseBlastPower, BubbleColour.Neutral, Global.BombHitMultiplier, false);
+                    score += (int)_Fishes[i].Hit(explosionCenter, PELRIVIKGlobal.Resolution.X, GameData.Instance.BaseBlastPower, BubbleColour.Neutral, Global.BombHitMultiplier, false);
                 }
             }
 

@@ -72,7 +72,7 @@ namespace JalvoTra.Core
             {
                 // The target moves, so its position is reissued every frame. The 4900 reach value
                 // is a squared distance, a radius of 70.
-                _Fish.SetTarget(_TargetFish.PELRIVIKFish.Transform2D.Position, 1.7f, false, (float)4900);
+                _Fish.SetTarget(_TargetFish.PELRIVIKFish.Transform2D.Position, 1.7f, false, 4900);
             }
         }
 

@@ -158,7 +158,7 @@ namespace JalvoTra.Core
                 && _Fish.UnitHealth == 1)
             {
                 Vector2 target = new Vector2(-_Fish.PELRIVIKFish.BoundingShape.Bounds.Width, RandomHelper.NextFloat(PELRIVIKGlobal.Resolution.Y * 0.3f, PELRIVIKGlobal.Resolution.Y - PELRIVIKGlobal.Resolution.Y * 0.3f));
-                _Fish.SetTarget(target, 2, false, (float)625);
+                _Fish.SetTarget(target, 2, false, 625);
                 _TargetTimer = 10;
             }
             if ((_Fish.ImplementedStates & FishBehaviour.Boom) == FishBehaviour.Boom)

@@ -62,8 +62,8 @@ namespace JalvoTra.Core
             int count = LevelData.Instance.NumberWasteCanBubbles;
             // Sway amplitude is half the spacing per can. On a width of 800 with 3 cans, this
             // gives an amplitude of 133 and positions 200 apart, using integer division.
-            float ampl = (float)(PELRIVIKGlobal.Resolution.X / count / 2);
-            float xDelta = (float)(PELRIVIKGlobal.Resolution.X / (count + 1));
+            float ampl = PELRIVIKGlobal.Resolution.X / count / 2;
+            float xDelta = PELRIVIKGlobal.Resolution.X / (count + 1);
             float rotStart = 0f;
             // This centres the cans vertically between the lane start and the end of the safe
             // zone.
