@@ -58,9 +58,7 @@ namespace JalvoTra.Core
 			_FishLayer = fishLayer;
 			_FishLeftInRound = fishPerRound;
 
-			// The lower bound is a literal 2 rather than MinGoldfishTime; both are 2 today, so
-			// changing the constant alone will not change this draw.
-			_GoldfishTime = RandomHelper.NextFloat(2f, MaxGoldfishTime);
+			_GoldfishTime = RandomHelper.NextFloat(MinGoldfishTime, MaxGoldfishTime);
 
 			// Round scaling: round 1 gives velocity 1.2, max 1 fish, scale 0.875, round time 9.5s,
 			// goldfish speed 3.5. Velocity caps at 2.5 from round 8, scale floors at 0.125 from
@@ -497,7 +495,7 @@ namespace JalvoTra.Core
 				if (_GoldfishTimer >= _GoldfishTime)
 				{
 					ResetGoldfish();
-					_GoldfishTime = RandomHelper.NextFloat(2f, MaxGoldfishTime);
+					_GoldfishTime = RandomHelper.NextFloat(MinGoldfishTime, MaxGoldfishTime);
 					_GoldfishTimer = 0f;
 				}
 			}
