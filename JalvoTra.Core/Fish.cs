@@ -861,8 +861,7 @@ namespace JalvoTra.Core
             Vector2 position = new Vector2(-(collisionRect.Width - 1),
                 RandomHelper.NextFloat(0, PELRIVIKGlobal.Resolution.Y));
             // A roughly even random choice spawns the fish just past the left or the right edge.
-            // It only borrows the constant 100 as the range.
-            if (RandomHelper.NextInt(HealthUnitsPerSecond) > 50)
+            if (RandomHelper.NextInt(100) > 50)
             {
                 position.X = PELRIVIKGlobal.Resolution.X + (collisionRect.Width - 1);
             }

@@ -124,7 +124,7 @@ namespace JalvoTra.Core
             int laneCount = LevelData.Instance.NumberActiveLanes;
             // The first lane has about an even chance of either direction. Each following lane
             // reverses it.
-            int dir = RandomHelper.NextInt(0, 100) >= MaxFish ? -1 : 1;
+            int dir = RandomHelper.NextInt(0, 100) >= 50 ? -1 : 1;
             float yPos = LaneStart;
             for (int i = 0; i < _Lanes.Length; i++)
             {

@@ -234,8 +234,7 @@ namespace JalvoTra.Core
 			string sound = string.Empty;
 			if (hit && fish.Definition.Weight > 1)
 			{
-				// MaxFish (50) is used here as a 50% threshold.
-				if (RandomHelper.NextInt(100) >= MaxFish)
+				if (RandomHelper.NextInt(100) >= 50)
 				{
 					sound = "FishHit1";
 				}

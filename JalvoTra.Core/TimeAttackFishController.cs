@@ -36,8 +36,7 @@ namespace JalvoTra.Core
         private const float BoomerTime = 3.0f;
         
         /// <summary>
-        /// These bounds set the random delay in seconds between releasing stopped fish; MinFishGap
-        /// is also used as the special-fish share of a wave.
+        /// These bounds set the random delay in seconds between releasing stopped fish.
         /// </summary>
         private const float MinFishGap = 0.25f;
         private const float MaxFishGap = 0.5f;
@@ -379,7 +378,7 @@ namespace JalvoTra.Core
             int specialCount = 0;
             if (_WaveNumber > 9)
             {
-                specialCount = (int)(_RequiredFishCount * MinFishGap);
+                specialCount = (int)(_RequiredFishCount * 0.25f);
             }
 
             // Specials are taken first; any free-fish shortage just leaves that slot unfilled,
@@ -445,9 +444,9 @@ namespace JalvoTra.Core
 
             //Modify velocity if special
             float highFreeVelocity = _VelocityMultiplier;
-            // Special fish are capped at a speed of 8 (the MaxSpecialFishInWave value) so they
+            // Special fish are capped at a speed of 8 so they
             // stay slower than standard fish in later waves.
-            if (fish.Definition.IsSpecial) highFreeVelocity = Math.Min(MaxSpecialFishInWave, highFreeVelocity);
+            if (fish.Definition.IsSpecial) highFreeVelocity = Math.Min(8f, highFreeVelocity);
 
             fish.SetTarget(endPosition, highFreeVelocity, false, 10000.0f);
 
