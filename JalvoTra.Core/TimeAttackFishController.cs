@@ -145,31 +145,31 @@ namespace JalvoTra.Core
             _Fishes = new Fish[MaxFishInWave + MaxSpecialFishInWave];
 
             // fish
-            int fishA;
-            for (fishA = 0; fishA < MaxFishInWave; fishA++)
+            int standardIndex;
+            for (standardIndex = 0; standardIndex < MaxFishInWave; standardIndex++)
             {
                 // Cycles through the standard fish types when there are fewer types than pool
                 // slots, e.g. 5 types give indices 0..4, 0..4, ...
-                int wrappedIndex = WrapIndex(fishA, GameData.Instance.StandardFishIDS.Count);
-                int fishID = GetRandomNullIndex();
-                _Fishes[fishID] = CreateFish(GameData.Instance.StandardFishIDS[wrappedIndex], PhysicsIDS.Fish, 0.0f, true);
-                _Fishes[fishID].ImplementedStates = FishBehaviour.None;
-                _Fishes[fishID].NoTargetReset = true;
-                _Fishes[fishID].Disable();
+                int wrappedIndex = WrapIndex(standardIndex, GameData.Instance.StandardFishIDS.Count);
+                int slot = GetRandomNullIndex();
+                _Fishes[slot] = CreateFish(GameData.Instance.StandardFishIDS[wrappedIndex], PhysicsIDS.Fish, 0.0f, true);
+                _Fishes[slot].ImplementedStates = FishBehaviour.None;
+                _Fishes[slot].NoTargetReset = true;
+                _Fishes[slot].Disable();
             }
 
             bool useBlueBoss = false;
 
-            for (int fishB = 0; fishB < MaxSpecialFishInWave; fishB++)
+            for (int specialIndex = 0; specialIndex < MaxSpecialFishInWave; specialIndex++)
             {
                 // Special fish alternate GreenBoss, BlueBoss, starting with GreenBoss, giving 4 of
                 // each for 8 slots.
                 string fID = (useBlueBoss) ? "BlueBoss" : "GreenBoss";
-                int fishIndex2 = GetRandomNullIndex();
-                _Fishes[fishIndex2] = CreateFish(fID, PhysicsIDS.Fish, 0.0f, true);
-                _Fishes[fishIndex2].ImplementedStates = FishBehaviour.None;
-                _Fishes[fishIndex2].NoTargetReset = true;
-                _Fishes[fishIndex2].Disable();
+                int slot = GetRandomNullIndex();
+                _Fishes[slot] = CreateFish(fID, PhysicsIDS.Fish, 0.0f, true);
+                _Fishes[slot].ImplementedStates = FishBehaviour.None;
+                _Fishes[slot].NoTargetReset = true;
+                _Fishes[slot].Disable();
 
                 useBlueBoss = !useBlueBoss;
             }
@@ -192,14 +192,14 @@ namespace JalvoTra.Core
 
             if (nullAmount > 0)
             {
-                int random = RandomHelper.NextInt(nullAmount) + 1;
+                int pick = RandomHelper.NextInt(nullAmount) + 1;
                 int count = 0;
                 for (int i = 0; i < _Fishes.Length; i++)
                 {
                     if (_Fishes[i] == null)
                     {
                         count++;
-                        if (count == random)
+                        if (count == pick)
                         {
                             return i;
                         }
@@ -245,14 +245,14 @@ namespace JalvoTra.Core
 
             if (disabled > 0)
             {
-                int random = RandomHelper.NextInt(disabled) + 1;
+                int pick = RandomHelper.NextInt(disabled) + 1;
                 int count = 0;
                 for (int i = 0; i < _Fishes.Length; i++)
                 {
                     if (!_Fishes[i].PELRIVIKFish.Enabled && _Fishes[i].Definition.IsSpecial == special)
                     {
                         count++;
-                        if (count == random)
+                        if (count == pick)
                         {
                             return i;
                         }
@@ -273,17 +273,17 @@ namespace JalvoTra.Core
             _Boomer.ChangeBehaviour(FishBehaviour.Idle);
 
             float heightHalf = _Boomer.PELRIVIKFish.BoundingShape.Bounds.Height + _Boomer.PELRIVIKFish.BoundingShape.Bounds.Y;
-            float random = RandomHelper.NextFloat(heightHalf, PELRIVIKGlobal.Resolution.Y - heightHalf);
+            float yPos = RandomHelper.NextFloat(heightHalf, PELRIVIKGlobal.Resolution.Y - heightHalf);
 
             Vector2 position = Vector2.Zero;
             int startPos = RandomHelper.NextInt(0, 100);
             if (startPos >= 50)
             {
-                position = new Vector2(-_Boomer.PELRIVIKFish.BoundingShape.Bounds.Width, random);
+                position = new Vector2(-_Boomer.PELRIVIKFish.BoundingShape.Bounds.Width, yPos);
             }
             else
             {
-                position = new Vector2(PELRIVIKGlobal.Resolution.X + _Boomer.PELRIVIKFish.BoundingShape.Bounds.Width, random);
+                position = new Vector2(PELRIVIKGlobal.Resolution.X + _Boomer.PELRIVIKFish.BoundingShape.Bounds.Width, yPos);
             }
 
             _Boomer.PELRIVIKFish.Transform2D.Position = position;
@@ -425,30 +425,30 @@ namespace JalvoTra.Core
 
             //find height point for start and end positions
             float heightHalf = fish.PELRIVIKFish.BoundingShape.Bounds.Height + fish.PELRIVIKFish.BoundingShape.Bounds.Y;
-            float random = RandomHelper.NextFloat(heightHalf, PELRIVIKGlobal.Resolution.Y - heightHalf);
+            float yPos = RandomHelper.NextFloat(heightHalf, PELRIVIKGlobal.Resolution.Y - heightHalf);
 
             int startPos = RandomHelper.NextInt(0, 100);
             if (startPos >= 50)
             {
-                startPosition = new Vector2(-fish.PELRIVIKFish.BoundingShape.Bounds.Width, random);
-                endPosition = new Vector2(PELRIVIKGlobal.Resolution.X + (fish.PELRIVIKFish.BoundingShape.Bounds.Width * 1.3f), random);
+                startPosition = new Vector2(-fish.PELRIVIKFish.BoundingShape.Bounds.Width, yPos);
+                endPosition = new Vector2(PELRIVIKGlobal.Resolution.X + (fish.PELRIVIKFish.BoundingShape.Bounds.Width * 1.3f), yPos);
             }
             else
             {
-                startPosition = new Vector2(PELRIVIKGlobal.Resolution.X + fish.PELRIVIKFish.BoundingShape.Bounds.Width, random);
-                endPosition = new Vector2(-(fish.PELRIVIKFish.BoundingShape.Bounds.Width * 1.3f), random);
+                startPosition = new Vector2(PELRIVIKGlobal.Resolution.X + fish.PELRIVIKFish.BoundingShape.Bounds.Width, yPos);
+                endPosition = new Vector2(-(fish.PELRIVIKFish.BoundingShape.Bounds.Width * 1.3f), yPos);
             }
 
             //Set the start position
             fish.PELRIVIKFish.Transform2D.Position = startPosition;
 
             //Modify velocity if special
-            float highFreeVelocity = _VelocityMultiplier;
+            float velocityMultiplier = _VelocityMultiplier;
             // Special fish are capped at a speed of 8 so they
             // stay slower than standard fish in later waves.
-            if (fish.Definition.IsSpecial) highFreeVelocity = Math.Min(8f, highFreeVelocity);
+            if (fish.Definition.IsSpecial) velocityMultiplier = Math.Min(8f, velocityMultiplier);
 
-            fish.SetTarget(endPosition, highFreeVelocity, false, 10000.0f);
+            fish.SetTarget(endPosition, velocityMultiplier, false, 10000.0f);
 
             // The fish is enabled but stopped and inactive; Update releases it later when the gap
             // timer fires.
@@ -629,10 +629,10 @@ namespace JalvoTra.Core
 
                         if (_Fishes[i].Target.HasValue && _Fishes[i].TargetHealth > 0.0f)
                         {
-                            Rectangle position = _Fishes[i].PELRIVIKFish.BoundingShape.PositionBounds;
+                            Rectangle bounds = _Fishes[i].PELRIVIKFish.BoundingShape.PositionBounds;
                             // A fish counts as escaped only once it is fully off the side it was
                             // heading toward; it then adds 5% pollution and counts as missed.
-                            if ((position.Right < 0 && _Fishes[i].Target.Value.X < 0) || (_Fishes[i].PELRIVIKFish.BoundingShape.PositionBounds.Left > PELRIVIKGlobal.Resolution.X
+                            if ((bounds.Right < 0 && _Fishes[i].Target.Value.X < 0) || (_Fishes[i].PELRIVIKFish.BoundingShape.PositionBounds.Left > PELRIVIKGlobal.Resolution.X
                                     && _Fishes[i].Target.Value.X > 0))
                             {
                                 _GameScene.ChangePollutionLevel(0.05f, 1.0f);
