@@ -126,15 +126,15 @@ namespace JalvoTra.Core
 		/// </summary>
 		int GetOwnedCount()
 		{
-		    int totalActive = 0;
+		    int totalOwned = 0;
 
 			for (int i = 0; i < _Fishes.Length; ++i)
 			{
 				if (_Fishes[i] != null && SaveData.Instance.FishTankFish[_Fishes[i].ID].Owned)
-					totalActive++;
+					totalOwned++;
 			}
 
-		    return totalActive;
+		    return totalOwned;
 		}
 
         Fish GetNextAvailableFish()
@@ -192,11 +192,11 @@ namespace JalvoTra.Core
             if (!fish.Active && !boundsCheckOnly)
                 return;
 
-            bool deactive = false;
+            bool mayDeactivate = false;
 			// Fish swap out only when the screen is full and the owned count is at least the
 			// active count. Otherwise they wrap to the other side.
 			if (_ActiveFishCount >= MaxFishOnScreen && _OwnedFishCount >= _ActiveFishCount)
-                deactive = true;
+                mayDeactivate = true;
 
             PELRIVIKObject fishObject = fish.PELRIVIKFish;
             Transform2D fishTransform = fishObject.Transform2D; Vector2 fishPos = fishTransform.Position;
@@ -206,7 +206,7 @@ namespace JalvoTra.Core
             if (boundsPos.Right < 0 && fishObject.PhysicsObject2D.Velocity.X <= 0f)
             {
                 // There is about a 49% chance of swapping: NextInt(100) must be above 50.
-                if (!boundsCheckOnly && deactive && RandomHelper.NextInt(100) > 50)
+                if (!boundsCheckOnly && mayDeactivate && RandomHelper.NextInt(100) > 50)
                     DeactivateFish(fish);
                 else
                 {
@@ -225,7 +225,7 @@ namespace JalvoTra.Core
             //Right of screen
             if (boundsPos.Left > PELRIVIKGlobal.Resolution.X && fishObject.PhysicsObject2D.Velocity.X >= 0f)
             {
-                if (!boundsCheckOnly && deactive && RandomHelper.NextInt(100) > 50)
+                if (!boundsCheckOnly && mayDeactivate && RandomHelper.NextInt(100) > 50)
                     DeactivateFish(fish);
                 else
                 {
