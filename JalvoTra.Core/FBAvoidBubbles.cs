@@ -65,8 +65,8 @@ namespace JalvoTra.Core
             // building up every frame.
             if (this._Fish.PELRIVIKFish.PhysicsObject2D.VelocityLengthSquared <= (this._Fish.Definition.MinVelocityImpulse * 2f))
             {
-                Vector2 threatPos = this._AvoidBubble.PELRIVIKBubble.Transform2D.Position - this._Fish.PELRIVIKFish.Transform2D.Position;
-                float lenSqr = threatPos.LengthSquared();
+                Vector2 threatOffset = this._AvoidBubble.PELRIVIKBubble.Transform2D.Position - this._Fish.PELRIVIKFish.Transform2D.Position;
+                float lenSqr = threatOffset.LengthSquared();
                 // Global.ThreatBubbleDistance is compared with a squared length, so it holds a
                 // squared distance.
                 if (lenSqr > Global.ThreatBubbleDistance)
@@ -75,8 +75,8 @@ namespace JalvoTra.Core
                     return;
                 }
 
-                float turnPower = PELRIVIKMathHelper.TurnToFace(this._AvoidBubble.PELRIVIKBubble.Transform2D.Position, this._Fish.PELRIVIKFish.Transform2D.Position, this._Fish.PELRIVIKFish.Transform2D.Rotation, 1f);
-                Vector2 dir = new Vector2((float)Math.Cos(turnPower), (float)Math.Sin(turnPower));
+                float fleeAngle = PELRIVIKMathHelper.TurnToFace(this._AvoidBubble.PELRIVIKBubble.Transform2D.Position, this._Fish.PELRIVIKFish.Transform2D.Position, this._Fish.PELRIVIKFish.Transform2D.Rotation, 1f);
+                Vector2 dir = new Vector2((float)Math.Cos(fleeAngle), (float)Math.Sin(fleeAngle));
                 Vector2 vel = dir * this._Fish.Definition.VelocityImpulse;
                 this._Fish.PELRIVIKFish.PhysicsObject2D.ApplyImpulse(vel);
             }
