@@ -107,8 +107,8 @@ namespace JalvoTra.Core
             }
 
             // The first pass counts the matches, so the draw picks uniformly among them. With no
-            // matches, num is 0 and the second pass returns null.
-            int num = RandomHelper.NextInt(0, count);
+            // matches, pick is 0 and the second pass returns null.
+            int pick = RandomHelper.NextInt(0, count);
             int counter = 0;
             for (int i = 0; i < _Fishes.Length; i++)
             {
@@ -116,7 +116,7 @@ namespace JalvoTra.Core
                 {
                     if (_Fishes[i].ID == id || (string.IsNullOrEmpty(id) && _Fishes[i].Definition.IsSpecial == special))
                     {
-                        if (counter == num)
+                        if (counter == pick)
                         {
                             return _Fishes[i];
                         }
@@ -174,8 +174,8 @@ namespace JalvoTra.Core
 
             for (int i = 0; i < total; i++)
             {
-                int num = RandomHelper.NextInt(0, GameData.Instance.StandardFishIDS.Count);
-                CreateFish(GameData.Instance.StandardFishIDS[num], true);
+                int idIndex = RandomHelper.NextInt(0, GameData.Instance.StandardFishIDS.Count);
+                CreateFish(GameData.Instance.StandardFishIDS[idIndex], true);
             }
 
             // Special Fish - Standard

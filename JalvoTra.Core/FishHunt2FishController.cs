@@ -189,7 +189,7 @@ namespace JalvoTra.Core
 		private int GetNextFishIndex(bool special)
 		{
 			int count = 0;
-			int tempI = 0;
+			int pick = 0;
 
 			for (int i = 0; i < _Fishes.Length; i++)
 			{
@@ -201,14 +201,14 @@ namespace JalvoTra.Core
 
 			if (count > 0)
 			{
-				tempI = RandomHelper.NextInt(count) + 1;
+				pick = RandomHelper.NextInt(count) + 1;
 				count = 0;
 				for (int i = 0; i < _Fishes.Length; i++)
 				{
 					if (!_Fishes[i].PELRIVIKFish.Enabled && _Fishes[i].Definition.IsSpecial == special)
 					{
 						count++;
-						if (count == tempI)
+						if (count == pick)
 						{
 							return i;
 						}
@@ -373,13 +373,13 @@ namespace JalvoTra.Core
 			}
 			if (!hit)
 			{
-				int times = RandomHelper.NextInt(300);
+				int roll = RandomHelper.NextInt(300);
 
-				if (times < 100)
+				if (roll < 100)
 				{
 					soundID = "FishDie1";
 				}
-				else if (times < 200)
+				else if (roll < 200)
 				{
 					soundID = "FishDie2";
 				}

@@ -82,7 +82,7 @@ namespace JalvoTra.Core
             {
                 // Cycles through the standard fish IDs, so with 3 IDs slots 6, 7 and 8 get IDs 0,
                 // 1 and 2. Boomer slots also compute this index but do not use it.
-                int indexh = this.WrapIndex(i, GameData.Instance.StandardFishIDS.Count);
+                int idIndex = this.WrapIndex(i, GameData.Instance.StandardFishIDS.Count);
                 // The first six slots are always Boomers. The other 44 are standard fish, and the
                 // pool is never resized after this.
                 if (i < MaxBoomers)
@@ -94,7 +94,7 @@ namespace JalvoTra.Core
                 }
                 else
                 {
-                    _Fishes[i] = CreateFish(GameData.Instance.StandardFishIDS[indexh], PhysicsIDS.Fish, 0, true);
+                    _Fishes[i] = CreateFish(GameData.Instance.StandardFishIDS[idIndex], PhysicsIDS.Fish, 0, true);
                     _Fishes[i].ImplementedStates = FishBehaviour.None;
                 }
                 // Every fish starts disabled. Being disabled is what marks a slot as free in

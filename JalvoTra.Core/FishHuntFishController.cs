@@ -180,7 +180,7 @@ namespace JalvoTra.Core
             {
                 // Cycles through the standard fish IDs so that more pool slots than IDs still get
                 // a valid one; with 3 IDs, slots 6 to 11 map to 0,1,2,0,1,2.
-                int fishCountLimited = WrapIndex(index, GameData.Instance.StandardFishIDS.Count);
+                int idIndex = WrapIndex(index, GameData.Instance.StandardFishIDS.Count);
                 if (index < MaxBoomers)
                 {
                     this._Fishes[index] = this.CreateFish("Boomer", PhysicsIDS.Fish, 0f, true); //0 to 5, Boomers.
@@ -192,7 +192,7 @@ namespace JalvoTra.Core
                 }
                 else
                 {
-                    this._Fishes[index] = this.CreateFish(GameData.Instance.StandardFishIDS[fishCountLimited], PhysicsIDS.Fish, 0f, true); //6 to 11, Standard Fish.
+                    this._Fishes[index] = this.CreateFish(GameData.Instance.StandardFishIDS[idIndex], PhysicsIDS.Fish, 0f, true); //6 to 11, Standard Fish.
                     this._Fishes[index].ImplementedStates = FishBehaviour.None;
                 }
                 this._Fishes[index].Disable();
@@ -242,9 +242,9 @@ namespace JalvoTra.Core
         private int GetNextFishIndex(bool special)
         {
             int specialMatches = 0;
-            for (int fishCount = 0; fishCount < this._Fishes.Length; fishCount++)
+            for (int index = 0; index < this._Fishes.Length; index++)
             {
-                if (!this._Fishes[fishCount].PELRIVIKFish.Enabled && this._Fishes[fishCount].Definition.IsSpecial == special)
+                if (!this._Fishes[index].PELRIVIKFish.Enabled && this._Fishes[index].Definition.IsSpecial == special)
                 {
                     specialMatches++;
                 }
@@ -255,14 +255,14 @@ namespace JalvoTra.Core
                 // match found in array order.
                 int lucky = RandomHelper.NextInt(specialMatches) + 1;
                 int matchCount = 0;
-                for (int fishCount = 0; fishCount < this._Fishes.Length; fishCount++)
+                for (int index = 0; index < this._Fishes.Length; index++)
                 {
-                    if (!this._Fishes[fishCount].PELRIVIKFish.Enabled && this._Fishes[fishCount].Definition.IsSpecial == special)
+                    if (!this._Fishes[index].PELRIVIKFish.Enabled && this._Fishes[index].Definition.IsSpecial == special)
                     {
                         matchCount++;
                         if (matchCount == lucky)
                         {
-                            return fishCount;
+                            return index;
                         }
                     }
                 }

@@ -69,9 +69,9 @@ namespace JalvoTra.Core
             int currentActiveFish = 0;
             int currentFish = 0;
             int currentOnOffFish = LevelData.Instance.MaxOnOffFish;
-            int currentUponDownFish = LevelData.Instance.MaxUpDownFish;
+            int currentUpDownFish = LevelData.Instance.MaxUpDownFish;
             // If the level allows no special fish at all, every slot becomes regular.
-            bool fishToSet = (currentOnOffFish > 0 || currentUponDownFish > 0);
+            bool fishToSet = (currentOnOffFish > 0 || currentUpDownFish > 0);
 
             _SegmentWidth = _FishSize.X * 2;
 
@@ -123,7 +123,7 @@ namespace JalvoTra.Core
                                 }
                                 if (_LaneType == 2)
                                 {
-                                    if (currentUponDownFish > 0)
+                                    if (currentUpDownFish > 0)
                                         segmentType = 2;
                                 }
 
@@ -134,7 +134,7 @@ namespace JalvoTra.Core
                                 }
                                 else if (segmentType == 2)
                                 {
-                                    currentUponDownFish--;
+                                    currentUpDownFish--;
                                 }
                                 _Segments[i] = segmentType;
                                 currentActiveFish++;
