@@ -47,8 +47,7 @@ namespace JalvoTra.Core {
 				_Food[availFoodIndex].Transform2D.Scale = Vector2.One;
 				_Food[availFoodIndex].Transform2D.Position = position;
 
-				// Upper bound 4 matches the four entries in FoodNames.
-				int n = RandomHelper.NextInt(0, 4);
+				int n = RandomHelper.NextInt(0, FoodNames.Length);
 				string foodName = FoodNames[n];
 				_Food[availFoodIndex].Sprite2D.SetTextureRegion(foodName);
 				// The target is 1.5 screen heights, so food passes the bottom edge where Update
