@@ -69,8 +69,8 @@ namespace JalvoTra.Core
         /// </summary>
         private void SetIdleDirectionImpulse(bool overDir, float dir)
         {
-            float varianceRight = RandomHelper.NextInt(9) + 1;
-            float varianceAngle = varianceRight * 5;
+            float varianceRoll = RandomHelper.NextInt(9) + 1;
+            float varianceAngle = varianceRoll * 5;
             float angle = _Fish.PELRIVIKFish.Transform2D.RotationDegrees;
 
             if (RandomHelper.NextInt(0, 100) > 50)
