@@ -69,8 +69,8 @@ namespace JalvoTra.Core
         /// </summary>
         private void SetIdleDirectionImpulse(bool overDir, float dir)
         {
-            float varianceRight = RandomHelper.NextInt(9) + 1;
-            float varianceAngle = varianceRight * 5;
+            float varianceRoll = RandomHelper.NextInt(9) + 1;
+            float varianceAngle = varianceRoll * 5;
             float angle = _Fish.PELRIVIKFish.Transform2D.RotationDegrees;
 
             if (RandomHelper.NextInt(0, 100) > 50)
@@ -158,7 +158,7 @@ namespace JalvoTra.Core
                 && _Fish.UnitHealth == 1)
             {
                 Vector2 target = new Vector2(-_Fish.PELRIVIKFish.BoundingShape.Bounds.Width, RandomHelper.NextFloat(PELRIVIKGlobal.Resolution.Y * 0.3f, PELRIVIKGlobal.Resolution.Y - PELRIVIKGlobal.Resolution.Y * 0.3f));
-                _Fish.SetTarget(target, 2, false, (float)625);
+                _Fish.SetTarget(target, 2, false, 625);
                 _TargetTimer = 10;
             }
             if ((_Fish.ImplementedStates & FishBehaviour.Boom) == FishBehaviour.Boom)

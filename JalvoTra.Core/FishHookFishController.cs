@@ -62,8 +62,8 @@ namespace JalvoTra.Core
             int count = LevelData.Instance.NumberWasteCanBubbles;
             // Sway amplitude is half the spacing per can. On a width of 800 with 3 cans, this
             // gives an amplitude of 133 and positions 200 apart, using integer division.
-            float ampl = (float)(PELRIVIKGlobal.Resolution.X / count / 2);
-            float xDelta = (float)(PELRIVIKGlobal.Resolution.X / (count + 1));
+            float ampl = PELRIVIKGlobal.Resolution.X / count / 2;
+            float xDelta = PELRIVIKGlobal.Resolution.X / (count + 1);
             float rotStart = 0f;
             // This centres the cans vertically between the lane start and the end of the safe
             // zone.
@@ -124,7 +124,7 @@ namespace JalvoTra.Core
             int laneCount = LevelData.Instance.NumberActiveLanes;
             // The first lane has about an even chance of either direction. Each following lane
             // reverses it.
-            int dir = RandomHelper.NextInt(0, 100) >= MaxFish ? -1 : 1;
+            int dir = RandomHelper.NextInt(0, 100) >= 50 ? -1 : 1;
             float yPos = LaneStart;
             for (int i = 0; i < _Lanes.Length; i++)
             {

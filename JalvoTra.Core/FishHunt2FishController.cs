@@ -58,9 +58,7 @@ namespace JalvoTra.Core
 			_FishLayer = fishLayer;
 			_FishLeftInRound = fishPerRound;
 
-			// The lower bound is a literal 2 rather than MinGoldfishTime; both are 2 today, so
-			// changing the constant alone will not change this draw.
-			_GoldfishTime = RandomHelper.NextFloat(2f, MaxGoldfishTime);
+			_GoldfishTime = RandomHelper.NextFloat(MinGoldfishTime, MaxGoldfishTime);
 
 			// Round scaling: round 1 gives velocity 1.2, max 1 fish, scale 0.875, round time 9.5s,
 			// goldfish speed 3.5. Velocity caps at 2.5 from round 8, scale floors at 0.125 from
@@ -191,7 +189,7 @@ namespace JalvoTra.Core
 		private int GetNextFishIndex(bool special)
 		{
 			int count = 0;
-			int tempI = 0;
+			int pick = 0;
 
 			for (int i = 0; i < _Fishes.Length; i++)
 			{
@@ -203,14 +201,14 @@ namespace JalvoTra.Core
 
 			if (count > 0)
 			{
-				tempI = RandomHelper.NextInt(count) + 1;
+				pick = RandomHelper.NextInt(count) + 1;
 				count = 0;
 				for (int i = 0; i < _Fishes.Length; i++)
 				{
 					if (!_Fishes[i].PELRIVIKFish.Enabled && _Fishes[i].Definition.IsSpecial == special)
 					{
 						count++;
-						if (count == tempI)
+						if (count == pick)
 						{
 							return i;
 						}
@@ -375,13 +373,13 @@ namespace JalvoTra.Core
 			}
 			if (!hit)
 			{
-				int times = RandomHelper.NextInt(300);
+				int roll = RandomHelper.NextInt(300);
 
-				if (times < 100)
+				if (roll < 100)
 				{
 					soundID = "FishDie1";
 				}
-				else if (times < 200)
+				else if (roll < 200)
 				{
 					soundID = "FishDie2";
 				}
@@ -497,7 +495,7 @@ namespace JalvoTra.Core
 				if (_GoldfishTimer >= _GoldfishTime)
 				{
 					ResetGoldfish();
-					_GoldfishTime = RandomHelper.NextFloat(2f, MaxGoldfishTime);
+					_GoldfishTime = RandomHelper.NextFloat(MinGoldfishTime, MaxGoldfishTime);
 					_GoldfishTimer = 0f;
 				}
 			}
