@@ -98,7 +98,7 @@ namespace JalvoTra.Core
 
             // The height of the Resume icon sets the row spacing. The top row sits one icon height
             // above screen centre and the bottom row one height below it.
-            float menuLineHeight = (int)iconRes.Regions["Resume"].Region.Height;
+            float menuLineHeight = iconRes.Regions["Resume"].Region.Height;
 
             float menuSpacingAbove = PELRIVIKGlobal.Resolution.Y / 2 - menuLineHeight;
             float menuSpacingBelow = PELRIVIKGlobal.Resolution.Y / 2 + menuLineHeight;
@@ -122,12 +122,12 @@ namespace JalvoTra.Core
 
             Vector2 textScale = new Vector2(0.8f, 0.8f);
 
-            float wobbleClock = 1.5f;
+            float textBoundaryScale = 1.5f;
 
             #endregion
 
             // Create a single batch layer.
-            SceneLayer single2DleUIBatchLayer = SceneLayerFactory.Create2DUIBatchLayer(this, new Rectangle(0, 0, PELRIVIKGlobal.Resolution.X, PELRIVIKGlobal.Resolution.Y));
+            SceneLayer uiLayer = SceneLayerFactory.Create2DUIBatchLayer(this, new Rectangle(0, 0, PELRIVIKGlobal.Resolution.X, PELRIVIKGlobal.Resolution.Y));
 
             #region Create Main Screen Menu Items
 
@@ -142,7 +142,7 @@ namespace JalvoTra.Core
             int menuIndex = 0;
 
             // Resume
-            _Menus[menuIndex] = new MenuItem(single2DleUIBatchLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Resume, new Vector2(xSpacingAbove, menuSpacingAbove), textScale, Vector4.One, true, Strings.Menu_Resume, wobbleClock);
+            _Menus[menuIndex] = new MenuItem(uiLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Resume, new Vector2(xSpacingAbove, menuSpacingAbove), textScale, Vector4.One, true, Strings.Menu_Resume, textBoundaryScale);
             _Menus[menuIndex].SetTextScale(textScale);
             _Menus[menuIndex].PELRIVIKMenu.Transform2D.Scale = Vector2.One;
             _Menus[menuIndex].AlignTextBottom();
@@ -155,7 +155,7 @@ namespace JalvoTra.Core
             if (_IncludeRestart)
             {
                 // Restart level
-                _Menus[menuIndex] = new MenuItem(single2DleUIBatchLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Restart, new Vector2(xPos, menuSpacingAbove), textScale, Vector4.One, true, Strings.Menu_Restart, wobbleClock);
+                _Menus[menuIndex] = new MenuItem(uiLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Restart, new Vector2(xPos, menuSpacingAbove), textScale, Vector4.One, true, Strings.Menu_Restart, textBoundaryScale);
                 _Menus[menuIndex].SetTextScale(textScale);
                 _Menus[menuIndex].PELRIVIKMenu.Transform2D.Scale = Vector2.One;
                 _Menus[menuIndex].AlignTextBottom();
@@ -165,17 +165,17 @@ namespace JalvoTra.Core
             }
 
             // Exit
-            _Menus[menuIndex] = new MenuItem(single2DleUIBatchLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Exit, new Vector2(xPos, menuSpacingAbove), textScale, Vector4.One, true, Strings.Menu_Exit, wobbleClock);
+            _Menus[menuIndex] = new MenuItem(uiLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Exit, new Vector2(xPos, menuSpacingAbove), textScale, Vector4.One, true, Strings.Menu_Exit, textBoundaryScale);
             _Menus[menuIndex].SetTextScale(textScale);
             _Menus[menuIndex].PELRIVIKMenu.Transform2D.Scale = Vector2.One;
             _Menus[menuIndex].AlignTextBottom();
             menuIndex++;
 
             // Effects mute
-            _Menus[menuIndex] = new MenuItem(single2DleUIBatchLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.EffectsMute,
+            _Menus[menuIndex] = new MenuItem(uiLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.EffectsMute,
                                                                 new Vector2(xSpacingBelow, menuSpacingBelow),
                                                                 textScale,
-                                                                Vector4.One, true, Strings.Menu_Effects, SaveData.Instance.MuteEffects, wobbleClock);
+                                                                Vector4.One, true, Strings.Menu_Effects, SaveData.Instance.MuteEffects, textBoundaryScale);
 
             _Menus[menuIndex].SetTextScale(textScale);
             _Menus[menuIndex].PELRIVIKMenu.Transform2D.Scale = Vector2.One;
@@ -183,11 +183,11 @@ namespace JalvoTra.Core
             menuIndex++;
 
             // Music mute
-            _Menus[menuIndex] = new MenuItem(single2DleUIBatchLayer,
+            _Menus[menuIndex] = new MenuItem(uiLayer,
                                                                 Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.MusicMute,
                                                                 new Vector2(xSpacingBelow * 2, menuSpacingBelow),
                                                                 textScale,
-                                                                Vector4.One, true, Strings.Menu_Music, SaveData.Instance.MuteMusic, wobbleClock);
+                                                                Vector4.One, true, Strings.Menu_Music, SaveData.Instance.MuteMusic, textBoundaryScale);
 
             _Menus[menuIndex].SetTextScale(textScale);
             _Menus[menuIndex].PELRIVIKMenu.Transform2D.Scale = Vector2.One;
@@ -197,7 +197,7 @@ namespace JalvoTra.Core
             // Calibrate Phone
             if (_IncludeCalibrate)
             {
-                _Menus[menuIndex] = new MenuItem(single2DleUIBatchLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Calibrate, new Vector2(xSpacingBelow * 3, menuSpacingBelow), textScale, Vector4.One, true, Strings.Menu_Calibrate, wobbleClock);
+                _Menus[menuIndex] = new MenuItem(uiLayer, Fonts[(int)FontIDS.MenuFont], iconRes, MenuFunction.Calibrate, new Vector2(xSpacingBelow * 3, menuSpacingBelow), textScale, Vector4.One, true, Strings.Menu_Calibrate, textBoundaryScale);
                 _Menus[menuIndex].SetTextScale(textScale);
                 _Menus[menuIndex].PELRIVIKMenu.Transform2D.Scale = Vector2.One;
                 _Menus[menuIndex].AlignTextBottom();
@@ -206,7 +206,7 @@ namespace JalvoTra.Core
             #endregion           
 
             // The layer is only added once every menu item has been placed on it.
-            _SceneLayers.Add(single2DleUIBatchLayer);
+            _SceneLayers.Add(uiLayer);
         }
 
         public override void HandleInput(InputState input)
@@ -227,7 +227,7 @@ namespace JalvoTra.Core
                 // match.
                 for (int i = 0; i < _Menus.Length; i++)
                 {
-                    if (_Menus[i].PELRIVIKMenu.PositionOverlap((Vector2)tapPosition))
+                    if (_Menus[i].PELRIVIKMenu.PositionOverlap(tapPosition))
                     {
                         MessageBoxScene messageBox = null;
                        
