@@ -74,7 +74,7 @@ namespace JalvoTra.Core
 
 		private void ExecuteFunction()
 		{
-			SignedInGamer _CurrentGamer = null;
+			SignedInGamer currentGamer = null;
 
 			// Runs after the press animation, once _RunFunctionTimer has counted down. The IDs set
 			// in HandleInput are 0 and 1 for previous and next board, 2 and 3 for previous and
@@ -108,19 +108,19 @@ namespace JalvoTra.Core
 					SetPageDisplay();
 					// Paging needs the gamer in slot One. If nobody is signed in, the page number
 					// still changes but no request is made.
-					_CurrentGamer = Gamer.SignedInGamers[PlayerIndex.One];
-					if (_CurrentGamer != null)
-					{						_Reader.BeginPageUp(new AsyncCallback(LeaderboardPageUpCallback), _CurrentGamer);
+					currentGamer = Gamer.SignedInGamers[PlayerIndex.One];
+					if (currentGamer != null)
+					{						_Reader.BeginPageUp(new AsyncCallback(LeaderboardPageUpCallback), currentGamer);
 					}
 					break;
 
 				case 3:
 					_PageIndex++;
 					SetPageDisplay();
-					_CurrentGamer = Gamer.SignedInGamers[PlayerIndex.One];
-					if (_CurrentGamer != null)
+					currentGamer = Gamer.SignedInGamers[PlayerIndex.One];
+					if (currentGamer != null)
 					{
-                        _Reader.BeginPageDown(new AsyncCallback(LeaderboardPageDownCallback), _CurrentGamer);
+                        _Reader.BeginPageDown(new AsyncCallback(LeaderboardPageDownCallback), currentGamer);
 					}
 					break;
 
@@ -138,34 +138,34 @@ namespace JalvoTra.Core
 		private void ShowLeaderboard()
 		{
 			// Update the board graphic
-			string AnimKey = "Endurance";
-			string Text = Strings.Menu_Endurance;
+			string animKey = "Endurance";
+			string text = Strings.Menu_Endurance;
 			// Board 0 keeps the Endurance defaults set above. Boards 1 to 3 map to the FishHook,
 			// FishHunt and TimeAttack game types, in the same order Initialise uses.
 			switch (_BoardIndex)
 			{
 				case 1:
-					AnimKey = GameType.FishHook.ToString();
-					Text = Strings.Menu_FishHook;
+					animKey = GameType.FishHook.ToString();
+					text = Strings.Menu_FishHook;
 					break;
 				case 2:
-					AnimKey = GameType.FishHunt.ToString();
-					Text = Strings.Menu_FishHunt;
+					animKey = GameType.FishHunt.ToString();
+					text = Strings.Menu_FishHunt;
 					break;
 				case 3:
-					AnimKey = GameType.TimeAttack.ToString();
-					Text = Strings.Menu_TimeAttack;
+					animKey = GameType.TimeAttack.ToString();
+					text = Strings.Menu_TimeAttack;
 					break;
 			}
-			_Icon.Sprite2D.SetTextureRegion(AnimKey);
+			_Icon.Sprite2D.SetTextureRegion(animKey);
 			// LinkedObjects[0] is the "BoardText" sprite that SetupDisplay links to the icon.
-			_Icon.LinkedObjects[0].SpriteText.Text = Text;
+			_Icon.LinkedObjects[0].SpriteText.Text = text;
 			// A new read starts again at its first page.
 			_PageIndex = 0;
 			SetPageDisplay();
 
-			SignedInGamer _SignedInGamer = Gamer.SignedInGamers[PlayerIndex.One];
-			if (_SignedInGamer != null)
+			SignedInGamer signedInGamer = Gamer.SignedInGamers[PlayerIndex.One];
+			if (signedInGamer != null)
 			{
 				// The "Connecting" text stays visible until LeaderboardReadCallback hides it. When
 				// no gamer is signed in, nothing is read and the icon still switches.
@@ -177,16 +177,16 @@ namespace JalvoTra.Core
 
 				LeaderboardReader.BeginRead(
 					   boardId,
-					   _SignedInGamer,
+					   signedInGamer,
 					   LeaderboardPageSize,
 					   new AsyncCallback(LeaderboardReadCallback),
-					   _SignedInGamer);
+					   signedInGamer);
 			}
 		}
 
 		private void ShowCouldNotConnect()
 		{
-			bool _LeaderboardSceneActive = false;
+			bool leaderboardSceneActive = false;
 			// The message box is added only while a LeaderboardScene is still in the manager's
 			// scene list. A callback that finishes after the player has left the screen shows
 			// nothing.
@@ -194,15 +194,15 @@ namespace JalvoTra.Core
 			{
 				if (Manager.Scenes[i].GetType() == typeof(LeaderboardScene))
 				{
-					_LeaderboardSceneActive = true;
+					leaderboardSceneActive = true;
 					break;
 				}
 			}
-			if (_LeaderboardSceneActive)
+			if (leaderboardSceneActive)
 			{
 				// Message box ID 5 is the value EventManager_MessageBoxSceneEvent checks for.
 				// Dismissing this box sends the player back to the menu.
-				Manager.AddScene(new MessageBoxScene(Manager, "Res_MessageBoxSmall", 5, 3, "MenuFont", -1, Strings.XBI_CouldNotConnect, false, new string[] { Strings.Misc_OK })
+				Manager.AddScene(new MessageBoxScene(Manager, "Res_MessageBoxSmall", (int)MessageBoxIDS.CouldNotConnect, 3, "MenuFont", -1, Strings.XBI_CouldNotConnect, false, new string[] { Strings.Misc_OK })
 				{
 					ButtonScale = new Vector2(0.65f, 0.65f),
 
@@ -235,7 +235,7 @@ namespace JalvoTra.Core
 
 		private void CreateColumnHeaders()
 		{
-			Vector2 position = new Vector2(20, 130);
+			Vector2 position = new Vector2(PageLeft, PageTop);
 			float scale = 1.1f;
 			for (int i = 0; i < ColumnHeaders.Length; i++)
 			{
@@ -254,16 +254,16 @@ namespace JalvoTra.Core
 		/// </summary>
 		private void SetupDisplay()
 		{
-			ResourceManager _MenuValResources = _Content.Load<ResourceManager>("Res_Menu");
-			TextureResource iconTex = _MenuValResources.GetTextureResource("MenuIcons");
-			_BackMenu = new MenuItem(_Layer, Fonts[3], iconTex, 
+			ResourceManager menuResources = _Content.Load<ResourceManager>("Res_Menu");
+			TextureResource iconTex = menuResources.GetTextureResource("MenuIcons");
+			_BackMenu = new MenuItem(_Layer, Fonts[(int)FontIDS.MenuFont], iconTex, 
 									MenuFunction.Back, Vector2.Zero, new Vector2(0.8f, 0.8f), Vector4.One, true, Strings.Menu_Back);
 			_BackMenu.SetTextScale(new Vector2(0.8f, 0.8f));
 			_BackMenu.PELRIVIKMenu.Transform2D.Position = new Vector2(PELRIVIKGlobal.Resolution.X - 65, PELRIVIKGlobal.Resolution.Y - 40);
 
 			_Icon = PELRIVIKObjectFactory.Create2DSprite("BoardIcon", iconTex, "Endurance",new Vector2(155, 60), 0, new Vector2(0.55f, 0.55f));
 			Vector2 size = new Vector2(_Icon.BoundingShape.Bounds.Width, _Icon.BoundingShape.Bounds.Height);
-			PELRIVIKObject textObj = PELRIVIKObjectFactory.CreateLinkedTextSprite("BoardText", Fonts[3], new Vector2(size.X, 0), 0, new Vector2(0f, 0.5f), Vector2.One, Vector4.One, Strings.Menu_Endurance);
+			PELRIVIKObject textObj = PELRIVIKObjectFactory.CreateLinkedTextSprite("BoardText", Fonts[(int)FontIDS.MenuFont], new Vector2(size.X, 0), 0, new Vector2(0f, 0.5f), Vector2.One, Vector4.One, Strings.Menu_Endurance);
 			_Icon.AddLinkedObject(textObj);
 			_Layer.AddObject(_Icon);
 
@@ -279,10 +279,10 @@ namespace JalvoTra.Core
 			// Now the page text
 			float width = PELRIVIKGlobal.Resolution.X / 2;
 			float height = PELRIVIKGlobal.Resolution.Y - 40;
-			PELRIVIKObject pageText = PELRIVIKObjectFactory.CreateTextSprite("Page", Fonts[3], new Vector2(width, height), 0, new Vector2(0.5f, 0.5f), Vector2.One);
+			PELRIVIKObject pageText = PELRIVIKObjectFactory.CreateTextSprite("Page", Fonts[(int)FontIDS.MenuFont], new Vector2(width, height), 0, new Vector2(0.5f, 0.5f), Vector2.One);
 			// The page chevrons sit half the width of "Page 100" either side of the centred label,
 			// so labels up to three digits fit between them.
-			Vector2 pageSize = Fonts[3].MeasureString(Strings.Misc_Page + " 100");
+			Vector2 pageSize = Fonts[(int)FontIDS.MenuFont].MeasureString(Strings.Misc_Page + " 100");
 			_PageText = pageText.SpriteText;
 
 			_PagePrev = PELRIVIKObjectFactory.Create2DAnimatedSprite("PagePrev", iconTex, "RightChevrons", new Vector2(-pageSize.X + width, height), 0, Vector2.One);
@@ -329,8 +329,8 @@ namespace JalvoTra.Core
 			}
 
 			// The page callbacks pass no result: their reader already holds the new page.
-			SignedInGamer _CurrentGamer = result == null ? Gamer.SignedInGamers[PlayerIndex.One] : result.AsyncState as SignedInGamer;
-			if (_CurrentGamer != null)
+			SignedInGamer currentGamer = result == null ? Gamer.SignedInGamers[PlayerIndex.One] : result.AsyncState as SignedInGamer;
+			if (currentGamer != null)
 			{
 				try
 				{
@@ -401,8 +401,8 @@ namespace JalvoTra.Core
 
 		protected void LeaderboardPageUpCallback(IAsyncResult result)
 		{
-			SignedInGamer _CurrentGamer = result.AsyncState as SignedInGamer;
-			if (_CurrentGamer != null)
+			SignedInGamer currentGamer = result.AsyncState as SignedInGamer;
+			if (currentGamer != null)
 			{
                 try
                 {
@@ -418,8 +418,8 @@ namespace JalvoTra.Core
 
 		protected void LeaderboardPageDownCallback(IAsyncResult result)
 		{
-			SignedInGamer _CurrentGamer = result.AsyncState as SignedInGamer;
-			if (_CurrentGamer != null)
+			SignedInGamer currentGamer = result.AsyncState as SignedInGamer;
+			if (currentGamer != null)
 			{
 				try
 				{
@@ -437,7 +437,7 @@ namespace JalvoTra.Core
 
 		void EventManager_MessageBoxSceneEvent(object sender, MessageBoxSceneEventArgs e)
 		{
-			if (e.MessageBoxID == 5)
+			if (e.MessageBoxID == (int)MessageBoxIDS.CouldNotConnect)
 			{
 				MFLoadingScene.Load(Manager, true, "", "", false, 0.15f, new MenuScene(Manager));
 			}
@@ -554,25 +554,25 @@ namespace JalvoTra.Core
             SceneHelper.AddFont(this, FontIDS.SmallDisplayFont);
             SceneHelper.AddFont(this, FontIDS.MenuFont);
 
-            string LevelName = SaveData.Instance.CurrentSceneryName();
+            string sceneryName = SaveData.Instance.CurrentSceneryName();
 
 			// Load Game Objects and UI Resources
-			ResourceManager _GameObjRes = _Content.Load<ResourceManager>("Res_GameObjects_Night");
+			ResourceManager gameObjRes = _Content.Load<ResourceManager>("Res_GameObjects_Night");
 			_UIRes = _Content.Load<ResourceManager>("Res_MessageBoxSmall");
  			AudioManager.Instance.AddSoundResources(this, _UIRes);
 
 			//Load Background Objects
-			List<ObjectPositions> OPos = SceneryObjectData.Instance.LevelBGObjectPositions[LevelName];
+			List<ObjectPositions> bgPositions = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
 
 			// The background object positions are looked up under the plain scenery name. The
 			// resources are loaded from the "Night" variant of that name.
-			LevelName += "Night";
+			sceneryName += "Night";
 
-			ResourceManager _MenuBackgroundRes = _Content.Load<ResourceManager>("Scenery\\Res_" + LevelName);
+			ResourceManager menuBackgroundRes = _Content.Load<ResourceManager>("Scenery\\Res_" + sceneryName);
 
-			GameScenery _Scenery = new GameScenery(this, OPos, new ResourceManager[] { _MenuBackgroundRes, _GameObjRes });
-			AddSceneObject(_Scenery);
-			_Scenery.SetColours(0.5f, 0.5f, 0.5f);
+			GameScenery scenery = new GameScenery(this, bgPositions, new ResourceManager[] { menuBackgroundRes, gameObjRes });
+			AddSceneObject(scenery);
+			scenery.SetColours(0.5f, 0.5f, 0.5f);
 
 			// Leaderboard resources
 			_EntryFont = Fonts[(int)FontIDS.LeaderboardFont];
