@@ -207,7 +207,7 @@ namespace JalvoTra.Core
 			{
 				// The ID 5 passed here is the one EventManager_MessageBoxSceneEvent checks for to
 				// return to the menu.
-				MessageBoxScene scene = new MessageBoxScene(Manager, "Res_MessageBoxSmall", 5, 3, "MenuFont", -1, Strings.XBI_CouldNotConnect, false, Strings.Misc_OK);
+				MessageBoxScene scene = new MessageBoxScene(Manager, "Res_MessageBoxSmall", (int)MessageBoxIDS.CouldNotConnect, 3, "MenuFont", -1, Strings.XBI_CouldNotConnect, false, Strings.Misc_OK);
 				scene.ButtonScale = new Vector2(0.65f, 0.65f);
 				Manager.AddScene(scene);
 			}
@@ -365,7 +365,7 @@ namespace JalvoTra.Core
 		void EventManager_MessageBoxSceneEvent (object sender, MessageBoxSceneEventArgs e)
 		{
 			// Only the could-not-connect box (ID 5) sends the player back to the menu.
-			if(e.MessageBoxID == 5)
+			if(e.MessageBoxID == (int)MessageBoxIDS.CouldNotConnect)
 			{
 				MFLoadingScene.Load(Manager, true, "", "", false, 0.15f, new MenuScene(Manager));
 			}

@@ -42,15 +42,15 @@ namespace JalvoTra.Core
                 return;
             }
 
-            if ( e.MessageBoxID == 8 )
+            if ( e.MessageBoxID == (int)MessageBoxIDS.Calibrate1 )
             {
                 _Upright = _AccelX;
                 MessageBoxScene tryAgain = new MessageBoxScene( Manager, "Res_MessageBoxLarge",
-                    9, 3, "MenuFont", 0, Strings.Misc_Calibrate2, false, Strings.Option_UseDefaults, Strings.Option_Finish );
+                    (int)MessageBoxIDS.Calibrate2, 3, "MenuFont", 0, Strings.Misc_Calibrate2, false, Strings.Option_UseDefaults, Strings.Option_Finish );
                 tryAgain.ButtonScale = new Vector2( 0.75f );
                 Manager.AddScene( tryAgain );
             }
-            else if ( e.MessageBoxID == 9 )
+            else if ( e.MessageBoxID == (int)MessageBoxIDS.Calibrate2 )
             {
                 _Down = _AccelX;
                 // Midpoint of the two readings. Example: upright 0.2 and down 0.8 give 0.5.
@@ -124,7 +124,7 @@ namespace JalvoTra.Core
             base.LoadContent();
 
             MessageBoxScene setup = new MessageBoxScene( Manager, "Res_MessageBoxLarge",
-                8, 3, "MenuFont", 0, Strings.Misc_Calibrate1, false, Strings.Option_UseDefaults, Strings.Option_Next );
+                (int)MessageBoxIDS.Calibrate1, 3, "MenuFont", 0, Strings.Misc_Calibrate1, false, Strings.Option_UseDefaults, Strings.Option_Next );
             setup.ButtonScale = new Vector2( 0.75f );
             Manager.AddScene( setup );
         }

@@ -221,7 +221,7 @@ namespace JalvoTra.Core
                 // ID 1 ties this dialog to the continue and new game branch in
                 // EventManager_MessageBoxSceneEvent. Option 0 is Continue and option 1 is New
                 // Game, in the order the labels are passed.
-                continueDialog = new MessageBoxScene(Manager, "Res_MessageBoxLarge", 1, 3, "MenuFont", 0, Strings.Menu_ContinueGame, false,
+                continueDialog = new MessageBoxScene(Manager, "Res_MessageBoxLarge", (int)MessageBoxIDS.ContinueGame, 3, "MenuFont", 0, Strings.Menu_ContinueGame, false,
                     Strings.Option_Continue, Strings.Option_NewGame);
                 continueDialog.ButtonScale = new Vector2(0.8f, 0.8f);
                 Manager.AddScene(continueDialog);
@@ -254,7 +254,7 @@ namespace JalvoTra.Core
         {
             // Both answers lead to LoadGame. The only difference is whether the save is set up to
             // continue or reset.
-            if (e.MessageBoxID == 1)
+            if (e.MessageBoxID == (int)MessageBoxIDS.ContinueGame)
             {
                 if (e.OptionSelected == 0)
                 {
