@@ -129,10 +129,9 @@ namespace JalvoTra.Core {
                         annoyingFish, "Plate", "TextOffsetX"),
                         PELRIVIKObjectHelper.GetCustomAttribute(annoyingFish, 
                         "Plate", "TextOffsetY"));
-                    // The caption uses the third registered font with a slightly taller vertical
-                    // scale.
+                    // The caption uses the loading font with a slightly taller vertical scale.
                     PELRIVIKObject loadingText = PELRIVIKObjectFactory.CreateLinkedTextSprite("LoadingText",
-                        Fonts[2], textOffset, 0.0f, new Vector2(0.5f, 0.5f),
+                        Fonts[(int)FontIDS.LoadingFont], textOffset, 0.0f, new Vector2(0.5f, 0.5f),
                         new Vector2(1.0f, 1.4f), Vector4.One, _LoadingText);
                     fishPlate.AddLinkedObject(loadingText);
 

@@ -362,8 +362,7 @@ namespace JalvoTra.Core
 
             AudioManager.Instance.AddSoundResources(this, uiResource);
 
-            // Index 3 relies on the order fonts were added to this scene and the base scene.
-            SpriteFont spriteFont = Fonts[3];
+            SpriteFont spriteFont = Fonts[(int)FontIDS.MenuFont];
             Vector4 scaleUpColor = new Vector4(0.8f, 1, 0.8f, 1);
             _Menus[0] = new MenuItem(uiLayer, spriteFont, icons, MenuFunction.Endurance, Vector2.Zero, Vector2.One, Vector4.One, scaleUpColor, true, Strings.Menu_Endurance);
             _Menus[1] = new MenuItem(uiLayer, spriteFont, icons, MenuFunction.FishHook, Vector2.Zero, Vector2.One, Vector4.One, scaleUpColor, true, Strings.Menu_FishHook);
