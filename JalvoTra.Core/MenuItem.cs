@@ -289,11 +289,11 @@ namespace JalvoTra.Core
             float bottom = this._PELRIVIKMenu.BoundingShape.Bounds.Height + this._PELRIVIKMenu.BoundingShape.Bounds.Y;
 			// The first line sits 1.3 plate extents below the origin, and each next line is one
 			// extent times its scale further down.
-			float shadowOffset = bottom * 1.3f;
+			float textOffset = bottom * 1.3f;
             for (int actText = 0; actText < this._PELRIVIKText.Length; actText++)
             {
-                this._PELRIVIKText[actText].Transform2D.RelativeOffset = new Vector2(0f, shadowOffset);
-                shadowOffset += bottom * this._PELRIVIKText[actText].Transform2D.Scale.Y;
+                this._PELRIVIKText[actText].Transform2D.RelativeOffset = new Vector2(0f, textOffset);
+                textOffset += bottom * this._PELRIVIKText[actText].Transform2D.Scale.Y;
             }
         }
 

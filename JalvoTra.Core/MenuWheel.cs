@@ -147,8 +147,8 @@ namespace JalvoTra.Core
         {
             // Items are spread over half a turn. With 4 menus each sits 45 degrees apart, and the
             // selected one is at angle 0, centred at full scale.
-            float anglePerRad = MathHelper.Pi / this._MenuCount;
-            float startPoint = MathHelper.TwoPi + (anglePerRad * this._MenuOffsetX);
+            float anglePerMenu = MathHelper.Pi / this._MenuCount;
+            float startPoint = MathHelper.TwoPi + (anglePerMenu * this._MenuOffsetX);
             for (int menu = 0; menu < this._MenuCount; menu++)
             {
                 int actual = this.WrapIndex(this._SelectedIndex + menu);
@@ -157,7 +157,7 @@ namespace JalvoTra.Core
                 // Scale and alpha fall from 1 at the centre to 0.2 at the sides, following sin of
                 // the wheel angle.
                 float scaleInterp = 1.0f - Math.Abs((float)Math.Sin(startPoint));
-                startPoint = this.WrapWheel(startPoint + anglePerRad);
+                startPoint = this.WrapWheel(startPoint + anglePerMenu);
                 float scaleCalc = (MathHelper.Lerp(0.2f, 1f, scaleInterp));
                 Vector2 scale = new Vector2(scaleCalc, scaleCalc);
                 float alpha = scale.X;
