@@ -80,7 +80,7 @@ namespace JalvoTra.Core {
                 SceneHelper.AddFont(this, FontIDS.LoadingFont, -9);
 
                 ResourceManager res = _Content.Load<ResourceManager>("Res_Loading");
-                TextureResource annoyingFish = res.GetTextureResource("LoadingFish");
+                TextureResource loadingTexture = res.GetTextureResource("LoadingFish");
                 // The sound plays only when audio is named and the player allowed game music and
                 // has not muted it.
                 if (!string.IsNullOrEmpty(_LoadingAudio) && !PELRIVIKGlobal.NoMusicAllowed && !SaveData.Instance.MuteMusic) {
@@ -94,7 +94,7 @@ namespace JalvoTra.Core {
 
                     // add the plate
                     PELRIVIKObject fishPlate = PELRIVIKObjectFactory.Create2DLinkedSprite(_FishPlate, "FishPlate",
-                        annoyingFish, "Plate", Vector2.Zero, 
+                        loadingTexture, "Plate", Vector2.Zero, 
                         0.0f, Vector2.One, Vector4.One);
                     // The plate and fish extend the container's boundary so the auto-sized
                     // container covers them.
@@ -102,16 +102,16 @@ namespace JalvoTra.Core {
 
                     // add the fish
                     PELRIVIKObject fish = PELRIVIKObjectFactory.Create2DAnimatedSprite("LoadingFish",
-                        annoyingFish, "Fish", Vector2.Zero, 0.0f, Vector2.One);
+                        loadingTexture, "Fish", Vector2.Zero, 0.0f, Vector2.One);
                     fish.ExtendsBoundary = true;
-                    PELRIVIKObjectHelper.SetObjectRelativeOffset(fish, annoyingFish, "Fish");
+                    PELRIVIKObjectHelper.SetObjectRelativeOffset(fish, loadingTexture, "Fish");
 
                     fishPlate.AddLinkedObject(fish);
 
                     // fade the spin fish to 65% opacity
                     float alpha = 0.65f;
                     PELRIVIKObject fishSpin = PELRIVIKObjectFactory.Create2DLinkedSprite(fishPlate, "LoadingSpinFish",
-                        annoyingFish, "SpinFish", Vector2.Zero, 0.0f, Vector2.One, 
+                        loadingTexture, "SpinFish", Vector2.Zero, 0.0f, Vector2.One, 
                         new Vector4(alpha, alpha, alpha, alpha));
                     TransformController2D tc2d = new TransformController2D(fishSpin);
                     // Each spin fish turns a full 360 degrees per second and wraps so the spin
@@ -119,15 +119,15 @@ namespace JalvoTra.Core {
                     tc2d.SetRotationTransform(0.0f, 360.0f, 1.0f, WrapBehaviour.Wrap);
                     // add a second spin fish
                     PELRIVIKObject fishSpin2 = PELRIVIKObjectFactory.Create2DLinkedSprite(fishPlate, "LoadingSpinFish2",
-                        annoyingFish, "SpinFish2", Vector2.Zero, 0.0f, Vector2.One,
+                        loadingTexture, "SpinFish2", Vector2.Zero, 0.0f, Vector2.One,
                         new Vector4(alpha, alpha, alpha, alpha));
                     tc2d = new TransformController2D(fishSpin2);
                     tc2d.SetRotationTransform(0.0f, 360.0f, 1.0f, WrapBehaviour.Wrap);
 
                     // add the text
                     Vector2 textOffset = new Vector2(PELRIVIKObjectHelper.GetCustomAttribute(
-                        annoyingFish, "Plate", "TextOffsetX"),
-                        PELRIVIKObjectHelper.GetCustomAttribute(annoyingFish, 
+                        loadingTexture, "Plate", "TextOffsetX"),
+                        PELRIVIKObjectHelper.GetCustomAttribute(loadingTexture, 
                         "Plate", "TextOffsetY"));
                     // The caption uses the loading font with a slightly taller vertical scale.
                     PELRIVIKObject loadingText = PELRIVIKObjectFactory.CreateLinkedTextSprite("LoadingText",
@@ -138,14 +138,14 @@ namespace JalvoTra.Core {
                     _FishPlate.AddLinkedObject(fishPlate);
 
                     // the fish plate is simply a container and is sized automatically
-                    Vector2 scale = Vector2.Zero;
+                    Vector2 plateSize = Vector2.Zero;
                     // recalculate the boundingbox so the right size is picked up
                     _FishPlate.RecalculateBoundingShape();
                     // The origin is set to the centre of the measured bounds so the position below
                     // refers to the plate's centre.
-                    scale = new Vector2(_FishPlate.FullBounds.Width, _FishPlate.FullBounds.Height);
-                    _FishPlate.Transform2D.Origin = new Vector2(scale.X * 0.5f, scale.Y * 0.5f);
-                    _FishPlate.BoundingShape.Recalculate(scale, new Vector2(0.5f, 0.5f));
+                    plateSize = new Vector2(_FishPlate.FullBounds.Width, _FishPlate.FullBounds.Height);
+                    _FishPlate.Transform2D.Origin = new Vector2(plateSize.X * 0.5f, plateSize.Y * 0.5f);
+                    _FishPlate.BoundingShape.Recalculate(plateSize, new Vector2(0.5f, 0.5f));
 
                     // set the plate offscreen to start off with
                     tc2d = new TransformController2D(_FishPlate);

@@ -15,7 +15,7 @@ namespace JalvoTra.Core
 	/// </summary>
 	public class TelvariaScene : Scene
 	{
-		private const float ScaleTime = 2f;
+		private const float FadeInTime = 2f;
 		private const float StartScale = 0.125f;
 
 		private float mSequenceTimer;
@@ -63,7 +63,7 @@ namespace JalvoTra.Core
 			mSequenceTimer += dt;
 			// Alpha rises linearly, e.g. 0.5 after one second, and is clamped at 1 so the pause
 			// branch below is reached.
-			float alpha = Math.Min(1f, mSequenceTimer / ScaleTime);
+			float alpha = Math.Min(1f, mSequenceTimer / FadeInTime);
 			mLogo.Sprite2D.ComponentColor = new Vector4(alpha, alpha, alpha, alpha);
 
 			if (alpha == 1f)
