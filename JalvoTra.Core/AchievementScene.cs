@@ -457,28 +457,28 @@ namespace JalvoTra.Core
 			
 			// The scenery name is read before "Night" is added, because the background positions
 			// are keyed by the plain name.
-			string objectsTextureAssetName = SaveData.Instance.CurrentSceneryName();
+			string sceneryName = SaveData.Instance.CurrentSceneryName();
 			string res = "Res_GameObjects_Night";
 			ResourceManager texMgr = _Content.Load<ResourceManager>(res);
 			
 			// Create the background
-			List<ObjectPositions> bgPositions = SceneryObjectData.Instance.LevelBGObjectPositions[objectsTextureAssetName];
-			objectsTextureAssetName += "Night";
+			List<ObjectPositions> bgPositions = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
+			sceneryName += "Night";
 		
-		    ResourceManager sceneryTextureMgr = _Content.Load<ResourceManager>("Scenery\\Res_" + objectsTextureAssetName);
+		    ResourceManager sceneryTextureMgr = _Content.Load<ResourceManager>("Scenery\\Res_" + sceneryName);
 			GameScenery gameScenery = new GameScenery(this, bgPositions, sceneryTextureMgr, texMgr);
 			AddSceneObject(gameScenery);
 			// The background is drawn at half brightness behind the list.
 			gameScenery.SetColours(0.5f, 0.5f, 0.5f);
 			
 			// Load the sound resources
-			ResourceManager soundResManager = _Content.Load<ResourceManager>("Res_Menu");
-			AudioManager.Instance.AddSoundResources(this, soundResManager);
+			ResourceManager menuResManager = _Content.Load<ResourceManager>("Res_Menu");
+			AudioManager.Instance.AddSoundResources(this, menuResManager);
 			
 			// Both calls need the menu sheet from Res_Menu, and SetupDisplay must run first so
 			// _AchievementLayer exists when the callback fills it.
-			SetupDisplay(soundResManager);
-			CreatePadlockTexture(soundResManager);
+			SetupDisplay(menuResManager);
+			CreatePadlockTexture(menuResManager);
 			
 			// Request the achievements
 			SignedInGamer g = Gamer.SignedInGamers[PlayerIndex.One];

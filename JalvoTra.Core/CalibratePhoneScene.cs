@@ -45,10 +45,10 @@ namespace JalvoTra.Core
             if ( e.MessageBoxID == (int)MessageBoxIDS.Calibrate1 )
             {
                 _Upright = _AccelX;
-                MessageBoxScene tryAgain = new MessageBoxScene( Manager, "Res_MessageBoxLarge",
+                MessageBoxScene secondStep = new MessageBoxScene( Manager, "Res_MessageBoxLarge",
                     (int)MessageBoxIDS.Calibrate2, 3, "MenuFont", 0, Strings.Misc_Calibrate2, false, Strings.Option_UseDefaults, Strings.Option_Finish );
-                tryAgain.ButtonScale = new Vector2( 0.75f );
-                Manager.AddScene( tryAgain );
+                secondStep.ButtonScale = new Vector2( 0.75f );
+                Manager.AddScene( secondStep );
             }
             else if ( e.MessageBoxID == (int)MessageBoxIDS.Calibrate2 )
             {

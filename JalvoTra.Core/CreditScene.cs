@@ -74,10 +74,10 @@ namespace JalvoTra.Core
                 _Container.AddLinkedObject(title);
                 yPos += _FontBold.MeasureString(_Titles[i]).Y;
 
-                string placer = _Credits[i];
+                string creditText = _Credits[i];
                 // A credit entry may hold several lines; each becomes its own sprite, stacked
                 // below the one before it.
-                var lines = placer.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+                var lines = creditText.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
 
                 for (int l = 0; l < lines.Length; ++l)
                 {

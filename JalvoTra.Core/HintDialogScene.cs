@@ -299,11 +299,11 @@ namespace JalvoTra.Core
             ResourceManager messageboxRes = _Content.Load<ResourceManager>("Res_MessageBoxLarge");
             AudioManager.Instance.AddSoundResources(this, messageboxRes);
 
-            TextureResource textTexture = messageboxRes.GetTextureResource("MessageBorder");
+            TextureResource borderTexture = messageboxRes.GetTextureResource("MessageBorder");
 
             PELRIVIKObject borderSprite = PELRIVIKObjectFactory.Create2DSprite(
                 "HintScenePlate",
-                textTexture,
+                borderTexture,
                 "Border",
                 new Vector2(PELRIVIKGlobal.Resolution.X / 2, PELRIVIKGlobal.Resolution.Y / 2),
                 0f,
@@ -322,12 +322,12 @@ namespace JalvoTra.Core
 
                 for (int j = 0; j < _Dialogs[i].Panels.Count; j++)
                 {
-                    DialogPanelDefinition line = _Dialogs[i].Panels[j];
+                    DialogPanelDefinition panelDefinition = _Dialogs[i].Panels[j];
                     DialogPanel panel = new DialogPanel(
                         Manager.GraphicsDevice,
                         Fonts[(int)FontIDS.MenuFont],
                         _DialogArea,
-                        line,
+                        panelDefinition,
                         messageboxRes,
                         layer
                     );

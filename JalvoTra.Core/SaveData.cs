@@ -336,8 +336,8 @@ namespace JalvoTra.Core
         {
             // The level wraps around the scenery list. For example, level 10 with 9 names gives
             // index 1.
-            int foo = (GetLevel()) % GameData.Instance.SceneryNames.Length;
-            return GameData.Instance.SceneryNames[foo];
+            int sceneryIndex = (GetLevel()) % GameData.Instance.SceneryNames.Length;
+            return GameData.Instance.SceneryNames[sceneryIndex];
         }
         #endregion
 
