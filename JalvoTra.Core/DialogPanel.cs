@@ -220,7 +220,7 @@ namespace JalvoTra.Core
                 float lineHeight = _Font.MeasureString(splitStrings[0]).Y * textScale.Y;
                 // Starts above zero by half the block height so the block is centred vertically.
                 // For example, three lines of 20 px give a start of -20, then 0, then 20.
-                float yOffset = -((lineHeight * (float)(splitStrings.Length - 1)) * 0.5f);
+                float yOffset = -((lineHeight * (splitStrings.Length - 1)) * 0.5f);
 
                 _TextObjects = new PELRIVIKObject[splitStrings.Length];
 

@@ -7,8 +7,8 @@ namespace JalvoTra.Core
     /// </summary>
     public enum ObjectTypeID
     {
-        FishTankFish = (int)PhysicsIDS.Fish,
-        FishTankFood = (int)PhysicsIDS.Food,
-        FishTankXBonus = (int)PhysicsIDS.Count
+        FishTankFish = PhysicsIDS.Fish,
+        FishTankFood = PhysicsIDS.Food,
+        FishTankXBonus = PhysicsIDS.Count
     }
 }
