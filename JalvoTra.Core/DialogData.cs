@@ -68,7 +68,6 @@ namespace JalvoTra.Core
             foreach (KeyValuePair<HintDialogIDS, DialogDefinition> pair in Dialogs)
             {
                 string name = Enum.GetName(typeof(HintDialogIDS), pair.Key);
-                string game = Enum.GetName(typeof(GameType), gameType);
 
                 // Matches by exact name, such as StatScreen followed by the game type.
                 if (name == ("StatScreen" + gameType.ToString()))
