@@ -134,11 +134,11 @@ namespace JalvoTra.Core
         {
             if(Score == null)
             {
-                Score = new int[6];
+                Score = new int[(int)GameType.Count];
             }
             if(StoredLevelScore == null)
             {
-                StoredLevelScore = new int[6];
+                StoredLevelScore = new int[(int)GameType.Count];
             }
             if(_GameTimeString == null)
             {
