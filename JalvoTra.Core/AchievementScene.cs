@@ -458,8 +458,7 @@ namespace JalvoTra.Core
 			// The scenery name is read before "Night" is added, because the background positions
 			// are keyed by the plain name.
 			string sceneryName = SaveData.Instance.CurrentSceneryName();
-			string res = "Res_GameObjects_Night";
-			ResourceManager texMgr = _Content.Load<ResourceManager>(res);
+			ResourceManager texMgr = _Content.Load<ResourceManager>("Res_GameObjects_Night");
 			
 			// Create the background
 			List<ObjectPositions> bgPositions = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
