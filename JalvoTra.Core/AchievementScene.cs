@@ -207,7 +207,7 @@ namespace JalvoTra.Core
 			{
 				// The ID 5 passed here is the one EventManager_MessageBoxSceneEvent checks for to
 				// return to the menu.
-				MessageBoxScene scene = new MessageBoxScene(Manager, "Res_MessageBoxSmall", 5, 3, "MenuFont", -1, Strings.XBI_CouldNotConnect, false, Strings.Misc_OK);
+				MessageBoxScene scene = new MessageBoxScene(Manager, "Res_MessageBoxSmall", (int)MessageBoxIDS.CouldNotConnect, 3, "MenuFont", -1, Strings.XBI_CouldNotConnect, false, Strings.Misc_OK);
 				scene.ButtonScale = new Vector2(0.65f, 0.65f);
 				Manager.AddScene(scene);
 			}
@@ -365,7 +365,7 @@ namespace JalvoTra.Core
 		void EventManager_MessageBoxSceneEvent (object sender, MessageBoxSceneEventArgs e)
 		{
 			// Only the could-not-connect box (ID 5) sends the player back to the menu.
-			if(e.MessageBoxID == 5)
+			if(e.MessageBoxID == (int)MessageBoxIDS.CouldNotConnect)
 			{
 				MFLoadingScene.Load(Manager, true, "", "", false, 0.15f, new MenuScene(Manager));
 			}
@@ -457,28 +457,27 @@ namespace JalvoTra.Core
 			
 			// The scenery name is read before "Night" is added, because the background positions
 			// are keyed by the plain name.
-			string objectsTextureAssetName = SaveData.Instance.CurrentSceneryName();
-			string res = "Res_GameObjects_Night";
-			ResourceManager texMgr = _Content.Load<ResourceManager>(res);
+			string sceneryName = SaveData.Instance.CurrentSceneryName();
+			ResourceManager texMgr = _Content.Load<ResourceManager>("Res_GameObjects_Night");
 			
 			// Create the background
-			List<ObjectPositions> bgPositions = SceneryObjectData.Instance.LevelBGObjectPositions[objectsTextureAssetName];
-			objectsTextureAssetName += "Night";
+			List<ObjectPositions> bgPositions = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
+			sceneryName += "Night";
 		
-		    ResourceManager sceneryTextureMgr = _Content.Load<ResourceManager>("Scenery\\Res_" + objectsTextureAssetName);
+		    ResourceManager sceneryTextureMgr = _Content.Load<ResourceManager>("Scenery\\Res_" + sceneryName);
 			GameScenery gameScenery = new GameScenery(this, bgPositions, sceneryTextureMgr, texMgr);
 			AddSceneObject(gameScenery);
 			// The background is drawn at half brightness behind the list.
 			gameScenery.SetColours(0.5f, 0.5f, 0.5f);
 			
 			// Load the sound resources
-			ResourceManager soundResManager = _Content.Load<ResourceManager>("Res_Menu");
-			AudioManager.Instance.AddSoundResources(this, soundResManager);
+			ResourceManager menuResManager = _Content.Load<ResourceManager>("Res_Menu");
+			AudioManager.Instance.AddSoundResources(this, menuResManager);
 			
 			// Both calls need the menu sheet from Res_Menu, and SetupDisplay must run first so
 			// _AchievementLayer exists when the callback fills it.
-			SetupDisplay(soundResManager);
-			CreatePadlockTexture(soundResManager);
+			SetupDisplay(menuResManager);
+			CreatePadlockTexture(menuResManager);
 			
 			// Request the achievements
 			SignedInGamer g = Gamer.SignedInGamers[PlayerIndex.One];
