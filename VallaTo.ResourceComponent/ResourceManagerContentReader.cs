@@ -41,12 +41,12 @@ namespace VallaTo.ResourceComponent
 
              Dictionary<string, TextureResource> Texcol = new Dictionary<string, TextureResource>();
 
-             int count = ((BinaryReader)input).ReadInt32();
+             int count = input.ReadInt32();
 
              for (int i = 0; i < count; i++)
              {
                  //read pixels
-                 int pixelcount = ((BinaryReader)input).ReadInt32();
+                 int pixelcount = input.ReadInt32();
                  // The declared count sizes the bit array, and the int array read next then
                  // replaces its storage.
                  PELRIVIKBitArray pixels = new PELRIVIKBitArray(pixelcount);
@@ -56,38 +56,38 @@ namespace VallaTo.ResourceComponent
                  //read texture
                  TextureResource tex = new TextureResource();
 
-                 tex.ResourceID = ((BinaryReader)input).ReadString();
+                 tex.ResourceID = input.ReadString();
                  // Assigning the texture also sets width, height and the default region.
                  tex.Texture = input.ReadObject<Microsoft.Xna.Framework.Graphics.Texture2D>();
                  tex.PixelData = pixels;
                  //end read texture
                  //setup regions
 
-                 int regioncount = ((BinaryReader)input).ReadInt32();
+                 int regioncount = input.ReadInt32();
 
                  for(int rg = 0; rg < regioncount; rg++)
                  {
-                     string name = ((BinaryReader)input).ReadString();
+                     string name = input.ReadString();
 
                      // Argument order matters: the rectangle is read before the handle vector.
                      RegionDefinition region = new RegionDefinition(name,
                          input.ReadObject<Microsoft.Xna.Framework.Rectangle>(), input.ReadVector2());
 
-                     int paramcount = ((BinaryReader)input).ReadInt32();
+                     int paramcount = input.ReadInt32();
 
                      for (int param = 0; param < paramcount; param++)
                      {
-                         string key = ((BinaryReader)input).ReadString();
-                         float value = ((BinaryReader)input).ReadSingle();
+                         string key = input.ReadString();
+                         float value = input.ReadSingle();
 
                          region.AddCustomParam(key, value);
                      }
 
-                     int animcount = ((BinaryReader)input).ReadInt32();
+                     int animcount = input.ReadInt32();
 
                      for(int anim = 0; anim < animcount; anim++)
                      {
-                         string name2 = ((BinaryReader)input).ReadString();
+                         string name2 = input.ReadString();
 
 
                          // Object initializers run in written order, so these properties match the
@@ -95,14 +95,14 @@ namespace VallaTo.ResourceComponent
                          Animation2DDefinition animdef = new Animation2DDefinition()
                          {
                              Offset = input.ReadVector2(),
-                             CellWidth = ((BinaryReader)input).ReadInt32(),
-                             CellHeight = ((BinaryReader)input).ReadInt32(),
-                             Columns = ((BinaryReader)input).ReadInt32(),
-                             Frames = ((BinaryReader)input).ReadInt32(),
-                             FPS = ((BinaryReader)input).ReadInt32(),
+                             CellWidth = input.ReadInt32(),
+                             CellHeight = input.ReadInt32(),
+                             Columns = input.ReadInt32(),
+                             Frames = input.ReadInt32(),
+                             FPS = input.ReadInt32(),
                              LoopBehaviour = input.ReadObject<LoopBehaviour>(),
-                             RaiseStatusEvent = ((BinaryReader)input).ReadBoolean(),
-                             KeyFrame = ((BinaryReader)input).ReadInt32()
+                             RaiseStatusEvent = input.ReadBoolean(),
+                             KeyFrame = input.ReadInt32()
                          };
 
                          region.AddAnimation(name2, animdef);
@@ -121,29 +121,29 @@ namespace VallaTo.ResourceComponent
 
              Dictionary<string, AudioResource> audiores = new Dictionary<string, AudioResource>();
 
-             count = ((BinaryReader)input).ReadInt32();
+             count = input.ReadInt32();
 
              for (int i = 0; i < count; i++)
              {
                  AudioResource audio = new AudioResource
                  {
-                     ResourceID = ((BinaryReader)input).ReadString(),
-                     IsSong = ((BinaryReader)input).ReadBoolean(),
-                     Loop = ((BinaryReader)input).ReadBoolean(),
-                     Instance = ((BinaryReader)input).ReadBoolean(),
-                     Volume = ((BinaryReader)input).ReadSingle(),
-                     Pitch = ((BinaryReader)input).ReadSingle(),
-                     MinPitchVariant = ((BinaryReader)input).ReadSingle(),
-                     MaxPitchVariant = ((BinaryReader)input).ReadSingle(),
-                     MinVolumeVariant = ((BinaryReader)input).ReadSingle(),
-                     MaxVolumeVariant = ((BinaryReader)input).ReadSingle(),
-                     MaxInstances = ((BinaryReader)input).ReadInt32(),
+                     ResourceID = input.ReadString(),
+                     IsSong = input.ReadBoolean(),
+                     Loop = input.ReadBoolean(),
+                     Instance = input.ReadBoolean(),
+                     Volume = input.ReadSingle(),
+                     Pitch = input.ReadSingle(),
+                     MinPitchVariant = input.ReadSingle(),
+                     MaxPitchVariant = input.ReadSingle(),
+                     MinVolumeVariant = input.ReadSingle(),
+                     MaxVolumeVariant = input.ReadSingle(),
+                     MaxInstances = input.ReadInt32(),
                  };
                  
                  // Songs store only a URI string and effects store a full SoundEffect object, so
                  // the flag read earlier decides the layout of the rest of the entry.
                  if (audio.IsSong)
-                     audio.SongURI = ((BinaryReader)input).ReadString();
+                     audio.SongURI = input.ReadString();
                  else
                      audio.Effect = input.ReadObject<Microsoft.Xna.Framework.Audio.SoundEffect>();
                  
