@@ -13,14 +13,14 @@ namespace VallaTo.ResourceComponent
         /// </summary>
         private bool[] ConvertFromPixelBytes(ref int[] pixels)
         {
-            bool[] re = new bool[pixels.Length];
+            bool[] result = new bool[pixels.Length];
 
             for (int i = 0; i < pixels.Length; i++)
             {
-                re[i] = pixels[i] == 1 ? true : false;
+                result[i] = pixels[i] == 1 ? true : false;
             }
 
-            return re;
+            return result;
         }
 
         /// <summary>
@@ -30,16 +30,16 @@ namespace VallaTo.ResourceComponent
         protected override ResourceManager Read(ContentReader input, ResourceManager existingInstance)
          {
              string startfolder = input.ReadString();
-             ResourceManager re = existingInstance;
+             ResourceManager manager = existingInstance;
 
-             if (re == null)
+             if (manager == null)
              {
                  // A fresh manager is made only when no existing instance is given; an existing
                  // one keeps its own start folder.
-                 re = new ResourceManager(startfolder, false);
+                 manager = new ResourceManager(startfolder, false);
              }
 
-             Dictionary<string, TextureResource> Texcol = new Dictionary<string, TextureResource>();
+             Dictionary<string, TextureResource> textures = new Dictionary<string, TextureResource>();
 
              int count = input.ReadInt32();
 
@@ -87,7 +87,7 @@ namespace VallaTo.ResourceComponent
 
                      for(int anim = 0; anim < animcount; anim++)
                      {
-                         string name2 = input.ReadString();
+                         string animationName = input.ReadString();
 
 
                          // Object initializers run in written order, so these properties match the
@@ -105,7 +105,7 @@ namespace VallaTo.ResourceComponent
                              KeyFrame = input.ReadInt32()
                          };
 
-                         region.AddAnimation(name2, animdef);
+                         region.AddAnimation(animationName, animdef);
 
 
                      }
@@ -115,11 +115,11 @@ namespace VallaTo.ResourceComponent
                  }//end setup regions
 
                  // A duplicate texture ID throws, which aborts the whole load.
-                 Texcol.Add(tex.ResourceID, tex);
+                 textures.Add(tex.ResourceID, tex);
              }
 
 
-             Dictionary<string, AudioResource> audiores = new Dictionary<string, AudioResource>();
+             Dictionary<string, AudioResource> audioResources = new Dictionary<string, AudioResource>();
 
              count = input.ReadInt32();
 
@@ -147,15 +147,15 @@ namespace VallaTo.ResourceComponent
                  else
                      audio.Effect = input.ReadObject<Microsoft.Xna.Framework.Audio.SoundEffect>();
                  
-                 audiores.Add(audio.ResourceID, audio);
+                 audioResources.Add(audio.ResourceID, audio);
              }
 
              // Both dictionaries are replaced outright, so resources already held by an existing
              // instance are dropped; particle and model resources are not touched.
-             re.TextureResources = Texcol;
-             re.AudioResources = audiores;
+             manager.TextureResources = textures;
+             manager.AudioResources = audioResources;
 
-             return re;
+             return manager;
          }     
      }
 }
