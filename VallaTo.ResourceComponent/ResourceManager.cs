@@ -97,8 +97,7 @@ namespace VallaTo.ResourceComponent
                 Directory.CreateDirectory(resMetaDataFolder);
             }
 
-            string filename = Path.Combine(resMetaDataFolder, mFilename);
-            return filename;
+            return Path.Combine(resMetaDataFolder, mFilename);
         }
 
         public ResourceManager DeepCopy(string newName)
@@ -351,8 +350,7 @@ namespace VallaTo.ResourceComponent
         {
             if (mResources.TextureResources.ContainsKey(resourceID))
             {
-                TextureResource res = mResources.TextureResources[resourceID];
-                return res;
+                return mResources.TextureResources[resourceID];
             }
             else
                 return null;
@@ -365,8 +363,7 @@ namespace VallaTo.ResourceComponent
         {
             if (mResources.ModelResources.ContainsKey(resourceID))
             {
-                ModelResource res = mResources.ModelResources[resourceID];
-                return res;
+                return mResources.ModelResources[resourceID];
             }
             else
                 return null;
