@@ -137,7 +137,7 @@ namespace VallaTo.SceneManagement
 
             MouseMoveDelta = _HasPrevious ? position - new Vector2(_PreviousMouse.X, _PreviousMouse.Y) : Vector2.Zero;
             LeftMousePressed = mouse.LeftButton == ButtonState.Pressed;
-            TouchPosition = LeftMousePressed ? position : (Vector2?)null;
+            TouchPosition = LeftMousePressed ? position : null;
             TouchPositionRead = LeftMousePressed;
 
             if (wasPressed && MouseMoveDelta != Vector2.Zero && dt > 0)
