@@ -293,12 +293,12 @@ namespace VallaTo.SceneManagement
         {
             // Starting from now means the first frame measures only the wait since the thread
             // began.
-            long until = Stopwatch.GetTimestamp();
+            long lastTime = Stopwatch.GetTimestamp();
             // WaitOne returns false on each 16 ms timeout and true once the exit event is set, so
             // one frame runs per timeout.
             while (!backgroundThreadExit.WaitOne(16)) // times out every 16ms
             {    
-                GameTime pgt = GetGameTime(ref until);
+                GameTime pgt = GetGameTime(ref lastTime);
                 double dt = pgt.ElapsedGameTime.TotalSeconds;
 
                 // This calls base.Update, not this class's Update, so the worker never runs the
@@ -316,11 +316,11 @@ namespace VallaTo.SceneManagement
         private GameTime GetGameTime(ref long lastTime)
         {
             long now = Stopwatch.GetTimestamp();
-            long oldTicks = now - lastTime;
+            long elapsedTicks = now - lastTime;
             lastTime = now;
 
             // TimeSpan.FromSeconds() resolution is only milliseconds so we take the long way round
-            TimeSpan dt = TimeSpan.FromTicks((oldTicks * TimeSpan.TicksPerSecond) / Stopwatch.Frequency);
+            TimeSpan dt = TimeSpan.FromTicks((elapsedTicks * TimeSpan.TicksPerSecond) / Stopwatch.Frequency);
             // Raw Stopwatch ticks are converted to TimeSpan ticks. For example, 48,000 ticks at a
             // frequency of 3,000,000 give 160,000 TimeSpan ticks, or 16 ms. TotalGameTime is the
             // load start plus this frame's step only, not a running total.
