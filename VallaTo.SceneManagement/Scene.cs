@@ -292,18 +292,18 @@ namespace VallaTo.SceneManagement
             // Duplicate ids are ignored, keeping the font first loaded for that id.
             if (!this.Fonts.ContainsKey(id))
             {
-                SpriteFont s = this._Content.Load<SpriteFont>(@"Fonts\" + fontName);
+                SpriteFont font = this._Content.Load<SpriteFont>(@"Fonts\" + fontName);
                 
                 // Int32.MaxValue means keep the font's own spacing.
                 if (spacing != Int32.MaxValue)
                 {
-                    s.Spacing = spacing;
+                    font.Spacing = spacing;
                 }
 
                 // The scaled line spacing is truncated; 0.5 on a spacing of 25 gives 12.
-                s.LineSpacing = (int)(s.LineSpacing * lineSpacingScale);
+                font.LineSpacing = (int)(font.LineSpacing * lineSpacingScale);
 
-                this.Fonts.Add(id, s);
+                this.Fonts.Add(id, font);
             }
         }
         #region ExitScene
