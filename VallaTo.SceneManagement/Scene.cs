@@ -52,7 +52,7 @@ namespace VallaTo.SceneManagement
         /// Objects kept here are not drawn directly; their layers are added to the layer list in
         /// AddSceneObject.
         /// </summary>
-        private List<SceneObject> SceneObjects;
+        private List<SceneObject> mSceneObjects;
 
         #endregion
 
@@ -239,7 +239,7 @@ namespace VallaTo.SceneManagement
             this._Camera2D = new Camera2D(viewport, Vector2.Zero);
 
             this._SceneLayers = new List<SceneLayer>();
-            this.SceneObjects = new List<SceneObject>();
+            this.mSceneObjects = new List<SceneObject>();
         }
 
         #endregion
@@ -333,14 +333,14 @@ namespace VallaTo.SceneManagement
         {
             // The contains check stops an object from being assembled twice or having its layers
             // added again.
-            if (!this.SceneObjects.Contains(sceneObject))
+            if (!this.mSceneObjects.Contains(sceneObject))
             {
                 sceneObject.Assemble();
 
                 // Object layers are appended after any layers added so far, so they draw on top of
                 // them.
                 this._SceneLayers.AddRange(sceneObject.Layers);
-                this.SceneObjects.Add(sceneObject);
+                this.mSceneObjects.Add(sceneObject);
             }
         }
 
@@ -400,9 +400,9 @@ namespace VallaTo.SceneManagement
         /// <param name="input">InputState object retrieved from the SceneManager.</param>
         public virtual void HandleInput(InputState input)
         {
-            for (int i = 0; i < SceneObjects.Count; i++)
+            for (int i = 0; i < mSceneObjects.Count; i++)
             {
-                this.SceneObjects[i].HandleInput(input);
+                this.mSceneObjects[i].HandleInput(input);
             }
         }
 
@@ -509,9 +509,9 @@ namespace VallaTo.SceneManagement
                     this._SceneLayers[i].Update(scaledTime);
                 }
 
-                for (int i = 0; i < this.SceneObjects.Count; i++)
+                for (int i = 0; i < this.mSceneObjects.Count; i++)
                 {
-                    this.SceneObjects[i].Update(scaledTime);
+                    this.mSceneObjects[i].Update(scaledTime);
                 }
             }
         }
