@@ -52,7 +52,7 @@ namespace VallaTo.SceneManagement
         /// Objects kept here are not drawn directly; their layers are added to the layer list in
         /// AddSceneObject.
         /// </summary>
-        private List<SceneObject> SceneObjects;
+        private List<SceneObject> mSceneObjects;
 
         #endregion
 
@@ -239,7 +239,7 @@ namespace VallaTo.SceneManagement
             this._Camera2D = new Camera2D(viewport, Vector2.Zero);
 
             this._SceneLayers = new List<SceneLayer>();
-            this.SceneObjects = new List<SceneObject>();
+            this.mSceneObjects = new List<SceneObject>();
         }
 
         #endregion
@@ -292,18 +292,18 @@ namespace VallaTo.SceneManagement
             // Duplicate ids are ignored, keeping the font first loaded for that id.
             if (!this.Fonts.ContainsKey(id))
             {
-                SpriteFont s = this._Content.Load<SpriteFont>(@"Fonts\" + fontName);
+                SpriteFont font = this._Content.Load<SpriteFont>(@"Fonts\" + fontName);
                 
                 // Int32.MaxValue means keep the font's own spacing.
                 if (spacing != Int32.MaxValue)
                 {
-                    s.Spacing = spacing;
+                    font.Spacing = spacing;
                 }
 
                 // The scaled line spacing is truncated; 0.5 on a spacing of 25 gives 12.
-                s.LineSpacing = (int)(s.LineSpacing * lineSpacingScale);
+                font.LineSpacing = (int)(font.LineSpacing * lineSpacingScale);
 
-                this.Fonts.Add(id, s);
+                this.Fonts.Add(id, font);
             }
         }
         #region ExitScene
@@ -333,14 +333,14 @@ namespace VallaTo.SceneManagement
         {
             // The contains check stops an object from being assembled twice or having its layers
             // added again.
-            if (!this.SceneObjects.Contains(sceneObject))
+            if (!this.mSceneObjects.Contains(sceneObject))
             {
                 sceneObject.Assemble();
 
                 // Object layers are appended after any layers added so far, so they draw on top of
                 // them.
                 this._SceneLayers.AddRange(sceneObject.Layers);
-                this.SceneObjects.Add(sceneObject);
+                this.mSceneObjects.Add(sceneObject);
             }
         }
 
@@ -400,9 +400,9 @@ namespace VallaTo.SceneManagement
         /// <param name="input">InputState object retrieved from the SceneManager.</param>
         public virtual void HandleInput(InputState input)
         {
-            for (int i = 0; i < SceneObjects.Count; i++)
+            for (int i = 0; i < mSceneObjects.Count; i++)
             {
-                this.SceneObjects[i].HandleInput(input);
+                this.mSceneObjects[i].HandleInput(input);
             }
         }
 
@@ -509,9 +509,9 @@ namespace VallaTo.SceneManagement
                     this._SceneLayers[i].Update(scaledTime);
                 }
 
-                for (int i = 0; i < this.SceneObjects.Count; i++)
+                for (int i = 0; i < this.mSceneObjects.Count; i++)
                 {
-                    this.SceneObjects[i].Update(scaledTime);
+                    this.mSceneObjects[i].Update(scaledTime);
                 }
             }
         }
