@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
 using System.Xml.Serialization;
-using System.IO;
 using VallaTo.Common;
 
 namespace VallaTo.ResourceComponent
