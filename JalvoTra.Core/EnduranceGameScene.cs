@@ -533,7 +533,7 @@ namespace JalvoTra.Core
             // The level bonus is scaled down by how full the pollution meter is. For example, at
             // level 4 the base is 1000 + 250 * 4 = 2000, and at 40% pollution this gives 2000 *
             // 0.6 = 1200.
-            int pollutionScore = (int)((float)baseScore * (1.0f - _PollutionMeter.UnitPollution));
+            int pollutionScore = (int)(baseScore * (1.0f - _PollutionMeter.UnitPollution));
 
             float x = PELRIVIKGlobal.Resolution.X / 5;
 
@@ -547,7 +547,7 @@ namespace JalvoTra.Core
                 scorePosition.X += x;
                 // The Math.Max floor keeps every later bonus at 1 or more, even when pollution is
                 // near full.
-                pollutionScore = Math.Max(1, (int)((float)pollutionScore * 0.75f));
+                pollutionScore = Math.Max(1, (int)(pollutionScore * 0.75f));
             }
 
             LoadNextLevel = true;

@@ -65,7 +65,7 @@ namespace JalvoTra.Core
             float percentage = Math.Max(0f, _TimeLeft / LevelData.Instance.BubbleCollectionTime);
             int points = (int)(BubbleTimeScore * percentage);
             // This splits the width into 6 gaps so the 5 scores sit at the interior points.
-            float x = (float)(PELRIVIKGlobal.Resolution.X / (TimeScoreX + 1));
+            float x = PELRIVIKGlobal.Resolution.X / (TimeScoreX + 1);
             Vector2 pos = new Vector2(x, PELRIVIKGlobal.Resolution.Y);
             for (int i = 0; i < TimeScoreX; i++)
             {
@@ -125,7 +125,7 @@ namespace JalvoTra.Core
                 0,
                 0,
                 PELRIVIKGlobal.Resolution.X,
-                (int)((float)PELRIVIKGlobal.Resolution.Y * 0.1f));
+                (int)(PELRIVIKGlobal.Resolution.Y * 0.1f));
 
             Physics2DObject hookPhys = new Physics2DObject(_HookRope);
             hookPhys.MaxVelocity = 80000f;
@@ -136,10 +136,10 @@ namespace JalvoTra.Core
             _Bubbles = new HookBubble[TotalBubbles];
             // The bubbles are spaced evenly in 9 gaps, each jittered by up to one bubble width
             // either way.
-            float bubbleStart = (float)(PELRIVIKGlobal.Resolution.X / (TotalBubbles + 1));
+            float bubbleStart = PELRIVIKGlobal.Resolution.X / (TotalBubbles + 1);
             for (int i = 0; i < TotalBubbles; i++)
             {
-                float x = bubbleStart * (float)(i + 1) + RandomHelper.NextFloat(-sampBubble.BubbleSize.X, sampBubble.BubbleSize.X);
+                float x = bubbleStart * (i + 1) + RandomHelper.NextFloat(-sampBubble.BubbleSize.X, sampBubble.BubbleSize.X);
                 float y = PELRIVIKGlobal.Resolution.Y - sampBubble.BubbleSize.Y;
                 _Bubbles[i] = new HookBubble(this, gameResource, FloatingBubbleObjects.BubbleFishScore, layer, new Vector2(x, y));
                 // _BubblesAvailable counts bubbles that still exist. BubbleDestroyed and each
@@ -236,12 +236,12 @@ namespace JalvoTra.Core
                 Vector2 absPos = _HookRope.Transform2D.Position;
                 // The value is negated, so the reel sound parameter goes from 0 at the top of the
                 // hook area to -1 at the bottom.
-                float effectVolume = -MathHelper.Clamp((absPos.Y - _HookArea.Top) / (float)(_HookArea.Height - _HookArea.Top), 0f, 1f);
+                float effectVolume = -MathHelper.Clamp((absPos.Y - _HookArea.Top) / (_HookArea.Height - _HookArea.Top), 0f, 1f);
                 _HookRope.PhysicsObject2D.Velocity = curVelocity;
                 _HookRope.PhysicsObject2D.ApplyImpulse(force, true);
                 if (absPos.Y > _HookArea.Top && absPos.Y < _HookArea.Height)
                 {
-                    _HUD.GameScene.PlaySound("FishReel", speedMul, (float)effectVolume);
+                    _HUD.GameScene.PlaySound("FishReel", speedMul, effectVolume);
                 }
                 else
                 {
@@ -310,12 +310,12 @@ namespace JalvoTra.Core
             // so the other axis keeps sliding.
             if (pos.X < _HookArea.Left || pos.X > _HookArea.Width)
             {
-                pos.X = MathHelper.Clamp(pos.X, (float)_HookArea.Left, (float)_HookArea.Width);
+                pos.X = MathHelper.Clamp(pos.X, _HookArea.Left, _HookArea.Width);
                 _HookRope.PhysicsObject2D.Velocity = new Vector2(0f, _HookRope.PhysicsObject2D.Velocity.Y);
             }
             if (pos.Y < _HookArea.Top || pos.Y > _HookArea.Height)
             {
-                pos.Y = MathHelper.Clamp(pos.Y, (float)_HookArea.Top, (float)_HookArea.Height);
+                pos.Y = MathHelper.Clamp(pos.Y, _HookArea.Top, _HookArea.Height);
                 _HookRope.PhysicsObject2D.Velocity = new Vector2(_HookRope.PhysicsObject2D.Velocity.X, 0f);
             }
             _HookRope.Transform2D.Position = pos;
@@ -353,7 +353,7 @@ namespace JalvoTra.Core
                     float distLen = dist.Length();
                     // Travel time scales with distance, up to one second for a full screen width.
                     // The same value times the delivery bonuses below.
-                    float speed = Math.Min(1, distLen / (float)PELRIVIKGlobal.Resolution.X);
+                    float speed = Math.Min(1, distLen / PELRIVIKGlobal.Resolution.X);
 
                     _AttachedBubble.PELRIVIKBubble.TransformController2D.SetPositionTransform(curPos, destPos, speed, true);
                     ((FishHookGameScene)_HUD.GameScene).AddScore(BubbleScore, _AttachedBubble.PELRIVIKBubble.Transform2D.Position);

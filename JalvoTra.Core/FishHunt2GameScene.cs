@@ -185,9 +185,9 @@ namespace JalvoTra.Core
             _FishControl = new FishHunt2FishController(this, _Content, _Scenery.MGLayer, 10, _Round);
             SceneLayer uiLayer = SceneLayerFactory.Create2DUIBatchLayer(this, new Rectangle(0, 0, VallaTo.Common.PELRIVIKGlobal.Resolution.X,
                 VallaTo.Common.PELRIVIKGlobal.Resolution.Y), null);
-            float xc = (float)(VallaTo.Common.PELRIVIKGlobal.Resolution.X / 2);
-            _ScoreDisplay = new ScoreDisplay(xc, Fonts[0], Fonts[1], uiLayer, new Vector2((float)(PELRIVIKGlobal.Resolution.X / 2),
-                (float)(PELRIVIKGlobal.Resolution.Y / 2)), new string[] { "x2 Score!", "Clean Pollution!", "x4 Score!", "x8 Score!!", "Reaction Bonus!!"});
+            float xc = VallaTo.Common.PELRIVIKGlobal.Resolution.X / 2;
+            _ScoreDisplay = new ScoreDisplay(xc, Fonts[0], Fonts[1], uiLayer, new Vector2(PELRIVIKGlobal.Resolution.X / 2,
+                PELRIVIKGlobal.Resolution.Y / 2), new string[] { "x2 Score!", "Clean Pollution!", "x4 Score!", "x8 Score!!", "Reaction Bonus!!"});
             _SceneLayers.Add(uiLayer);
             _SceneLayers.Add(bubbleMGLayer);
         }

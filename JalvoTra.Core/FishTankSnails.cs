@@ -116,7 +116,7 @@ namespace JalvoTra.Core
                 ((IGameScene)_Scene).Physics.AddObject(_Snails[i]);
                 // Width and height each include the bounds offset. Every snail uses the same
                 // texture, so the last one written stands for all of them.
-                _SnailSize = new Vector2((float)(_Snails[i].BoundingShape.Bounds.Width + _Snails[i].BoundingShape.Bounds.X), (float)(_Snails[i].BoundingShape.Bounds.Height + _Snails[i].BoundingShape.Bounds.Y));
+                _SnailSize = new Vector2(_Snails[i].BoundingShape.Bounds.Width + _Snails[i].BoundingShape.Bounds.X, _Snails[i].BoundingShape.Bounds.Height + _Snails[i].BoundingShape.Bounds.Y);
                 // Snails start disabled and only enter play through ActivateSnail.
                 _Snails[i].Disable();
                 Layers[0].AddObject(_Snails[i]);

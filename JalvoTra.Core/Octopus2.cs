@@ -125,12 +125,12 @@ namespace JalvoTra.Core
 
         public void AnimationFinished(AnimationEventArgs args)
         {
-            if (args.PELRIVIKObjectID.Equals(_EyeBig.ID) && (int)args.AnimStatus == (int)AnimEventStatus.AnimationFinished)
+            if (args.PELRIVIKObjectID.Equals(_EyeBig.ID) && args.AnimStatus == AnimEventStatus.AnimationFinished)
             {
                 _EyeBig.Sprite2D.AnimationComponent.SetAnimation("Default");
                 _BlinkTimer[0] = RandomHelper.NextFloat(1f, 4f);
             }
-            if (args.PELRIVIKObjectID.Equals(_EyeSmall.ID) && (int)args.AnimStatus == (int)AnimEventStatus.AnimationFinished)
+            if (args.PELRIVIKObjectID.Equals(_EyeSmall.ID) && args.AnimStatus == AnimEventStatus.AnimationFinished)
             {
                 _EyeSmall.Sprite2D.AnimationComponent.SetAnimation("Default");
                 _BlinkTimer[1] = RandomHelper.NextFloat(2f, 5f);
