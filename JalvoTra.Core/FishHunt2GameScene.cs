@@ -95,22 +95,22 @@ namespace JalvoTra.Core
             _GameOver = true;
 			int score = SaveData.Instance.GetScore();
             int finalBonus = 1000;
-            int localUpdateScore = 0;
+            int totalBonus = 0;
             // Each bonus fish hit is worth 1000 at game end, so 3 bonus fish add 3000 to the saved
             // score.
-            localUpdateScore += finalBonus * SaveData.Instance.FishHunt2_BonusFishHit;
-            score += localUpdateScore;
+            totalBonus += finalBonus * SaveData.Instance.FishHunt2_BonusFishHit;
+            score += totalBonus;
             SaveData.Instance.AddScore(score, true);
             SaveData.Instance.UpdateLeaderboard();
 
-            HintDialogScene h = new HintDialogScene(Manager, GameType.FishHunt, 0, true);
-            Manager.AddScene(h);
+            HintDialogScene statsDialog = new HintDialogScene(Manager, GameType.FishHunt, 0, true);
+            Manager.AddScene(statsDialog);
             // Fish still on screen count as seen, so the total is hits plus misses plus active
             // fish.
-            int fishHit = SaveData.Instance.FishHunt2_TotalFishHit + SaveData.Instance.FishHunt2_TotalFishMissed + _FishControl.ActiveFish;
-            h.SetupStatData(new string[] { _Round.ToString("00"),
+            int fishSeen = SaveData.Instance.FishHunt2_TotalFishHit + SaveData.Instance.FishHunt2_TotalFishMissed + _FishControl.ActiveFish;
+            statsDialog.SetupStatData(new string[] { _Round.ToString("00"),
                                            SaveData.Instance.FishHunt2_TotalFishHit.ToString(),
-                                           fishHit.ToString(),
+                                           fishSeen.ToString(),
                                            SaveData.Instance.FishHunt2_TotalMisses.ToString(),
                                            SaveData.Instance.FishHunt2_BonusFishHit.ToString(),
                                            finalBonus.ToString(),
@@ -139,8 +139,8 @@ namespace JalvoTra.Core
                  VallaTo.Common.PELRIVIKGlobal.Resolution.Y + 12), Vector2.Zero);
             _Camera2D.MaxZoom = 1.5f;
             Physics = new PhysicsManager2D();
-            DragComponent d = new DragComponent(1.0f, 0.75f);
-            Physics.AddComponent(d);
+            DragComponent drag = new DragComponent(1.0f, 0.75f);
+            Physics.AddComponent(drag);
             _Bubbles = new InteractiveBubbles(this, BubbleInteraction.TapToExplode);
             EventManager.Instance.RestartGame += EventManager_RestartGame;
             EventManager.Instance.SceneEvent += EventManager_SceneEvent;
@@ -164,10 +164,10 @@ namespace JalvoTra.Core
             AudioManager.Instance.AddSoundResources(this, audioRes);
             // The object positions are looked up under the day name, before "Night" is appended
             // for the resource name.
-            List<ObjectPositions> pos = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
+            List<ObjectPositions> positions = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
             sceneryName += SaveData.Instance.IsNight() ? "Night" : "";
             ResourceManager sceneryRes = _Content.Load<ResourceManager>("Scenery\\Res_" + sceneryName);
-            _Scenery = new GameScenery(this, pos, sceneryRes, gameRes);
+            _Scenery = new GameScenery(this, positions, sceneryRes, gameRes);
             AddSceneObject(_Scenery);
 
             _HUD = new HUDInterface(this, _Bubbles, gameRes, Fonts[0]);
@@ -185,8 +185,8 @@ namespace JalvoTra.Core
             _FishControl = new FishHunt2FishController(this, _Content, _Scenery.MGLayer, 10, _Round);
             SceneLayer uiLayer = SceneLayerFactory.Create2DUIBatchLayer(this, new Rectangle(0, 0, VallaTo.Common.PELRIVIKGlobal.Resolution.X,
                 VallaTo.Common.PELRIVIKGlobal.Resolution.Y), null);
-            float xc = VallaTo.Common.PELRIVIKGlobal.Resolution.X / 2;
-            _ScoreDisplay = new ScoreDisplay(xc, Fonts[0], Fonts[1], uiLayer, new Vector2(PELRIVIKGlobal.Resolution.X / 2,
+            float centreX = VallaTo.Common.PELRIVIKGlobal.Resolution.X / 2;
+            _ScoreDisplay = new ScoreDisplay(centreX, Fonts[0], Fonts[1], uiLayer, new Vector2(PELRIVIKGlobal.Resolution.X / 2,
                 PELRIVIKGlobal.Resolution.Y / 2), new string[] { "x2 Score!", "Clean Pollution!", "x4 Score!", "x8 Score!!", "Reaction Bonus!!"});
             _SceneLayers.Add(uiLayer);
             _SceneLayers.Add(bubbleMGLayer);

@@ -99,10 +99,10 @@ namespace JalvoTra.Core
 
             SaveData.Instance.CurrentGameType = GameType.FishHunt;
 
-            Viewport v = new Viewport(0, 0, PELRIVIKGlobal.Resolution.X, PELRIVIKGlobal.Resolution.Y);
+            Viewport viewport = new Viewport(0, 0, PELRIVIKGlobal.Resolution.X, PELRIVIKGlobal.Resolution.Y);
             // Camera bounds reach 12 pixels above the screen and are 12 pixels taller, so content
             // just off the top edge is still covered.
-            _Camera2D = new Camera2D(v,
+            _Camera2D = new Camera2D(viewport,
                 new Rectangle(0, -12, PELRIVIKGlobal.Resolution.X,
                     PELRIVIKGlobal.Resolution.Y + 12), Vector2.Zero);
 
@@ -153,8 +153,8 @@ namespace JalvoTra.Core
             string resourceGroup = "Res_GameObjects" + (SaveData.Instance.IsNight() ? "_Night" : "");
 
             ResourceManager gameObjectRes = _Content.Load<ResourceManager>(resourceGroup);
-            ResourceManager audioManager = _Content.Load<ResourceManager>("Res_GameAudio");
-            AudioManager.Instance.AddSoundResources(this, audioManager);
+            ResourceManager audioRes = _Content.Load<ResourceManager>("Res_GameAudio");
+            AudioManager.Instance.AddSoundResources(this, audioRes);
 
             // Object positions are looked up with the day scenery name. The night suffix is
             // appended only after that, for the resource group.

@@ -149,8 +149,8 @@ namespace JalvoTra.Core
             // Steps by 2 bytes, one Int16 sample per step.
             for ( int j = 0; j < _MicChunks.Length; j+=2 )
             {
-                double samples = BitConverter.ToInt16( _MicChunks, j ) / 32768.0; //now scaled in [-1,1]
-                square += samples * samples;
+                double sample = BitConverter.ToInt16( _MicChunks, j ) / 32768.0; //now scaled in [-1,1]
+                square += sample * sample;
             }
 
             // Divides by the byte count, not the sample count, so the mean is half the true
@@ -225,21 +225,21 @@ namespace JalvoTra.Core
 
             //Set up Physic
             int size = ( int )ObjectTypeID.FishTankXBonus + 1;
-            CollisionType[,] helper = new CollisionType[size, size];
+            CollisionType[,] collisionMatrix = new CollisionType[size, size];
 
-            for ( int i = 0; i < helper.GetLength( 0 ); i++ )
+            for ( int i = 0; i < collisionMatrix.GetLength( 0 ); i++ )
             {
-                for ( int j = 0; j < helper.GetLength( 1 ); j++ )
+                for ( int j = 0; j < collisionMatrix.GetLength( 1 ); j++ )
                 {
                     // Every pair defaults to no check. Only the single pair set below raises
                     // collision events.
-                    helper[i, j] = CollisionType.NoCollisionCheck;
+                    collisionMatrix[i, j] = CollisionType.NoCollisionCheck;
                 }
             }
 
-            helper[(int)ObjectTypeID.FishTankFish, (int)ObjectTypeID.FishTankFood] = CollisionType.Circle;
+            collisionMatrix[(int)ObjectTypeID.FishTankFish, (int)ObjectTypeID.FishTankFood] = CollisionType.Circle;
 
-            _Physics = new PhysicsManager2D( helper );
+            _Physics = new PhysicsManager2D( collisionMatrix );
 
             DragComponent drag = new DragComponent( 0.9f, 0.95f );
             _Physics.AddComponent( drag );
@@ -386,14 +386,14 @@ namespace JalvoTra.Core
             }
 
             //create bonus display
-            PELRIVIKObject gloopText = PELRIVIKObjectFactory.CreateTextSprite( "Multiplier", Fonts[1], 
+            PELRIVIKObject bonusText = PELRIVIKObjectFactory.CreateTextSprite( "Multiplier", Fonts[1], 
                 new Vector2( PELRIVIKGlobal.Resolution.X/2, PELRIVIKGlobal.Resolution.Y/2 ), 0f, new Vector2( 0.5f, 0.5f ), Vector2.One );
-            gloopText.SpriteText.TextTransform = new TextFadeAndScaleIn( gloopText.SpriteText, 0.75f, 2, true );
-            gloopText.SpriteText.TextTransform.OverrideSpriteTextProperties = true;
-            _BonusDisplayText = gloopText.SpriteText;
+            bonusText.SpriteText.TextTransform = new TextFadeAndScaleIn( bonusText.SpriteText, 0.75f, 2, true );
+            bonusText.SpriteText.TextTransform.OverrideSpriteTextProperties = true;
+            _BonusDisplayText = bonusText.SpriteText;
 
             //add
-            extraLayer.AddObject( gloopText );
+            extraLayer.AddObject( bonusText );
             
         }
 

@@ -86,10 +86,10 @@ namespace JalvoTra.Core
             // The bonus shrinks as pollution rises. For example, a UnitPollution of 0.2 gives
             // 2000, then 1500, 1125, 843 and 632 for the five divisions. Each amount is then
             // scaled again by AddScore (x10, and x2 while the multiplier is active).
-            float pollutionAdded = (1f - _Meter.UnitPollution);
+            float cleanFraction = (1f - _Meter.UnitPollution);
             // between 0 and 2500
             const int maxPollutionScore = 2500;
-            int scoreAdded = (int)(maxPollutionScore * pollutionAdded);
+            int scoreAdded = (int)(maxPollutionScore * cleanFraction);
             const int divisions = 5;
             // Dividing by divisions + 1 spaces the five popups evenly inside the screen width,
             // with none at either edge.
@@ -153,10 +153,10 @@ namespace JalvoTra.Core
             base.LoadContent();
             // Shuffling must happen before CurrentSceneryName, which reads the shuffled order.
             GameData.Instance.ShuffleScenery();
-            string foo = SaveData.Instance.CurrentSceneryName();
+            string sceneryName = SaveData.Instance.CurrentSceneryName();
             // Substring drops the last character of the name, the "0" suffix added in GameData, to
             // build the ambience song name.
-            AudioManager.Instance.PlaySong("Ambient Effects\\Ambience " + foo.Substring(0, (foo.Length - 1)) , true, this);
+            AudioManager.Instance.PlaySong("Ambient Effects\\Ambience " + sceneryName.Substring(0, (sceneryName.Length - 1)) , true, this);
             // Sounds and Scenery                        
             SceneHelper.AddFont(this, FontIDS.ScoreFont);
             SceneHelper.AddFont(this, FontIDS.MultiplierFont);
@@ -166,9 +166,9 @@ namespace JalvoTra.Core
             ResourceManager gameAudioResourceM = _Content.Load<ResourceManager>("Res_GameAudio");
             AudioManager.Instance.AddSoundResources(this, gameAudioResourceM);
             // Scenery                        
-            List<ObjectPositions> sceneryTiles = SceneryObjectData.Instance.LevelBGObjectPositions[foo];
-            foo = foo + (SaveData.Instance.IsNight() ? "Night" : "");
-            ResourceManager sceneryResource = _Content.Load<ResourceManager>("Scenery\\Res_" + foo);
+            List<ObjectPositions> sceneryTiles = SceneryObjectData.Instance.LevelBGObjectPositions[sceneryName];
+            sceneryName = sceneryName + (SaveData.Instance.IsNight() ? "Night" : "");
+            ResourceManager sceneryResource = _Content.Load<ResourceManager>("Scenery\\Res_" + sceneryName);
             _Scenery = new GameScenery(this, sceneryTiles, new ResourceManager[]{sceneryResource, gameObjectsResourceM});
             AddSceneObject(_Scenery);
             // Start in/out HUD
@@ -313,7 +313,7 @@ namespace JalvoTra.Core
             #region Stats/Score
             int score = SaveData.Instance.GetScore();
             #region Time Left Score
-            float timeLeft = GameLength - SaveData.Instance.CurrentGameTime;
+            float playTime = GameLength - SaveData.Instance.CurrentGameTime;
             const int achievementBonusScore = 1000;
             #endregion
             #region Achievement Bonuses
@@ -330,7 +330,7 @@ namespace JalvoTra.Core
             HintDialogScene hintDialog = new HintDialogScene(Manager, GameType.TimeAttack, 0, true);
             Manager.AddScene(hintDialog);      
             int totalFishSpawned = _FishControl.TotalFishMissed + _FishControl.TotalFishDestroyed;
-            hintDialog.SetupStatData(PELRIVIKStringHelper.GetShortTimeString(timeLeft)
+            hintDialog.SetupStatData(PELRIVIKStringHelper.GetShortTimeString(playTime)
                 , _FishControl.TotalFishDestroyed.ToString()
                 , totalFishSpawned.ToString()
                 , this._Launcher.TotalBubblesUsed.ToString()
