@@ -230,18 +230,18 @@ namespace JalvoTra.Core
                 }
 
                 float velScale = curVelocity.LengthSquared();
-                // Reel pitch rises with speed squared over MaxVelocity and is capped at 0.5.
-                float speedMul = Math.Min(0.5f, velScale / _HookRope.PhysicsObject2D.MaxVelocity);
+                // Reel volume rises with speed squared over MaxVelocity and is capped at 0.5.
+                float reelVolume = Math.Min(0.5f, velScale / _HookRope.PhysicsObject2D.MaxVelocity);
 
                 Vector2 absPos = _HookRope.Transform2D.Position;
                 // The value is negated, so the reel sound parameter goes from 0 at the top of the
                 // hook area to -1 at the bottom.
-                float effectVolume = -MathHelper.Clamp((absPos.Y - _HookArea.Top) / (_HookArea.Height - _HookArea.Top), 0f, 1f);
+                float reelPitch = -MathHelper.Clamp((absPos.Y - _HookArea.Top) / (_HookArea.Height - _HookArea.Top), 0f, 1f);
                 _HookRope.PhysicsObject2D.Velocity = curVelocity;
                 _HookRope.PhysicsObject2D.ApplyImpulse(force, true);
                 if (absPos.Y > _HookArea.Top && absPos.Y < _HookArea.Height)
                 {
-                    _HUD.GameScene.PlaySound("FishReel", speedMul, effectVolume);
+                    _HUD.GameScene.PlaySound("FishReel", reelVolume, reelPitch);
                 }
                 else
                 {

@@ -365,7 +365,7 @@ namespace JalvoTra.Core
             {
                 // Starts at a large sentinel so the first active bubble always becomes the
                 // nearest.
-                float closestBubble = int.MaxValue;
+                float closestDistance = int.MaxValue;
                 Vector2 direction = dragDelta.Value;
 
                 // A bubble is picked only while none is held. This frame just selects it and plays
@@ -381,10 +381,10 @@ namespace JalvoTra.Core
                             // TouchPosition.Value is read here, which assumes a touch position
                             // exists whenever a drag delta does.
                             float bubbleDistance = (_Bubbles[i].PELRIVIKBubble.Transform2D.Position - input.TouchPosition.Value).LengthSquared();
-                            if (bubbleDistance < closestBubble)
+                            if (bubbleDistance < closestDistance)
                             {
                                 _HeldBubbleIndex = i;
-                                closestBubble = bubbleDistance;
+                                closestDistance = bubbleDistance;
                             }
                         }
                     }
@@ -397,11 +397,11 @@ namespace JalvoTra.Core
                         float normalisedSpeed = Math.Min(1.0f, (direction.LengthSquared() / maxSpeed));
                         
                         //SFX
-                        // Pitch
-                        float pitch = Math.Max(0.5f, normalisedSpeed);
-                        // Pan moves from -0.3 to 0.3 as the speed rises from 0 to 1.
-                        float pan = -0.3f + 0.6f * normalisedSpeed;
-                        _GameScene.PlaySound("BubbleDrag", pitch, pan);
+                        // Volume
+                        float volume = Math.Max(0.5f, normalisedSpeed);
+                        // Pitch moves from -0.3 to 0.3 as the speed rises from 0 to 1.
+                        float pitch = -0.3f + 0.6f * normalisedSpeed;
+                        _GameScene.PlaySound("BubbleDrag", volume, pitch);
                     }
                 }
                 else
