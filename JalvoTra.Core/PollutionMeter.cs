@@ -137,13 +137,13 @@ namespace JalvoTra.Core
 
             SaveData.Instance.DecreaseLivesLeft();
 
-            int num = SaveData.Instance.GetLivesLeft();
+            int livesLeft = SaveData.Instance.GetLivesLeft();
             _HUD.GameScene.Camera.Shake(0.9f, 30.0f);
             ShowLives();
 
             // The flare indexed by the remaining lives plays; the catch absorbs indices outside
             // the flare array.
-            if (num == Global.MaxLives)
+            if (livesLeft == Global.MaxLives)
             {
                 _HUD.GameScene.PollutionMeterFull();
             }
@@ -151,8 +151,8 @@ namespace JalvoTra.Core
             {
                 try
                 {
-                    _MeterLightsFlare[num].Enable();
-                    _MeterLightsFlare[num].Sprite2D.AnimationComponent.SetAnimation("Explode");
+                    _MeterLightsFlare[livesLeft].Enable();
+                    _MeterLightsFlare[livesLeft].Sprite2D.AnimationComponent.SetAnimation("Explode");
                 }
                 catch { }
             }
@@ -231,26 +231,26 @@ namespace JalvoTra.Core
             TextureResource res = gameResource.GetTextureResource(resGROUP);
 
             //Create the meter visual parts
-            PELRIVIKObject _Meter = PELRIVIKObjectFactory.Create2DSprite("Meter", res, "Meter",
+            PELRIVIKObject meter = PELRIVIKObjectFactory.Create2DSprite("Meter", res, "Meter",
                 Vector2.Zero, 0.0f, Vector2.One);
 
-            PELRIVIKObject nozzleLinked = PELRIVIKObjectFactory.Create2DLinkedSprite(_Meter, "MeterNozzle", res, "MeterNozzle", Vector2.Zero,
+            PELRIVIKObject nozzleLinked = PELRIVIKObjectFactory.Create2DLinkedSprite(meter, "MeterNozzle", res, "MeterNozzle", Vector2.Zero,
                 0.0f, Vector2.One, Vector4.Zero);
             Physics2DObject nozzlePhysics = new Physics2DObject(nozzleLinked, 5);
             nozzlePhysics.Inert = true; nozzlePhysics.Mass = 1000f;
             _HUD.GameScene.Physics.AddObject(nozzleLinked);
 
-            _MeterArrow = PELRIVIKObjectFactory.Create2DLinkedSprite(_Meter, "MeterArrow", res, "MeterArrow", Vector2.Zero,
+            _MeterArrow = PELRIVIKObjectFactory.Create2DLinkedSprite(meter, "MeterArrow", res, "MeterArrow", Vector2.Zero,
                 0.0f, Vector2.One, Vector4.One);
-            PELRIVIKObject glassLinked = PELRIVIKObjectFactory.Create2DLinkedSprite(_Meter, "MeterGlass", res, "MeterGlass", Vector2.Zero,
+            PELRIVIKObject glassLinked = PELRIVIKObjectFactory.Create2DLinkedSprite(meter, "MeterGlass", res, "MeterGlass", Vector2.Zero,
                 0.0f, Vector2.One, Vector4.One);
 
             _MeterLights = new PELRIVIKObject[Global.MaxLives];
             _MeterLightsFlare = new PELRIVIKObject[Global.MaxLives];
 
-            _MeterDummy = PELRIVIKObjectFactory.CreateContainerObject("MeterDummy", _Meter.Transform2D.Position, 
-                _Meter.Sprite2D.DrawRegion.Handle, new Vector2(_Meter.Sprite2D.DrawRegion.Region.Width,
-                    _Meter.Sprite2D.DrawRegion.Region.Height));
+            _MeterDummy = PELRIVIKObjectFactory.CreateContainerObject("MeterDummy", meter.Transform2D.Position, 
+                meter.Sprite2D.DrawRegion.Handle, new Vector2(meter.Sprite2D.DrawRegion.Region.Width,
+                    meter.Sprite2D.DrawRegion.Region.Height));
 
             TransformController2D controllerA = new TransformController2D(_MeterDummy);
 
@@ -269,7 +269,7 @@ namespace JalvoTra.Core
 
                 lightLinked.AddLinkedObject(_MeterLights[i]);
             }
-            _MeterDummy.AddLinkedObject(_Meter);
+            _MeterDummy.AddLinkedObject(meter);
 
             DisableMeterLights();
             ShowLives();
