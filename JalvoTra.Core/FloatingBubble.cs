@@ -50,8 +50,8 @@ namespace JalvoTra.Core
             _PELRIVIKBubble.DrawLinkedObjectsFirst = true;
             _PELRIVIKBubble.IndependentEnablement = true;
                        
-            TransformController2D tc = new TransformController2D(_PELRIVIKBubble);
-            Physics2DObject p = new Physics2DObject(_PELRIVIKBubble, 0);
+            new TransformController2D(_PELRIVIKBubble);
+            new Physics2DObject(_PELRIVIKBubble, 0);
             
             _BubbleHeight = _PELRIVIKBubble.BoundingShape.Bounds.Height + _PELRIVIKBubble.BoundingShape.Bounds.Y;
 
@@ -59,7 +59,7 @@ namespace JalvoTra.Core
             
             _PELRIVIKInnerObject = PELRIVIKObjectFactory.Create2DLinkedSprite(_PELRIVIKBubble, "InnerObject", bubbleTexture, "WasteContainer",
                                         Vector2.Zero, 0, Vector2.One, Vector4.One);
-            TransformController2D tci = new TransformController2D(_PELRIVIKInnerObject);
+            new TransformController2D(_PELRIVIKInnerObject);
             _PELRIVIKInnerObject.Disable();
             
             // Inner object regions are looked up by the enum's integer value, so the enum's names
@@ -137,8 +137,8 @@ namespace JalvoTra.Core
 			if (SaveData.Instance.CurrentGameType == GameType.FishHunt)
 			{
 			    // In FishHunt, bubbles start at either edge band, 100-250 or 550-700, and never in
-			    // the middle. Here MinCosProjection (50) is used as a 50% threshold.
-			    if (RandomHelper.NextInt(0, 100) > MinCosProjection)
+			    // the middle.
+			    if (RandomHelper.NextInt(0, 100) > 50)
 				{
 					posX = RandomHelper.NextFloat(100, 250);
 				}
@@ -152,7 +152,7 @@ namespace JalvoTra.Core
 			// A game type that matches no branch keeps the previous object type and a float time
 			// of 0.
 			if (RandomHelper.NextInt(0, 100) > 40 && SaveData.Instance.CurrentGameType == GameType.TimeAttack ||
-			    RandomHelper.NextInt(0, 100) > MinCosProjection && SaveData.Instance.CurrentGameType == GameType.FishHunt)
+			    RandomHelper.NextInt(0, 100) > 50 && SaveData.Instance.CurrentGameType == GameType.FishHunt)
 			{
 				_BubbleObjectType = FloatingBubbleObjects.WasteContainer;
 				_FloatTime = RandomHelper.NextFloat(3.5f, 5);
@@ -172,17 +172,17 @@ namespace JalvoTra.Core
 					else if (rand <= 750)
 					{
 						_BubbleObjectType = FloatingBubbleObjects.BubbleFishCleanPollution;
-						_FloatTime = RandomHelper.NextFloat(MaxSwayTime, 3);
+						_FloatTime = RandomHelper.NextFloat(2.5f, 3);
 					}
 					else if (rand <= 900)
 					{
 						_BubbleObjectType = FloatingBubbleObjects.BubbleFishSlowTime;
-						_FloatTime = RandomHelper.NextFloat(2, MaxSwayTime);
+						_FloatTime = RandomHelper.NextFloat(2, 2.5f);
 					}
 					else
 					{
 						_BubbleObjectType = FloatingBubbleObjects.BubbleFishBomb;
-						_FloatTime = RandomHelper.NextFloat(2, MaxSwayTime);
+						_FloatTime = RandomHelper.NextFloat(2, 2.5f);
 					}
 				}
 				else if (SaveData.Instance.CurrentGameType == GameType.FishHunt)
@@ -227,7 +227,7 @@ namespace JalvoTra.Core
             _Angle = 0;
             _SwayTimer = 0;
             _SwayAmount = RandomHelper.NextInt(MinCosProjection, MaxCosProjection);
-            _SwayTime = RandomHelper.NextFloat(0.5f,MaxSwayTime);
+            _SwayTime = RandomHelper.NextFloat(MinSwayTime,MaxSwayTime);
             
             _PELRIVIKInnerObject.Sprite2D.SetTextureRegion(_Regions[(int)_BubbleObjectType]);
             _PELRIVIKInnerObject.TransformController2D.StopAllTransforms();
@@ -248,7 +248,7 @@ namespace JalvoTra.Core
             if (this.Active)
             {
                 _FloatTimer += dt;
-                float timer = Math.Min(1, (_FloatTimer / _FloatTime));
+                float floatProgress = Math.Min(1, (_FloatTimer / _FloatTime));
 
                 Vector2 pos = _StartPos;
 
@@ -266,11 +266,11 @@ namespace JalvoTra.Core
                   _SwayTimer = 0;
                 }
 
-                pos.Y = MathHelper.Lerp((PELRIVIKGlobal.Resolution.Y + _BubbleHeight), -_BubbleHeight, timer);
+                pos.Y = MathHelper.Lerp((PELRIVIKGlobal.Resolution.Y + _BubbleHeight), -_BubbleHeight, floatProgress);
                 _PELRIVIKBubble.Transform2D.Position = pos;
                 // If the bubble reaches the top unpopped, it is removed without granting a bonus
                 // or adding pollution.
-                if (timer == 1)
+                if (floatProgress == 1)
                 {
                     DisableBubble();
                 }
@@ -295,10 +295,10 @@ namespace JalvoTra.Core
 			            pollPos.Y = PELRIVIKGlobal.Resolution.Y;
 			            for (int i = 0; i < 6; i++)
 			            {
-			                Vector2 poss= new Vector2(pollPos.X + RandomHelper.NextFloat(-40f, 40f), pollPos.Y + RandomHelper.NextFloat(-20, 0));
+			                Vector2 particlePos= new Vector2(pollPos.X + RandomHelper.NextFloat(-40f, 40f), pollPos.Y + RandomHelper.NextFloat(-20, 0));
                         
 			                Vector2 vel = RandomHelper.NextUnitVector() * RandomHelper.NextFloat(50f, 100f);
-			                _Controller.GameScene.ActivatePollution(poss, Vector2.One, vel);
+			                _Controller.GameScene.ActivatePollution(particlePos, Vector2.One, vel);
 			            }
 			        }
 			        DisableBubble();
