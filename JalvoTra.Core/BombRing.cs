@@ -22,11 +22,11 @@ namespace JalvoTra.Core {
 
 		public BombRing(ResourceManager gameResource, SceneLayer layer) {
 			string textureResourceName = @"Bubble";
-			TextureResource tex2 = gameResource.GetTextureResource(textureResourceName);
+			TextureResource texture = gameResource.GetTextureResource(textureResourceName);
 
 			_PELRIVIKBombRing = new PELRIVIKObject[3];
 			for(int i = 0; i < _PELRIVIKBombRing.Length; i++) {
-				_PELRIVIKBombRing[i] = PELRIVIKObjectFactory.Create2DAnimatedSprite("BombRing", tex2, "Bomb", new Vector2(PELRIVIKGlobal.Resolution.X / 2, PELRIVIKGlobal.Resolution.Y / 2), 0, Vector2.One);
+				_PELRIVIKBombRing[i] = PELRIVIKObjectFactory.Create2DAnimatedSprite("BombRing", texture, "Bomb", new Vector2(PELRIVIKGlobal.Resolution.X / 2, PELRIVIKGlobal.Resolution.Y / 2), 0, Vector2.One);
 				new TransformController2D(_PELRIVIKBombRing[i]);
 				_PELRIVIKBombRing[i].Disable();
 			}

@@ -103,10 +103,10 @@ namespace JalvoTra.Core
             resource = "Bubble";
             TextureResource bubbleTex = gameResource.GetTextureResource(resource);
 
-            PELRIVIKObject obj = PELRIVIKObjectFactory.Create2DSprite("Boat", hudResources, "Boat", Vector2.Zero, 0f, Vector2.One);
-            TransformController2D tc = new TransformController2D(obj);
+            PELRIVIKObject boat = PELRIVIKObjectFactory.Create2DSprite("Boat", hudResources, "Boat", Vector2.Zero, 0f, Vector2.One);
+            TransformController2D tc = new TransformController2D(boat);
             tc.SetBobbingMotion(0.35f, 5);
-            layer.AddObject(obj);
+            layer.AddObject(boat);
 
             _HookRope = PELRIVIKObjectFactory.Create2DSprite("HookRope", hudResources, "RopeHook", Vector2.Zero, 0f, Vector2.One);
             // The right edge of the rope sprite is the hook's minimum X, which keeps the rope on

@@ -60,11 +60,11 @@ namespace JalvoTra.Core
                 // The explosion uses a separate pooled bubble placed at the tapped bubble's
                 // position, so the tapped bubble stays in place.
                 int index = _HUD.Bubbles.GetAvailableBubbleIndex();
-                Bubble ex = _HUD.Bubbles.Bubbles[index];
-                ex.Reset();
-                ex.PELRIVIKBubble.Transform2D.Position = bub.PELRIVIKBubble.Transform2D.Position;
-                ex.Activate(Vector2.Zero);
-                _HUD.Bubbles.ExplodeBubble(ex, false);
+                Bubble poolBubble = _HUD.Bubbles.Bubbles[index];
+                poolBubble.Reset();
+                poolBubble.PELRIVIKBubble.Transform2D.Position = bub.PELRIVIKBubble.Transform2D.Position;
+                poolBubble.Activate(Vector2.Zero);
+                _HUD.Bubbles.ExplodeBubble(poolBubble, false);
                 _TotalBubblesUsed++;
                 return true;
             }
@@ -114,11 +114,11 @@ namespace JalvoTra.Core
         {
             TextureResource tex = gameResource.GetTextureResource("Bubble");
 
-            // With num = 1, spaceX is half the screen width, so the bubble is centred.
-            int num = 1;
-            this._ControlBubbleIndexes = new int[num];
-            this._BaseX = new float[num];
-            float spaceX = PELRIVIKGlobal.Resolution.X / (num + 1);
+            // With bubbleCount = 1, spaceX is half the screen width, so the bubble is centred.
+            int bubbleCount = 1;
+            this._ControlBubbleIndexes = new int[bubbleCount];
+            this._BaseX = new float[bubbleCount];
+            float spaceX = PELRIVIKGlobal.Resolution.X / (bubbleCount + 1);
 
             for (int i = 0; i < _ControlBubbleIndexes.Length; ++i)
             {

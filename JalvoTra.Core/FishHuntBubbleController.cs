@@ -57,12 +57,12 @@ namespace JalvoTra.Core {
 				// A new pool bubble is exploded at the aiming bubble's position, so the aiming
 				// bubble itself stays in play.
 				int bubbleIndex = _HUD.Bubbles.GetAvailableBubbleIndex();
-				Bubble b = _HUD.Bubbles.Bubbles[bubbleIndex];
-				b.Reset();
-				b.PELRIVIKBubble.Transform2D.Position = bub.PELRIVIKBubble.Transform2D.Position;
-				b.Activate(Vector2.Zero);
-				b.Expand(_BubbleSize);
-				_HUD.Bubbles.ExplodeBubble(b, false);
+				Bubble poolBubble = _HUD.Bubbles.Bubbles[bubbleIndex];
+				poolBubble.Reset();
+				poolBubble.PELRIVIKBubble.Transform2D.Position = bub.PELRIVIKBubble.Transform2D.Position;
+				poolBubble.Activate(Vector2.Zero);
+				poolBubble.Expand(_BubbleSize);
+				_HUD.Bubbles.ExplodeBubble(poolBubble, false);
 
 				_TotalBubblesUsed++;
 				return true;
@@ -157,7 +157,7 @@ namespace JalvoTra.Core {
 			_BubbleDirection[0] = -1;
 			_BubbleDirection[1] = 1;
 
-			float p = PELRIVIKGlobal.Resolution.X / 3;
+			float thirdWidth = PELRIVIKGlobal.Resolution.X / 3;
 
 			for(int i = 0; i < _ControlBubbleIndexes.Length; i++) {
 				_TrackIndexes[i] = -1;
@@ -165,7 +165,7 @@ namespace JalvoTra.Core {
 				_ControlBubbleIndexes[i] = _HUD.Bubbles.GetAvailableBubbleIndex();
 				Bubble bubble = _HUD.Bubbles.Bubbles[_ControlBubbleIndexes[i]];
 
-				float basePos = i % 2 == 0 ? p : p * 2;
+				float basePos = i % 2 == 0 ? thirdWidth : thirdWidth * 2;
 				_BaseX[i] = basePos + (xOffset * -_BubbleDirection[i]);
 				bubble.PELRIVIKBubble.Transform2D.Position = new Vector2(_BaseX[i], PELRIVIKGlobal.Resolution.Y);
 
@@ -219,9 +219,9 @@ namespace JalvoTra.Core {
 				float percent = 1 - Math.Min(1, (_TrackY[i] / (PELRIVIKGlobal.Resolution.Y - _BubbleHeight)));
 				float angle = 90 - (180 * percent);
 
-				float xOffset = _BaseX[i] + (float)Math.Cos(MathHelper.ToRadians(angle)) * (50 * _BubbleDirection[i]);
+				float bubbleX = _BaseX[i] + (float)Math.Cos(MathHelper.ToRadians(angle)) * (50 * _BubbleDirection[i]);
 
-				bubble.PELRIVIKBubble.Transform2D.Position = new Vector2(xOffset, _TrackY[i]);
+				bubble.PELRIVIKBubble.Transform2D.Position = new Vector2(bubbleX, _TrackY[i]);
 				bubble.PELRIVIKBubble.Transform2D.Offset = new Vector2(0, ((float)Math.Sin(_Angle) * 8));
 			}
 		}

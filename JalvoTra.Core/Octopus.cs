@@ -292,7 +292,7 @@ namespace JalvoTra.Core
             }
             if (_BubblesReleased)
             {
-                int c = 0;
+                int clearCount = 0;
                 for (int i = 0; i < _MaxBubbles; i++)
                 {
                     Bubble bubble = _HUD.Bubbles.Bubbles[_BubbleIndexes[i]];
@@ -301,10 +301,10 @@ namespace JalvoTra.Core
                     // sac. The sac only closes once every launched bubble is that far away.
                     if (dist >= 20000f)
                     {
-                        c++;
+                        clearCount++;
                     }
                 }
-                if (c == _MaxBubbles)
+                if (clearCount == _MaxBubbles)
                 {
                     _SacTransition = -1;
                     _OctopusSac.Sprite2D.SetTextureRegion("SacTransition");

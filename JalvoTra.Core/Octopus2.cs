@@ -144,21 +144,21 @@ namespace JalvoTra.Core
             string resID = "HUD";
             TextureResource tex = gameResource.GetTextureResource(resID);
 
-            PELRIVIKObject tankObj = PELRIVIKObjectFactory.Create2DAnimatedSprite("Octopus", tex, "Octopus", Vector2.Zero, 0, Vector2.One);
+            PELRIVIKObject octopus = PELRIVIKObjectFactory.Create2DAnimatedSprite("Octopus", tex, "Octopus", Vector2.Zero, 0, Vector2.One);
             _EyeBig = PELRIVIKObjectFactory.Create2DAnimatedSprite("OctoEyeBig", tex, "OctopusEye", Vector2.Zero, 0, Vector2.One);
             PELRIVIKObjectHelper.SetObjectRelativeOffset(_EyeBig, tex, "OctopusEye"); 
-            tankObj.AddLinkedObject(_EyeBig);
+            octopus.AddLinkedObject(_EyeBig);
 
             _EyeSmall = PELRIVIKObjectFactory.Create2DAnimatedSprite("OctoEyeSmall", tex, "OctopusSmallEye", Vector2.Zero, 0, Vector2.One);
             PELRIVIKObjectHelper.SetObjectRelativeOffset(_EyeSmall, tex, "OctopusSmallEye");
-            tankObj.AddLinkedObject(_EyeSmall);
+            octopus.AddLinkedObject(_EyeSmall);
 
             _Tube = PELRIVIKObjectFactory.Create2DAnimatedSprite("OctoTube", tex, "OctoTube", Vector2.Zero, 0, Vector2.One);
             TransformController2D controller = new TransformController2D(_Tube);
             PELRIVIKObjectHelper.SetObjectRelativeOffset(_Tube, tex, "OctoTube");
-            tankObj.AddLinkedObject(_Tube);
+            octopus.AddLinkedObject(_Tube);
 
-            _Layer.AddObjects(tankObj);
+            _Layer.AddObjects(octopus);
             _BubblesLayerInsertIndex = layer.Objects.Count;
 
             _TubeLid = PELRIVIKObjectFactory.Create2DAnimatedSprite("OctoLid", tex, "OctoLid", Vector2.Zero, 0, Vector2.One);

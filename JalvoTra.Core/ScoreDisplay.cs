@@ -66,8 +66,7 @@ namespace JalvoTra.Core
 
             SetScore();
 
-            string blah = "A";
-            subFont.MeasureString(blah);
+            subFont.MeasureString("A");
             _PELRIVIKSubDisplay = PELRIVIKObjectFactory.CreateTextSprite("Multiplier", subFont, subTextCentre, 0, new Vector2(0.5f, 0.5f), Vector2.One);
             _PELRIVIKSubDisplay.SpriteText.TextTransform = new TextFadeAndScaleIn(_PELRIVIKSubDisplay.SpriteText, 0.75f, 1f, true);
             _PELRIVIKSubDisplay.SpriteText.TextTransform.OverrideSpriteTextProperties = true;
