@@ -229,9 +229,9 @@ namespace JalvoTra.Core
                     }
                 }
 
-                float velScale = curVelocity.LengthSquared();
+                float speedSquared = curVelocity.LengthSquared();
                 // Reel volume rises with speed squared over MaxVelocity and is capped at 0.5.
-                float reelVolume = Math.Min(0.5f, velScale / _HookRope.PhysicsObject2D.MaxVelocity);
+                float reelVolume = Math.Min(0.5f, speedSquared / _HookRope.PhysicsObject2D.MaxVelocity);
 
                 Vector2 absPos = _HookRope.Transform2D.Position;
                 // The value is negated, so the reel sound parameter goes from 0 at the top of the

@@ -73,7 +73,7 @@ namespace JalvoTra.Core
             get { return _PELRIVIKBubble; }
         }
         
-        public PELRIVIKObject PELRIVIKInnerBubble
+        public PELRIVIKObject PELRIVIKInnerObject
         {
             get { return _PELRIVIKInnerObject; }
         }

@@ -92,7 +92,7 @@ namespace JalvoTra.Core
             {
                 // Skips bubbles that are inactive in both the bubble and its inner object, and
                 // falling bubbles, so only live rising bubbles can be tapped.
-                if (!_Bubbles[i].Active && !_Bubbles[i].PELRIVIKInnerBubble.Active)
+                if (!_Bubbles[i].Active && !_Bubbles[i].PELRIVIKInnerObject.Active)
                 {
                     continue;
                 }

@@ -75,8 +75,8 @@ namespace JalvoTra.Core
                 // colour is a value from 1 to 4 of BubbleColour.
                 if (i > 0 && !hasRainbowBubble)
                 {
-                    int chance = RandomHelper.NextInt(0, 4) + 1;
-                    bubble.Colour = (BubbleColour)chance;
+                    int colourValue = RandomHelper.NextInt(0, 4) + 1;
+                    bubble.Colour = (BubbleColour)colourValue;
                     hasRainbowBubble = true;
                 }
                 bubble.ProjectionTime = RandomHelper.NextFloat(0.25f, 0.75f);
