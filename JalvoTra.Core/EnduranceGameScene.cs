@@ -111,10 +111,10 @@ namespace JalvoTra.Core
         /// </summary>
         private int[,] CreateForceMatrix()
         {
-            int[,] forceMatrix = new int[8, 8];
-            forceMatrix[1, 1] = -1;
-            forceMatrix[3, 2] = -1;
-            forceMatrix[5, 4] = -1;
+            int[,] forceMatrix = new int[(int)PhysicsIDS.Count, (int)PhysicsIDS.Count];
+            forceMatrix[(int)PhysicsIDS.Bubble, (int)PhysicsIDS.Bubble] = -1;
+            forceMatrix[(int)PhysicsIDS.Fish, (int)PhysicsIDS.FeederFish] = -1;
+            forceMatrix[(int)PhysicsIDS.Meter, (int)PhysicsIDS.Goldfish] = -1;
 
             return forceMatrix;
         }

@@ -43,7 +43,7 @@ namespace JalvoTra.Core {
 			_PELRIVIKBubble.DrawLinkedObjectsFirst = true;
 			_PELRIVIKBubble.IndependentEnablement = true;
 			new TransformController2D(_PELRIVIKBubble);
-			new Physics2DObject(_PELRIVIKBubble, 1);
+			new Physics2DObject(_PELRIVIKBubble, (int)PhysicsIDS.Bubble);
 			// Far edge of the bounds on each axis, used as the bubble's size for the off-screen
 			// check.
 			_BubbleSize = new Vector2(_PELRIVIKBubble.BoundingShape.Bounds.Width + _PELRIVIKBubble.BoundingShape.Bounds.X, _PELRIVIKBubble.BoundingShape.Bounds.Height + _PELRIVIKBubble.BoundingShape.Bounds.Y);

@@ -236,7 +236,7 @@ namespace JalvoTra.Core
 
             PELRIVIKObject nozzleLinked = PELRIVIKObjectFactory.Create2DLinkedSprite(meter, "MeterNozzle", res, "MeterNozzle", Vector2.Zero,
                 0.0f, Vector2.One, Vector4.Zero);
-            Physics2DObject nozzlePhysics = new Physics2DObject(nozzleLinked, 5);
+            Physics2DObject nozzlePhysics = new Physics2DObject(nozzleLinked, (int)PhysicsIDS.Meter);
             nozzlePhysics.Inert = true; nozzlePhysics.Mass = 1000f;
             _HUD.GameScene.Physics.AddObject(nozzleLinked);
 
