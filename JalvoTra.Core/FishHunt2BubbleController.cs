@@ -162,14 +162,14 @@ namespace JalvoTra.Core
                         Bubble ctrlBubble = _HUD.Bubbles.Bubbles[_ControlBubbleIndexes[i]];
                         // The value is 2.25 times the radius and is squared only in the comparison
                         // below.
-                        float radiusSqrd = ctrlBubble.PELRIVIKBubble.BoundingShape.Radius * 2.25f;
+                        float grabRadius = ctrlBubble.PELRIVIKBubble.BoundingShape.Radius * 2.25f;
                         ctrlBubble.Selected = false;
                         if (!ctrlBubble.Active)
                         {
                             continue;
                         }
                         float lenSqrd = (ctrlBubble.PELRIVIKBubble.Transform2D.Position - input.TouchPosition.Value).LengthSquared();
-                        if (lenSqrd <= radiusSqrd * radiusSqrd)
+                        if (lenSqrd <= grabRadius * grabRadius)
                         {
                             _HeldBubbleIndex = i;
                             ctrlBubble.PELRIVIKBubble.TransformController2D.SetScaleTransform(null, _BubbleScale * 1.5f, 0.1f);

@@ -546,8 +546,8 @@ namespace JalvoTra.Core
             if ( _Meter.UnitPollution < 1 )
             {
                 //figure value per fish
-                float multiplier = Global.FishTank_PollutionTime/_FishControl.ActiveFishCount;
-                _Meter.SetPollutionLevel( Math.Min( 1, _Meter.UnitPollution + dt/multiplier ) );
+                float fillTime = Global.FishTank_PollutionTime/_FishControl.ActiveFishCount;
+                _Meter.SetPollutionLevel( Math.Min( 1, _Meter.UnitPollution + dt/fillTime ) );
             }
 
             //monitor for high volume - pass to fish to make them more alert
