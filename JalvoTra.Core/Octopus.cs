@@ -75,8 +75,8 @@ namespace JalvoTra.Core
                 // colour is a value from 1 to 4 of BubbleColour.
                 if (i > 0 && !hasRainbowBubble)
                 {
-                    int chance = RandomHelper.NextInt(0, 4) + 1;
-                    bubble.Colour = (BubbleColour)chance;
+                    int colourValue = RandomHelper.NextInt(0, 4) + 1;
+                    bubble.Colour = (BubbleColour)colourValue;
                     hasRainbowBubble = true;
                 }
                 bubble.ProjectionTime = RandomHelper.NextFloat(0.25f, 0.75f);
@@ -292,7 +292,7 @@ namespace JalvoTra.Core
             }
             if (_BubblesReleased)
             {
-                int c = 0;
+                int clearCount = 0;
                 for (int i = 0; i < _MaxBubbles; i++)
                 {
                     Bubble bubble = _HUD.Bubbles.Bubbles[_BubbleIndexes[i]];
@@ -301,10 +301,10 @@ namespace JalvoTra.Core
                     // sac. The sac only closes once every launched bubble is that far away.
                     if (dist >= 20000f)
                     {
-                        c++;
+                        clearCount++;
                     }
                 }
-                if (c == _MaxBubbles)
+                if (clearCount == _MaxBubbles)
                 {
                     _SacTransition = -1;
                     _OctopusSac.Sprite2D.SetTextureRegion("SacTransition");
