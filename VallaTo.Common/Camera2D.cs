@@ -388,7 +388,7 @@ namespace VallaTo.Common
             viewRegion.X -= (int)Math.Abs(minX);
             viewRegion.Width += (int)Math.Abs(minX) * 2;
             viewRegion.Y -= (int)Math.Abs(minY);
-            viewRegion.Height += (int)Math.Abs(minY) * 2; ;
+            viewRegion.Height += (int)Math.Abs(minY) * 2;
 
             Vector2 p = position * parallax;
             return Matrix.CreateTranslation(new Vector3(-p, 0f)) *
