@@ -444,8 +444,8 @@ namespace JalvoTra.Core
 
             //Modify velocity if special
             float velocityMultiplier = _VelocityMultiplier;
-            // Special fish are capped at a speed of 8 so they
-            // stay slower than standard fish in later waves.
+            // Special fish are capped at a speed of 8 so they stay slower than standard fish in
+            // later waves.
             if (fish.Definition.IsSpecial) velocityMultiplier = Math.Min(8f, velocityMultiplier);
 
             fish.SetTarget(endPosition, velocityMultiplier, false, 10000.0f);
